@@ -1,0 +1,37 @@
+using System;
+using ZalveLix.Models;
+
+namespace ZalveLix.ViewModels.CloudPhone;
+
+/// <summary>
+/// 云机关机窗口viewmodel
+/// </summary>
+public class CloudStreamWindowCloseViewModel : ViewModelBase
+{
+    public RelayCommand<int> CloseCommand { get; set; }
+
+    #region 属性
+    System.Windows.Window Window => Views.VDialogPageView.Get(View);
+    #endregion
+
+    public CloudStreamWindowCloseViewModel(CloudPhoneModel phoneObj)
+    {
+        CloseCommand = new RelayCommand<int>(async x =>
+        {
+            if (x == 0)
+            {
+                Window.DialogResult = false;
+            }
+            else if (x == 1)
+            {
+                Window.DialogResult = true;
+                await Http.GetAsync($"{ApiUri.DownlineTime}?userCardId={phoneObj.id}", V.AuthorizationHeader);
+            }
+            else
+            {
+                Window.DialogResult = null;
+                Window.Close();
+            }
+        });
+    }
+}

@@ -1,0 +1,64 @@
+using Hardcodet.Wpf.TaskbarNotification;
+using System.CodeDom.Compiler;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Interop;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+using ZalveLix.Common.Log;
+using ZalveLix.ViewModels;
+using ZalveLix.Views.CloudPhone;
+
+namespace ZalveLix.Views;
+
+/// <summary>
+/// MainView.xaml 的交互逻辑
+/// </summary>
+public partial class MainView : Window
+{
+    public MainViewModel VM { get; }
+
+    public MainView()
+    {
+        VM = new MainViewModel() { View = this };
+        DataContext = VM;
+        InitializeComponent();
+
+        this.SizeChanged += MainView_SizeChanged;
+        this.Loaded += MainView_Loaded;
+        this.KeyDown += MainView_KeyDown;
+        this.KeyUp += MainView_KeyUp;
+
+        Timeline.DesiredFrameRateProperty.OverrideMetadata(
+            typeof(Timeline),
+            new FrameworkPropertyMetadata { DefaultValue = 30 });
+        RenderOptions.ProcessRenderMode = RenderMode.Default;
+    }
+
+    private void MainView_Loaded(object sender, RoutedEventArgs e)
+    {
+        var h = xMainFrame.ActualHeight;
+    }
+
+    private void MainView_SizeChanged(object sender, SizeChangedEventArgs e)
+    {
+    }
+
+    private void MainView_KeyUp(object sender, KeyEventArgs e)
+    {
+        if (VM.ContentView is MultiWinMonitorView v)
+        {
+            v.ViewModel?.KeyUp(e);
+        }
+    }
+
+    private void MainView_KeyDown(object sender, KeyEventArgs e)
+    {
+        if (VM.ContentView is MultiWinMonitorView v)
+        {
+            v.ViewModel?.KeyDown(e);
+        }
+    }
+}

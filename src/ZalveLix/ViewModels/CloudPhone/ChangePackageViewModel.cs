@@ -1,0 +1,12 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
+namespace ZalveLix.ViewModels.CloudPhone;
+
+public partial class ChangePackageViewModel : ViewModelBase
+{
+    [ObservableProperty]
+    private ChangePackageModel model;
+
+    [ObservableProperty]
+    private bool isSelected;
+}

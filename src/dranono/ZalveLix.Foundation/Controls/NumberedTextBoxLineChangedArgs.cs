@@ -1,0 +1,12 @@
+namespace ZalveLix.Foundation.Controls
+{
+    public class NumberedTextBoxLineChangedArgs : EventArgs
+    {
+        public NumberedTextBoxLineChangedArgs(int _lines)
+        {
+            Lines = _lines;
+        }
+
+        public int Lines { get; }
+    }
+}

@@ -49,7 +49,7 @@ namespace ZalveLix
             get
             {
                 return ApiServer.Replace("https://", "").Replace("http://", "").Trim('/').Replace(":9326", "").Replace(":8087", "").
-                    Replace(":8011", "").Replace(":80", "").Replace(":8044", "").Replace(":2221", "").Replace(":24380","");
+                    Replace(":8011", "").Replace(":8044", "").Replace(":80", "").Replace(":2221", "").Replace(":24380","");
             }
         }
 

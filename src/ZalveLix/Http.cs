@@ -1,0 +1,78 @@
+using System.IO;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using Flurl.Http;
+using Serilog;
+
+namespace ZalveLix
+{
+    /// <summary>HTTP calls to the servers (Flurl): the body as text or typed, streams and byte ranges. Null when the network fails.</summary>
+    public static class Http
+    {
+        public static Task<string> GetAsync(string url, Dictionary<string, string> headers = null) => SendAsync(HttpMethod.Get, url, null, headers);
+
+        public static async Task<T> GetAsync<T>(string url, Dictionary<string, string> headers = null) => (await GetAsync(url, headers)).Json<T>();
+
+        public static Task<string> PostAsync(string url, string body = null, Dictionary<string, string> headers = null) => SendAsync(HttpMethod.Post, url, Json(body), headers);
+
+        public static async Task<T> PostAsync<T>(string url, string body = null, Dictionary<string, string> headers = null) => (await PostAsync(url, body, headers)).Json<T>();
+
+        public static Task<string> PutAsync(string url, string body, Dictionary<string, string> headers = null) => SendAsync(HttpMethod.Put, url, Json(body), headers);
+
+        public static Task<string> PutAsync(string url, HttpContent content, Dictionary<string, string> headers = null) => SendAsync(HttpMethod.Put, url, content, headers);
+
+        public static Task<string> DeleteAsync(string url, string body, Dictionary<string, string> headers = null) => SendAsync(HttpMethod.Delete, url, Json(body), headers);
+
+        public static Task<string> PostFormAsync(string url, HttpContent form, Dictionary<string, string> headers = null) => SendAsync(HttpMethod.Post, url, form, headers);
+
+        public static async Task<Stream> DownloadAsStreamAsync(string url, HttpMethod method = null, string body = null, Dictionary<string, string> headers = null)
+        {
+            var response = await ResponseAsync(method ?? HttpMethod.Get, url, Json(body), headers, null, null);
+            return response is { ResponseMessage.IsSuccessStatusCode: true } ? await response.GetStreamAsync() : null;
+        }
+
+        /// <summary>The Content-Range of bytes from..to (its Length is the whole size).</summary>
+        public static async Task<ContentRangeHeaderValue> GetRangeAsync(string url, long from, long to, Dictionary<string, string> headers = null)
+        {
+            using var response = (await ResponseAsync(HttpMethod.Get, url, null, headers, from, to))?.ResponseMessage;
+            return response?.Content.Headers.ContentRange;
+        }
+
+        public static async Task<(Stream, ContentRangeHeaderValue)?> DownloadStreamRangeAsync(string url, long from, long to, Dictionary<string, string> headers = null)
+        {
+            var response = await ResponseAsync(HttpMethod.Get, url, null, headers, from, to);
+            if (response is not { ResponseMessage.IsSuccessStatusCode: true }) return null;
+            return (await response.GetStreamAsync(), response.ResponseMessage.Content.Headers.ContentRange);
+        }
+
+        static StringContent Json(string body) => body == null ? null : new StringContent(body, Encoding.UTF8, "application/json");
+
+        static async Task<string> SendAsync(HttpMethod method, string url, HttpContent content, Dictionary<string, string> headers)
+        {
+            var response = await ResponseAsync(method, url, content, headers, null, null);
+            return response == null ? null : await response.GetStringAsync();
+        }
+
+        static async Task<IFlurlResponse> ResponseAsync(HttpMethod method, string url, HttpContent content, Dictionary<string, string> headers, long? from, long? to)
+        {
+            IFlurlResponse response;
+            try
+            {
+                var request = new FlurlRequest(url).AllowAnyHttpStatus();
+                foreach (var (name, value) in headers ?? [])
+                    request.WithHeader(name, value);
+                if (from != null)
+                    request.WithHeader("Range", $"bytes={from}-{to}");
+                response = await request.SendAsync(method, content, HttpCompletionOption.ResponseHeadersRead);
+            }
+            catch (Exception ex)
+            {
+                Log.Error(ex, "Http {0} {1}", method, url);
+                return null;
+            }
+            if (response.StatusCode == 401) throw new LogoutException();
+            return response;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ZalveLix.Models
+{
+    /// <summary>A user's coupon.</summary>
+    public class CouponModel
+    {
+        public long id { get; set; }
+    }
+}

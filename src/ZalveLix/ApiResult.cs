@@ -13,7 +13,10 @@ namespace ZalveLix
 
         public string code { get; set; }
 
-        public bool success { get; set; }
+        bool? successFlag;
+
+        /// <summary>The "success" flag of the file center; other servers only send status.</summary>
+        public bool success { get => successFlag ?? IsSuccess; set => successFlag = value; }
 
         public string type { get; set; }
 

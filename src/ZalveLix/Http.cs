@@ -1,8 +1,8 @@
 using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Text;
 using Flurl.Http;
+using Flurl.Http.Content;
 using Serilog;
 
 namespace ZalveLix
@@ -46,7 +46,7 @@ namespace ZalveLix
             return (await response.GetStreamAsync(), response.ResponseMessage.Content.Headers.ContentRange);
         }
 
-        static StringContent Json(string body) => body == null ? null : new StringContent(body, Encoding.UTF8, "application/json");
+        static HttpContent Json(string body) => body == null ? null : new CapturedStringContent(body, "application/json; charset=UTF-8");
 
         static async Task<string> SendAsync(HttpMethod method, string url, HttpContent content, Dictionary<string, string> headers)
         {

@@ -1,0 +1,14 @@
+namespace ZalveLix.Models
+{
+    /// <summary>A value-added service meal.</summary>
+    public class AddedValueServiceMealModel
+    {
+        public string id { get; set; }
+
+        public string name { get; set; }
+
+        public string price { get; set; }
+
+        public int count { get; set; }
+    }
+}

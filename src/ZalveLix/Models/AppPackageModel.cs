@@ -1,0 +1,11 @@
+namespace ZalveLix.Models
+{
+    /// <summary>An app installed on a phone.</summary>
+    public class AppPackageModel
+    {
+        [System.ComponentModel.DataAnnotations.Key]
+        public string PackageName { get; set; }
+
+        public string AppName { get; set; }
+    }
+}

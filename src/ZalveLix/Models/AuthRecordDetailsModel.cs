@@ -1,0 +1,20 @@
+namespace ZalveLix.Models
+{
+    /// <summary>The details of one authorisation.</summary>
+    public class AuthRecordDetailsModel
+    {
+        public string phoneName { get; set; }
+
+        public string authCode { get; set; }
+
+        public string subUser { get; set; }
+
+        public string authority { get; set; }
+
+        public int authStatus { get; set; }
+
+        public string exceptTime { get; set; }
+
+        public int? validTime { get; set; }
+    }
+}

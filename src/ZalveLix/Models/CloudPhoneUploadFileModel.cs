@@ -1,0 +1,30 @@
+namespace ZalveLix.Models
+{
+    /// <summary>A file record for the phone file library.</summary>
+    public class CloudPhoneUploadFileModel
+    {
+        public string fileKey { get; set; }
+
+        public string fileName { get; set; }
+
+        public long totalSize { get; set; }
+
+        public long fileSpace { get; set; }
+
+        public string md5 { get; set; }
+
+        public int uploadStatus { get; set; }
+
+        public string localPath { get; set; }
+
+        public string suffix { get; set; }
+
+        public string packageName { get; set; }
+
+        public string version { get; set; }
+
+        public string fileIconId { get; set; }
+
+        public string cosFileId { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZalveLix.Models
+{
+    /// <summary>A product a coupon applies to.</summary>
+    public class CouponProductModel
+    {
+        public string mealId { get; set; }
+
+        public string productName { get; set; }
+    }
+}

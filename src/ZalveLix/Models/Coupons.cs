@@ -1,0 +1,8 @@
+namespace ZalveLix.Models
+{
+    /// <summary>The user's coupons.</summary>
+    public class Coupons
+    {
+        public List<CouponModel> list { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+namespace ZalveLix.Models
+{
+    /// <summary>A notice shown as a pop-up.</summary>
+    public class NoticePopupModel
+    {
+        public long id { get; set; }
+
+        public string title { get; set; }
+
+        public int noticeType { get; set; }
+
+        public string popupContent { get; set; }
+
+        public string newPopupContent { get; set; }
+    }
+}

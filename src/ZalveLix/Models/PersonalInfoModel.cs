@@ -1,0 +1,22 @@
+namespace ZalveLix.Models
+{
+    /// <summary>The user's profile.</summary>
+    public class PersonalInfoModel
+    {
+        public string surfaceName { get; set; }
+
+        public int sex { get; set; }
+
+        public string workAddr { get; set; }
+
+        public string education { get; set; }
+
+        public string job { get; set; }
+
+        public bool identityVerification { get; set; }
+
+        public string IdentityCode { get; set; }
+
+        public string IdentityName { get; set; }
+    }
+}

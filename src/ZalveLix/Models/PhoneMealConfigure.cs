@@ -1,0 +1,14 @@
+namespace ZalveLix.Models
+{
+    /// <summary>A phone type offered for sale.</summary>
+    public class PhoneMealConfigure
+    {
+        public string cloudSetMealType { get; set; }
+
+        public string phoneTypeName { get; set; }
+
+        public string fileId { get; set; }
+
+        public bool IsSelected { get; set; }
+    }
+}

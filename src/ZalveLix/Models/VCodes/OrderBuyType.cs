@@ -1,0 +1,9 @@
+namespace ZalveLix.Models.VCodes
+{
+    /// <summary>The buyType of orders that are not phone meals.</summary>
+    public enum OrderBuyType
+    {
+        AddedValueService = 6,
+        CouponOrder = 70
+    }
+}

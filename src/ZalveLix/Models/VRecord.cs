@@ -1,0 +1,52 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
+namespace ZalveLix.Models
+{
+    /// <summary>A star-coin record (got, used or bought), selectable in the list.</summary>
+    public class VRecord : ObservableObject
+    {
+        bool isSelected;
+
+        public long id { get; set; }
+
+        public int Num { get; set; }
+
+        public string orderType { get; set; }
+
+        public string content { get; set; }
+
+        public string singleCoins { get; set; }
+
+        public string ctime { get; set; }
+
+        public string time { get; set; }
+
+        public string totalStarCoin { get; set; }
+
+        public string totalAmount { get; set; }
+
+        public string finishPayStatus { get; set; }
+
+        public string stringPayType { get; set; }
+
+        public string myOrderNum { get; set; }
+
+        public int payType { get; set; }
+
+        public string closeTime { get; set; }
+
+        public string SystemTime { get; set; }
+
+        public string couponRemark { get; set; }
+
+        public int finishPay { get; set; }
+
+        public string buyTime { get; set; }
+
+        public bool m_isSelected
+        {
+            get => isSelected;
+            set => SetProperty(ref isSelected, value);
+        }
+    }
+}

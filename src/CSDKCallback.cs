@@ -12,7 +12,7 @@ public unsafe partial class PaaSSdk
     /// <summary>
     /// 客户端管理器 - 处理回调路由
     /// </summary>
-    public static unsafe class ClientManager
+    public static unsafe partial class ClientManager
     {
         private static readonly ConcurrentDictionary<nint, IClient> _clients = new();
         private static readonly object _initLock = new();

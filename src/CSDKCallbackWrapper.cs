@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Concurrent;
-using ZalveLix.Foundation.Logging;
+using ZalveLix.Foundation.Helpers;
 
 namespace ZalveLix.Foundation.External;
 
@@ -294,7 +294,7 @@ public unsafe partial class PaaSSdk
             ThrowIfDisposed();
             using var textPtr = text.ToUtf8();
 
-            return NativeMethods.clipBoard(handle, instanceId, host, internalIp, token, textPtr.Pointer, position) != 0;
+            return NativeMethods.clipBoard(handle, instanceId, host, internalIp, token, textPtr.Pointer) != 0;
         }
 
         /// <summary>

@@ -44,6 +44,8 @@ public unsafe partial class PaaSSdk
         kConnectionDisconnected= 5,
         kConnectionClosed      = 6,
         kChannelConnected      = 7,
+        kChannelFailed         = 8,
+        kChannelTimeout        = 9,
         kInitializeFailed      = 1000,
         kCreatePeerFailed      = 1001,
         kConnectionMax         = 1002,

@@ -269,16 +269,15 @@ namespace BY
                 {
                     LoopHeartbeat();
                     SendVerifyCode(verifyCode);
-                    int ms = 0;
+                    long start = Environment.TickCount64;
                     while (verifyStatus == VVideoVerifyStatus.NotVerify)
                     {
-                        if (ms > 3000)
+                        if (Environment.TickCount64 - start > 3000)
                         {
                             this.verifyStatus = VVideoVerifyStatus.TimeOut;
                             return VVideoCode.VerifyFailed;
                         }
                         await Task.Delay(1);
-                        ms++;
                     }
                     if (verifyStatus != VVideoVerifyStatus.Success)
                         return VVideoCode.VerifyFailed;
@@ -643,6 +642,7 @@ namespace BY
             if (videoProcessTask == null || cancellationTokenSource == null) return;
             webSocket?.Dispose();
             videoFrameChannel.Writer.TryComplete();
+            audioFrameChannel.Writer.TryComplete();
             try
             {
                 await videoProcessTask.WaitAsync(TimeSpan.FromSeconds(2));

@@ -53,23 +53,28 @@ namespace ZalveLix.Foundation
                 {
                     id = random.Next(100000, 1_000_000).ToString();
                 } while (usedIds.ContainsKey(id)); // 检查重叠
-                if (timeout != TimeSpan.Zero)
-                {
-                    var dt = new DispatcherTimer
-                    {
-                        Interval = timeout
-                    };
-                    dt.Tick += (_, _) =>
-                    {
-                        ReleaseId(id);
-                        dt.Stop();
-                        dt = null;
-                    };
-                    dt.Start();
-                }
             }
             usedIds.TryAdd(id, 0);
+            if (timeout != TimeSpan.Zero)
+            {
+                ReleaseAfter(id, timeout);
+            }
             return new VUniqueId(id);
+        }
+
+        private void ReleaseAfter(string id, TimeSpan timeout)
+        {
+            var dt = new DispatcherTimer
+            {
+                Interval = timeout
+            };
+            dt.Tick += (_, _) =>
+            {
+                ReleaseId(id);
+                dt.Stop();
+                dt = null;
+            };
+            dt.Start();
         }
 
 

@@ -8,7 +8,7 @@ using System.Buffers;
 namespace BY
 {
 
-    public class VAudioDecoder : IDisposable
+    public partial class VAudioDecoder : IDisposable
     {
         private readonly ArrayPool<byte> arrayPool = ArrayPool<byte>.Shared;
         private readonly WasapiOut waveOut;

@@ -10,10 +10,11 @@ using System.Windows;
 using System.Windows.Input;
 
 using Newtonsoft.Json;
-using PaaSSdk;
+using static ZalveLix.Foundation.External.PaaSSdk;
 using Serilog;
 
 using ZalveLix.Business;
+using ZalveLix.Common;
 using ZalveLix.Models;
 
 namespace ZalveLix.Foundation.External;
@@ -105,6 +106,7 @@ public class PaaSMediaStream : PaaSClient
         var fastestServer = await NetworkSpeed.GetFastestConnectionAsync(
             phone.paasConnectInfo.instanceInfo.forwardServer.Select(x => x.publicIp).ToList(), 1000);
         var oldInsId = instanceId;
+        name = phone.diskName;
         var oldCtrl = controlServer;
         var newInsId = phone.paasConnectInfo.vclustersPaasStreamToken.instanceId;
         instanceId = newInsId;
@@ -230,7 +232,7 @@ public class PaaSMediaStream : PaaSClient
             CurrentRoundTripTime = latency,
             FrameWidth = videoWidth,
             FrameHeight = videoHeight,
-            FramesPerSecond = packetLoss,
+            FramesPerSecond = frameRate,
             PreReceive = bitrate
         });
     }
@@ -396,7 +398,7 @@ public class PaaSMediaStream : PaaSClient
             return;
         }
 
-        SendKeyCode(AndroidKeyCode.GetKeyCode(key), action);
+        SendKeyCode(AndroidKeyMap.GetKeyCode(key), action);
     }
 
     public void SendKeyCode(int key, int action)

@@ -1,0 +1,32 @@
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace ZalveLix.Foundation.Helpers;
+
+/// <summary>Builds a native array of zero-terminated UTF-8 strings (const char**) from a list of strings.</summary>
+public static unsafe class UnsafeStringArrayConverter
+{
+    public static sbyte** ConvertToSBytePtrArrayUnsafe(List<string> strings, out GCHandle[] handles)
+    {
+        handles = new GCHandle[strings.Count];
+        var array = (sbyte**)NativeMemory.Alloc((nuint)Math.Max(strings.Count, 1), (nuint)sizeof(sbyte*));
+        for (int i = 0; i < strings.Count; i++)
+        {
+            handles[i] = GCHandle.Alloc(Encoding.UTF8.GetBytes((strings[i] ?? string.Empty) + "\0"), GCHandleType.Pinned);
+            array[i] = (sbyte*)handles[i].AddrOfPinnedObject();
+        }
+        return array;
+    }
+
+    public static void FreeSBytePtrArrayUnsafe(sbyte** array, GCHandle[] handles)
+    {
+        foreach (var handle in handles)
+        {
+            if (handle.IsAllocated)
+            {
+                handle.Free();
+            }
+        }
+        NativeMemory.Free(array);
+    }
+}

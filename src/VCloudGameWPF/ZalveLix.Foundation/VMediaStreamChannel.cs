@@ -5,7 +5,6 @@ using System.Text;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
-using ZalveLix.Common;
 using ZalveLix.Media;
 using ZalveLix.Models;
 

@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
-using ZalveLix.Common;
 
 namespace ZalveLix.Foundation
 {

@@ -14,7 +14,6 @@ using static ZalveLix.Foundation.External.PaaSSdk;
 using Serilog;
 
 using ZalveLix.Business;
-using ZalveLix.Common;
 using ZalveLix.Models;
 
 namespace ZalveLix.Foundation.External;

@@ -7,17 +7,14 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading;
 using System.Threading.Tasks;
-using ZalveLix.Command;
 using ZalveLix.Foundation;
-using ZalveLix.Pages;
-using ZalveLix.Pages.CloudDisk;
 
 namespace ZalveLix.Common
 {
     /// <summary>
     /// 文件服务器传输文件
     /// </summary>
-    public class HttpFileTransfer
+    public partial class HttpFileTransfer
     {
         public HttpFileTransfer()
         {
@@ -261,56 +258,6 @@ namespace ZalveLix.Common
 
 
 
-        void UIRefresh2(int c=0)
-        {
-            var chu = VWindow.GetCurrentUserControl<ChuanShuPage>();
-            if (chu != null)
-            {
-                if (c == 0)
-                {
-                    chu.RdoChecked(chu.rdoUpload);
-                }
-                else
-                {
-                    chu.RdoChecked(chu.rdoDownload);
-                }
-            }
-            
-            var dm = VWindow.GetCurrentUserControl<DiskMain>();
-            if (dm != null)
-            {
-                dm.SetChuanShuImg();
-            }
-            var chu2 = VWindow.GetCurrentUserControl<ChuanShuPage>();
-            if (chu2 != null)
-            {
-                if (c == 0)
-                {
-                    chu2.RdoChecked(chu2.rdoUpload);
-                }
-                else
-                {
-                    chu2.RdoChecked(chu2.rdoDownload);
-                }
-            }
-        }
-
-        /// <summary>
-        /// 上传
-        /// </summary>
-        public async Task<bool> LocalUploadIM(HttpFileInfo info)
-        {
-            var state =  await UploadDiskIM(info);
-            if (state == 0)
-            {
-                info.State = HttpFileState.Completed;
-                UIRefresh2(0);
-                return true;
-            }
-            info.State = HttpFileState.Errored;
-            UIRefresh2(0);
-            return false;
-        }
         private async Task<int> UploadDiskIM(HttpFileInfo info)
         {
             if (info == null) return -1;
@@ -372,8 +319,7 @@ namespace ZalveLix.Common
 
         public void StopAll()
         {
-            var item = TransferList.FirstOrDefault(x =>  x.State == HttpFileState.Processing);
-            if (item != null)
+            foreach (var item in TransferList.Where(x =>  x.State == HttpFileState.Processing))
             {
                 item.State = HttpFileState.Stopping;
             }
@@ -754,7 +700,9 @@ namespace ZalveLix.Common
                             var value = await Http.DownloadStreamRangeAsync(item.UriPath.OriginalString, form, to, V.CloundAuthorizationHeader);
                             if (value == null) return HttpFileState.Errored;
                             byte[] buffer1 = new byte[size];
-                            var len = value.Value.Item1.Read(buffer1, 0, (int)size);
+                            int len = 0, n;
+                            while (len < size && (n = value.Value.Item1.Read(buffer1, len, (int)size - len)) > 0) len += n;
+                            if (len < size) return HttpFileState.Errored;
                             fs.Write(buffer1, 0, (int)size);
                             item.CurrentCount = i;
                             form = to;

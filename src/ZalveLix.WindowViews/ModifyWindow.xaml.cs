@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using ZalveLix.Business;
 using ZalveLix.Controls;
-using ZalveLix.Foundation.BindingProperty;
 using ZalveLix.Foundation.Extensions;
 
 

@@ -8,7 +8,7 @@ namespace ZalveLix.Views
 {
     /// <summary>
     /// 事件调用视图模型的方法：Click="{v:Call Ok}"。从事件源向上找第一个 DataContext 有该方法的元素；
-    /// 参数依次取事件参数、发送者的 DataContext、发送者、事件原始源或 Arg。
+    /// 参数依次取事件参数、发送者的 DataContext、发送者、事件原始源、发送者的 Tag 或 Arg。
     /// </summary>
     public class CallExtension : MarkupExtension
     {
@@ -50,6 +50,7 @@ namespace ZalveLix.Views
                             : p.ParameterType.IsInstanceOfType(context) && context != fe.DataContext ? context
                             : p.ParameterType.IsInstanceOfType(sender) ? sender
                             : e is RoutedEventArgs re && p.ParameterType.IsInstanceOfType(re.OriginalSource) ? re.OriginalSource
+                            : p.ParameterType.IsInstanceOfType((sender as FrameworkElement)?.Tag) ? ((FrameworkElement)sender).Tag
                             : Arg == null ? null : Convert.ChangeType(Arg, p.ParameterType)).ToArray();
                         m.Invoke(fe.DataContext, args);
                         return;

@@ -4,8 +4,6 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using ZalveLix.Business;
-using ZalveLix.Core;
-using ZalveLix.Core.Helpers;
 using ZalveLix.Models;
 
 namespace ZalveLix.ViewModels.CloudPhone

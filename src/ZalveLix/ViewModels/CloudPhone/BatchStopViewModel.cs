@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using NMSLite.Foundation;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text;
@@ -55,7 +54,7 @@ public partial class BatchStopViewModel : ViewModelBase
         var list = all.Select(x => new dj<string, string>(x.AppPackage.PackageName, x.AppPackage.AppName)).ToList();
         new dk<string, string, List<dj<string, string>>>("closeAppWithPackage", taskId ?? "", list).Json();
         all.ForEach(x => VSQLite.InsertNew(x.AppPackage));
-        MultiWinMonitorViewModel.Self?.OneGroupControl(CloudPhones, 2, all[0]);
+        all.ForEach(x => MultiWinMonitorViewModel.Self?.OneGroupControl(CloudPhones, 2, x));
 
         VMessageDialogViewModel.ShowDialog(window, "提示", " 停止操作已提交,将在1-2分钟内完成,若未能正常停\n止,请进入设备内手动操作");
         window.Close();

@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using NMSLite.Foundation;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;

@@ -1,4 +1,16 @@
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Net.WebSockets;
+using System.Text;
+using System.Windows;
+using System.Windows.Documents;
+using System.Windows.Input;
 using CommunityToolkit.Mvvm.ComponentModel;
+using WatsonWebsocket;
+using ZalveLix.Foundation.Extensions;
+using ZalveLix.Models;
+using ZalveLix.Views;
+using ZalveLix.WindowViews;
 
 namespace ZalveLix.ViewModels.CloudPhone;
 
@@ -128,7 +140,7 @@ public partial class CloudPhoneAppOperateViewModel : ViewModelBase
         if (Suffix == "卸载")
         {
             //云机群控/全选并卸载
-            MultiWinMonitorViewModel.Self?.OneGroupControl(CloudPhones, 0, checkedItems[0]);
+            checkedItems.ForEach(x => MultiWinMonitorViewModel.Self?.OneGroupControl(CloudPhones, 0, x));
         }
         else if (Suffix == "启动")
         {

@@ -176,7 +176,7 @@ namespace ZalveLix.ViewModels.CloudPhone
 
                               var ext = fileInfo.Extension;
                               var name = fileInfo.Name;
-                              if (string.IsNullOrWhiteSpace(apk?.error) &&
+                              if (apk != null && string.IsNullOrWhiteSpace(apk.error) &&
                                   fileInfo.Extension.ToLower() != ".apk")
                               {
                                   ext = ".apk";

@@ -1,4 +1,3 @@
-using ZalveLix.Models.VCodes;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.Views;
 using CommunityToolkit.Mvvm.Input;

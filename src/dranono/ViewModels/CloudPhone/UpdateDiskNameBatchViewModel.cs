@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ZalveLix.Models.VCodes;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.Views;
 using CommunityToolkit.Mvvm.Input;
@@ -27,7 +26,7 @@ namespace ZalveLix.ViewModels.CloudPhone
             var response = await VLogic.BatchDiskName(DiskName, IdList);
             if(response != null && response.IsSuccess)
             {
-                VDialogPageView w = VDialogPageView.Get(View);
+                var w = VDialogPageView.Get(View);
                 w.DialogResult = true;
                 Close();
                 VToastBox.ShowSuccess("批量修改成功");

@@ -4,7 +4,6 @@ using System.Text.Json.Serialization;
 using ZalveLix.Foundation;
 using ZalveLix.Models;
 using ZalveLix.Views;
-using ZalveLix.Views.Controls;
 
 namespace ZalveLix.ViewModels.CloudPhone;
 

@@ -1,0 +1,82 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Input;
+
+namespace ZalveLix.Common
+{
+    /// <summary>Navigation of the main window's content frame with its breadcrumb title (runs that lead back).</summary>
+    public static class UINav
+    {
+        /// <summary>The main window's breadcrumb; the main window assigns it.</summary>
+        public static TextBlock TitleHost { get; set; }
+
+        private static readonly Stack<(object page, List<Run> titles)> history = new();
+        private static object currentPage;
+        private static List<Run> currentTitles = new();
+
+        /// <summary>A breadcrumb item: target is a page to go back to, an Action to run, or null (the current item).</summary>
+        public static Run RunText(string text, object target = null)
+        {
+            var run = new Run(text) { Tag = target };
+            if (target != null)
+            {
+                run.Cursor = Cursors.Hand;
+                run.MouseLeftButtonDown += (s, e) =>
+                {
+                    if (target is Action action)
+                    {
+                        action();
+                        return;
+                    }
+                    var index = currentTitles.IndexOf(run);
+                    Navigate(target, index >= 0 ? currentTitles.Take(index + 1).ToList() : new List<Run> { run });
+                };
+            }
+            return run;
+        }
+
+        public static void Navigate(object page, string title)
+        {
+            Navigate(page, new List<Run> { RunText(title) });
+        }
+
+        public static void Navigate(object page, List<Run> titles)
+        {
+            if (page is string uri)
+                page = Application.LoadComponent(new Uri(uri, UriKind.Relative));
+            if (V.MainWindow == null || page == null) return;
+            if (currentPage != null)
+                history.Push((currentPage, currentTitles));
+            currentPage = page;
+            V.MainWindow.xMainFrame.Content = page;
+            ResetTitles(titles);
+        }
+
+        public static void GoBack()
+        {
+            if (history.Count == 0 || V.MainWindow == null) return;
+            var (page, titles) = history.Pop();
+            currentPage = page;
+            V.MainWindow.xMainFrame.Content = page;
+            ResetTitles(titles);
+        }
+
+        public static void ResetTitles(List<Run> runs)
+        {
+            currentTitles = runs ?? new List<Run>();
+            if (TitleHost == null) return;
+            TitleHost.Inlines.Clear();
+            for (int i = 0; i < currentTitles.Count; i++)
+            {
+                if (i > 0)
+                    TitleHost.Inlines.Add(new Run(" > "));
+                (currentTitles[i].Parent as TextBlock)?.Inlines.Remove(currentTitles[i]);
+                TitleHost.Inlines.Add(currentTitles[i]);
+            }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System.Linq;
+using System.Windows;
+
+namespace ZalveLix
+{
+    /// <summary>Finds the program's open windows and the page shown in the main window.</summary>
+    public static class VWindow
+    {
+        public static T Get<T>() where T : Window
+        {
+            return Application.Current?.Windows.OfType<T>().FirstOrDefault();
+        }
+
+        public static T GetLast<T>() where T : Window
+        {
+            return Application.Current?.Windows.OfType<T>().LastOrDefault();
+        }
+
+        public static T GetCurrentUserControl<T>() where T : FrameworkElement
+        {
+            return V.MainWindow?.xMainFrame.Content as T;
+        }
+
+        public static void CloseWindows<T>() where T : Window
+        {
+            foreach (var window in Application.Current.Windows.OfType<T>().ToList())
+            {
+                window.Close();
+            }
+        }
+    }
+}

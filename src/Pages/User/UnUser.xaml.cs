@@ -26,6 +26,6 @@ public partial class UnUser : Page
     private void btnOk_Click(object sender, RoutedEventArgs e)
     {
         pwindow?.Close();
-        VDialogPage.ShowDialog(new UnUserPhone(), "注销账号", ShowMode: Visibility.Visible);
+        VDialogPage.ShowDialog(new UnUserPhone(), "注销账号", isCloseVisible: Visibility.Visible);
     }
 }

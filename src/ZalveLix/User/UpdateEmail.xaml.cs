@@ -190,7 +190,7 @@ namespace ZalveLix.Pages.User
                 {
                     V.MainWindow.VM.MyInformation();
                     PWindow?.Close();
-                    VToastBox.Show(V.MainWindow, new BitmapImage(new Uri("pack://application:,,,../../Resource/Images/EmailToastSuccess.png")), 244, 60);
+                    VToastBox.Show(V.MainWindow, new BitmapImage(new Uri("pack://application:,,,/Resource/Images/EmailToastSuccess.png")), 244, 60);
                 }
             }
         }

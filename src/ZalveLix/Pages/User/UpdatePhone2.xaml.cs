@@ -215,7 +215,7 @@ namespace ZalveLix.Pages.User
 
                 if (V.LoginMethod == LoginMethod.Visitor)
                 {
-                    VToastBox.Show(V.MainWindow, new BitmapImage(new Uri("pack://application:,,,../../Resource/Images/PhoneToastSuccess.png")), 244, 60);
+                    VToastBox.Show(V.MainWindow, new BitmapImage(new Uri("pack://application:,,,/Resource/Images/PhoneToastSuccess.png")), 244, 60);
                 }
             }
         }

@@ -161,16 +161,16 @@ public partial class ResetPasswordPage
 
             var accessJwtToken = V.CloundAuthorizationHeader;
 
-            VToastBox.Show(V.MainWindow, new BitmapImage(new Uri("pack://application:,,,../../Resource/Images/PasswodToastSuccess.png")), 364, 60, () =>
+            VToastBox.Show(V.MainWindow, new BitmapImage(new Uri("pack://application:,,,/Resource/Images/PasswodToastSuccess.png")), 364, 60, () =>
             {
                 // 强制下线
                 V.MainWindow.VM.ForceLogout();
-            }, interval: 2000);
+            }, ms: 2000);
         }
         else
         {
             this.IsEnabled = true;
-            VToastBox.Show(this, msgResult?.msg ?? "修改失败", 60, 170, interval: 2000);
+            VToastBox.Show(this, msgResult?.msg ?? "修改失败", 60, 170, ms: 2000);
         }
     }
 

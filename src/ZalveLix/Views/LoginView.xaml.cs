@@ -1,0 +1,72 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using ZalveLix.Models;
+using ZalveLix.ViewModels;
+
+namespace ZalveLix.Views
+{
+    /// <summary>The login window: account/e-mail-code login, QR, WeChat/QQ, registration, password reset, reactivation and new-device check.</summary>
+    public partial class LoginView : Window
+    {
+        public LoginViewModel VM { get; }
+
+        public LoginView()
+        {
+            VM = new LoginViewModel { View = this };
+            DataContext = VM;
+            InitializeComponent();
+            Loaded += (s, e) => VM.Loaded(pb1, pb2, pb3);
+        }
+
+        private void Window_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) => VM.WindowMove(this);
+
+        private void Close_Click(object sender, RoutedEventArgs e) => VM.Close();
+
+        private void Login_Click(object sender, RoutedEventArgs e) => VM.Login((string)((FrameworkElement)sender).Tag);
+
+        private void RegisterOrReset_Click(object sender, RoutedEventArgs e) => VM.Login(VM.IsRegister ? "5" : "6");
+
+        private void RefreshQrCode_Click(object sender, RoutedEventArgs e) => VM.LoadQrCode();
+
+        private void LoginReturn_Click(object sender, RoutedEventArgs e) => VM.LoginReturn();
+
+        private void GetVerifyCode_Click(object sender, RoutedEventArgs e) => VM.GetVerifyCode(int.Parse((string)((FrameworkElement)sender).Tag));
+
+        private void GetRegisterOrResetCode_Click(object sender, RoutedEventArgs e) => VM.GetVerifyCode(VM.IsRegister ? 2 : 6);
+
+        private void ForgotPassword_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            VM.ForgotPassword();
+            e.Handled = true;
+        }
+
+        private void Logon_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            VM.Logon();
+            e.Handled = true;
+        }
+
+        private void Agreement_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) => VM.OpenAgreement(e);
+
+        private void Users_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (((ListBox)sender).SelectedItem is UserModel user)
+                VM.UserItemSelected(user);
+        }
+
+        private void PwdViewShow_Click(object sender, RoutedEventArgs e) => VM.PwdViewShowChanged();
+
+        private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e) => VM.PasswordBoxChanged(e);
+
+        private void Password_TextChanged(object sender, TextChangedEventArgs e) => VM.PasswordTextChanged(e);
+
+        private void Text_PreviewKeyDown(object sender, KeyEventArgs e) => VM.PreviewKeyDown(e);
+
+        private void Phone_PreviewTextInput(object sender, TextCompositionEventArgs e) => VM.PhonePreviewTextInput(e);
+
+        private void Password_PreviewTextInput(object sender, TextCompositionEventArgs e) => VM.PasswordPreviewTextInput(e);
+
+        private void Code_PreviewTextInput(object sender, TextCompositionEventArgs e) => VM.CodePreviewTextInput(e);
+    }
+}

@@ -1,6 +1,5 @@
 using System.CodeDom.Compiler;
 using System.Windows.Controls;
-using ZalveLix.Common.Log;
 using ZalveLix.Models;
 using ZalveLix.Services;
 

@@ -174,8 +174,7 @@ namespace ZalveLix.Pages.User
             if (string.IsNullOrWhiteSpace(txtPhone.Text))
                 return false;
 
-            Regex regex = new Regex(@"^1[123456789]\d{9}$");
-            return regex.IsMatch(txtPhone.Text);
+            return txtPhone.Text.IsEmail();
         }
         private bool CheckPhone2()
         {

@@ -11,10 +11,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Web.WebView2.Wpf;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.Models;
-using ZalveLix.Views.AllPurpose;
 using ZalveLix.WindowViews;
-using ZalveLix.Windows.UserControls;
-using ZalveLix.Windows.UserControls.Utils;
 
 namespace ZalveLix.ViewModels.Notify;
 
@@ -40,7 +37,7 @@ public partial class AnnounceAndMessageViewModel : ViewModelBase
 
     private bool isAllSelecting;
 
-    private readonly CancellationTokenSource cancellationTokenSource = new();
+    private CancellationTokenSource cancellationTokenSource = new();
 
     private int pageSize = 50;
     private int pageIndex = 1;
@@ -54,6 +51,8 @@ public partial class AnnounceAndMessageViewModel : ViewModelBase
 
     public void Loaded()
     {
+        if (cancellationTokenSource.IsCancellationRequested)
+            cancellationTokenSource = new();
         LoadAnnounce();
         LoopMarker();
     }
@@ -66,7 +65,7 @@ public partial class AnnounceAndMessageViewModel : ViewModelBase
 
     public void ScrollViewerScrollChanged(object scrollViewer)
     {
-        if (V.IsBootomScrollView((ScrollViewer)scrollViewer))
+        if (IsMessage && V.IsBootomScrollView((ScrollViewer)scrollViewer))
         {
             LoadMessage(pageIndex);
         }
@@ -124,6 +123,7 @@ public partial class AnnounceAndMessageViewModel : ViewModelBase
 
     public async void LoopMarker()
     {
+        var token = cancellationTokenSource.Token;
         try
         {
             while (true)
@@ -139,7 +139,7 @@ public partial class AnnounceAndMessageViewModel : ViewModelBase
 
                 AllReadEnabled = IsAnnounce ? announceCount > 0 : msgCount > 0;
                 await Task.Delay(1500);
-                cancellationTokenSource.Token.ThrowIfCancellationRequested();
+                token.ThrowIfCancellationRequested();
             }
         }
         catch
@@ -294,7 +294,7 @@ public partial class NoticeInfoItemViewModel : ViewModelBase
             Content = wv2
         };
 
-        w.Loaded += (s, e) => wv2.NavigateToHtml(Info.content ?? "", nameof(OpenPreview));
+        w.Loaded += (s, e) => wv2.NavigateToHtml((announceOrMessage == 1 ? Info.newContent : Info.content) ?? "", nameof(OpenPreview));
         w.Show();
 
         if (IsRead == 0)

@@ -1,0 +1,39 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using ZalveLix.ViewModels.Main;
+
+namespace ZalveLix.Pages.Main
+{
+    /// <summary>The draggable 浮窗 widget over the main window; double-click opens its promotion.</summary>
+    public partial class FloatPopupView : UserControl
+    {
+        private readonly FloatPopupViewModel vm;
+
+        public FloatPopupView(FloatPopupViewModel vm)
+        {
+            this.vm = vm;
+            vm.View = this;
+            DataContext = vm;
+            InitializeComponent();
+        }
+
+        private void UserControl_Loaded(object sender, RoutedEventArgs e) => vm.Loaded(e);
+
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e) => vm.Unloaded();
+
+        private void UserControl_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            vm.MouseLeftButtonDown(e);
+            CaptureMouse();
+        }
+
+        private void UserControl_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            vm.MouseLeftButtonUp();
+            ReleaseMouseCapture();
+        }
+
+        private void UserControl_MouseMove(object sender, MouseEventArgs e) => vm.MouseMove(e);
+    }
+}

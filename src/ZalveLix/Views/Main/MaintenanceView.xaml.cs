@@ -1,0 +1,24 @@
+using System;
+using System.Windows;
+using ZalveLix.ViewModels.Main;
+
+namespace ZalveLix.Views.Main
+{
+    /// <summary>The maintenance notice: either way out closes the program.</summary>
+    public partial class MaintenanceView : Window
+    {
+        private readonly MaintenanceViewModel vm;
+
+        public MaintenanceView(MaintenanceViewModel vm)
+        {
+            this.vm = vm;
+            vm.View = this;
+            DataContext = vm;
+            InitializeComponent();
+        }
+
+        private void Ok_Click(object sender, RoutedEventArgs e) => vm.Ok();
+
+        private void Window_Closed(object sender, EventArgs e) => vm.Close();
+    }
+}

@@ -1,0 +1,26 @@
+using System.Windows;
+using System.Windows.Controls;
+using ZalveLix.ViewModels.Main;
+
+namespace ZalveLix.Views.Main
+{
+    /// <summary>Real-name verification (name and ID number); locked once verified.</summary>
+    public partial class RealNameView : UserControl
+    {
+        private readonly RealNameViewModel vm;
+
+        public RealNameView(RealNameViewModel vm)
+        {
+            this.vm = vm;
+            vm.View = this;
+            DataContext = vm;
+            InitializeComponent();
+        }
+
+        private void UserControl_Loaded(object sender, RoutedEventArgs e) => vm.Loaded();
+
+        private void Verify_Click(object sender, RoutedEventArgs e) => vm.Verify();
+
+        private void Close_Click(object sender, RoutedEventArgs e) => vm.Close();
+    }
+}

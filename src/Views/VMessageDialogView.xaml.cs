@@ -12,4 +12,8 @@ public partial class VMessageDialogView : Window
         this.DataContext = vm;
         InitializeComponent();
     }
+
+    private void Ok_Click(object sender, RoutedEventArgs e) => ((VMessageDialogViewModel)DataContext).Ok();
+
+    private void Close_Click(object sender, RoutedEventArgs e) => ((VMessageDialogViewModel)DataContext).Close();
 }

@@ -2,9 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.Wpf;
-using ZalveLix.Pages.Account;
+using ZalveLix.Business;
 
 namespace ZalveLix.ViewModels.Main;
 
@@ -14,7 +15,7 @@ public class WebBrowserViewModel : ViewModelBase
 
     public WebBrowserViewModel()
     {
-        LoadedCommand = (RelayCommand<UserControl>)new Action<UserControl>((UserControl userControl) => { _userControl = userControl; });
+        LoadedCommand = new RelayCommand<UserControl>((UserControl userControl) => { _userControl = userControl; });
     }
 
     public ApiResult Api { get; set; }

@@ -1,9 +1,7 @@
 using System.Windows;
 using ZalveLix.Business;
 using ZalveLix.Foundation;
-using ZalveLix.Foundation.Cos;
 using ZalveLix.Foundation.Extensions;
-using ZalveLix.Foundation.HTTP;
 using ZalveLix.Models;
 using ZalveLix.Pages.Main;
 using ZalveLix.WindowViews;

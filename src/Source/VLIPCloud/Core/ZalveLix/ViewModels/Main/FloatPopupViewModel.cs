@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using ZalveLix.Business;
 using ZalveLix.Common;
-using ZalveLix.Foundation.HTTP;
 using ZalveLix.Pages.Main;
 
 namespace ZalveLix.ViewModels.Main

@@ -42,7 +42,9 @@ namespace ZalveLix.ViewModels.Main
         {
             if (IsTips)
             {
-                ZalveLix.Foundation.VSettings.Get().Save();
+                var settings = ZalveLix.Foundation.VSettings.Get();
+                settings.NoticePopupNotTips = true;
+                settings.Save();
             }
             Window.Close();
         }

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using EasyClick.WPF.UserControls;
 using ZalveLix.Foundation.Extensions;
 using Thickness = System.Windows.Thickness;
 

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using ZalveLix.Common.Helper;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.WindowViews;
 

@@ -21,14 +21,11 @@ using ZalveLix.Common;
 using ZalveLix.Foundation;
 using ZalveLix.Foundation.Enums;
 using ZalveLix.Foundation.Extensions;
-using ZalveLix.Foundation.ThemeManager;
 using ZalveLix.Models;
-using ZalveLix.Models.PreviewModel;
 using ZalveLix.Pages;
 using ZalveLix.Pages.User;
 using ZalveLix.ViewModels.Main;
 using ZalveLix.Views;
-using ZalveLix.Views.Common;
 using ZalveLix.Views.Main;
 using ZalveLix.WindowViews;
 

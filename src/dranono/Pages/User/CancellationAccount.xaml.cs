@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ZalveLix.WindowViews;
-using ZalveLix.Foundation.Util;
 using ZalveLix.Models;
 using ZalveLix.Common;
 using ZalveLix.Modules.DataEntry;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using ZalveLix.Common.Helper;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.WindowViews;
 
@@ -190,7 +189,7 @@ namespace ZalveLix.Pages.User
                 {
                     V.MainWindow.VM.MyInformation();
                     PWindow?.Close();
-                    VToastBox.Show(V.MainWindow, new BitmapImage(new Uri("pack://application:,,,../../Resource/Images/EmailToastSuccess.png")), 244, 60);
+                    VToastBox.Show(V.MainWindow, new BitmapImage(new Uri("pack://application:,,,/Resource/Images/EmailToastSuccess.png")), 244, 60);
                 }
             }
         }

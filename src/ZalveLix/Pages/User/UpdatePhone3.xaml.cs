@@ -174,8 +174,7 @@ namespace ZalveLix.Pages.User
             if (string.IsNullOrWhiteSpace(txtPhone.Text))
                 return false;
 
-            Regex regex = new Regex(@"^1[123456789]\d{9}$");
-            return regex.IsMatch(txtPhone.Text);
+            return txtPhone.Text.IsEmail();
         }
         private bool CheckPhone2()
         {
@@ -228,7 +227,7 @@ namespace ZalveLix.Pages.User
                 //关闭外层窗口
                 pwindow?.Close();
 
-                VDialogPage.Show(new ResetPasswordPage2(txtPhone.Text), "设置密码", visibility: Visibility.Visible);
+                VDialogPage.Show(new ResetPasswordPage2(txtPhone.Text), "设置密码", isCloseVisible: Visibility.Visible);
             
             }
         }

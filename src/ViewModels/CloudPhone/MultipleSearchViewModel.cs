@@ -22,7 +22,7 @@ namespace ZalveLix.ViewModels.CloudPhone
             {
                 if (IsSearch)
                 {                
-                    var searchTexts = SearchText.Trim().Split(',');
+                    var searchTexts = SearchText.Trim().Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
                     contentView.ViewModel.MultipleSearch(searchTexts);
                 }
             }

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.Views;
 using ZalveLix.Views.CloudPhone;
-using ZalveLix.Views.Components;
 
 namespace ZalveLix.ViewModels.CloudPhone
 {

@@ -8,21 +8,14 @@ using ZalveLix.Business;
 using ZalveLix.Common;
 using ZalveLix.Controls;
 using ZalveLix.Foundation;
-using ZalveLix.Foundation.Annotations;
-using ZalveLix.Foundation.Collections;
 using ZalveLix.Foundation.Controls;
 using ZalveLix.Foundation.Enums;
 using ZalveLix.Foundation.External;
 using ZalveLix.Foundation.Helpers;
-using ZalveLix.Foundation.ViewModels;
-using ZalveLix.Helpers;
-using ZalveLix.Mode;
 using ZalveLix.Models;
-using ZalveLix.ViewModels.CloudPhone.Panels;
 using ZalveLix.Views;
 using ZalveLix.Views.CloudPhone;
 using ZalveLix.WindowViews;
-using LayoutMode = ZalveLix.Foundation.Enums.LayoutMode;
 using System;
 using System.Buffers;
 using System.Buffers.Binary;
@@ -38,20 +31,13 @@ using System.Web;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ZalveLix.Foundation.Messages;
 using System.Windows.Threading;
-using ZalveLix.Foundation.Data;
 using System.Net.WebSockets;
 using WatsonWebsocket;
 using System.Text.Encodings;
-using ZalveLix.Extensions;
-using Downloader;
-using ZalveLix.Business.PaasOperate;
 using AngleSharp.Common;
 using AngleSharp.Dom;
 using QRCoder.Exceptions;
-using ZalveLix.ViewModels.CloudPhone.ToolBars;
-using ZalveLix.ViewModels.CloudPhone.Panels.Colleague;
 using Serilog;
 
 namespace ZalveLix.ViewModels.CloudPhone;
@@ -580,7 +566,7 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
         var (width, height, _, _, _, _) = GetItemViewSize(ItemViewSizeMode);
         VirItemWidth = width;
         VirItemHeight = height;
-        ShowItems(null);
+        ShowItems();
     }
 
     /// <summary>
@@ -685,7 +671,7 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
         
         VirItemWidth = width;
         VirItemHeight = height;
-        ShowItems(null);
+        ShowItems();
 
         var panel = V.FindVisualChild<VVirtualizingWrapPanel>(View);
         panel?.SetVerticalOffset(0);

@@ -67,11 +67,23 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
             {
                 groupDicVM.DiskName = groupDicVM.Phone.diskName = data.diskName;
             }
+            if (allDicVM is not null)
+            {
+                allDicVM.Phone.groupId = data.groupId;
+            }
+            else
+            {
+                var phoneVM = new PhoneItemViewModel(data);
+                RawVMList.Add(phoneVM);
+                PhoneList.Add(phoneVM);
+                AllPhoneItemVMList.Add(new MachineMonitorItemViewModel(phoneVM) { PhoneSelectedChanged = PhoneSelectedChanged });
+            }
         });
-        phoneItemMap = PhoneItemList.ToImmutableDictionary(x => x.PhoneVM.Phone.id);
+        VStatic.ForEach(PhoneGroupList, g => g.UserCards = new(RawVMList.Where(x => x.Phone.groupId == g.GroupId)));
+        phoneItemMap = AllPhoneItemVMList.ToImmutableDictionary(x => x.PhoneVM.Phone.id);
         cachedAllPhoneItemList = null;
-        OrderPhone(list);
-        ShowItems();
+        OrderPhone(RawVMList.Select(x => x.Phone).ToList());
+        RefreshOrder();
         VStatic.ForEach(PhoneGroupList, x => x.UpdateMonitorVisibility());
         SelectedItemCount = PhoneSelectedList.Count;
     }
@@ -135,6 +147,7 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
         {
             IsPhoneGroup = true;
         }
+        IsPhoneAll = !IsPhoneGroup;
 
         var order = V.UserSettings.PhoneListOrder;
         phoneItemOrder = (PhoneItemOrder)(order > 5 ? 0 : order);

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using ZalveLix.Business;
-using ZalveLix.Core;
 using WatsonWebsocket;
 using System.Windows.Controls;
 using ZalveLix.Models;
@@ -10,7 +9,6 @@ using System.Windows.Input;
 using ZalveLix.ViewModels;
 using Microsoft.Web.WebView2.Core;
 using ZalveLix.Views;
-using ZalveLix.Rpc;
 
 namespace ZalveLix.ViewModels.CloudPhone
 {
@@ -64,7 +62,7 @@ namespace ZalveLix.ViewModels.CloudPhone
             else
             {
                  ret = await VLogic.UpdateMultiWindowMonitorGroupOp(Group.GroupId, Name);
-                this.Group.GroupName = Name;
+                if (ret?.IsSuccess == true) this.Group.GroupName = Name;
             }
 
             if (ret?.IsSuccess == true)

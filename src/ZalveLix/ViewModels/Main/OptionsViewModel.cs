@@ -6,13 +6,10 @@ using System.Text.Json.Serialization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ZalveLix.Behaviors.Urls;
-using ZalveLix.Enums;
 using ZalveLix.Foundation;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.Models;
 using ZalveLix.Pages.User;
-using ZalveLix.Services.Win.Videos;
 using ZalveLix.Views.Main;
 
 namespace ZalveLix.ViewModels.Main;
@@ -123,6 +120,7 @@ public partial class OptionsViewModel : ViewModelBase
     /// </summary>
     public void Loaded()
     {
+        if (ShortcutKeyList.Count == 0)
         for (char c = 'A'; c <= 'Z'; c++)
         {
             ShortcutKeyList.Add(new VItemViewModel<string>()

@@ -10,11 +10,7 @@ using Serilog;
 using ZalveLix.Business;
 using ZalveLix.Foundation.Enums;
 using ZalveLix.Foundation.Extensions;
-using ZalveLix.Foundation.LogicExcutor;
-using ZalveLix.Foundation.Messaging;
 using ZalveLix.Models;
-using MonitorPhoneItemChangedEventMessage =
-    ZalveLix.Views.Windows.CloudPhone.MultipleWindowsMonitorWindow.MonitorPhoneItemChangedEventMessage;
 
 namespace ZalveLix.ViewModels.CloudPhone;
 

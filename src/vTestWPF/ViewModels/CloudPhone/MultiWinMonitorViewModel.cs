@@ -16,13 +16,7 @@ using ZalveLix.Business;
 using ZalveLix.Common;
 using ZalveLix.Foundation;
 using ZalveLix.Foundation.Enums;
-using ZalveLix.Foundation.Schemas;
-using ZalveLix.Foundation.ViewModels;
-using ZalveLix.IPC;
-using ZalveLix.Libs;
-using ZalveLix.Libs.Browser;
 using ZalveLix.Models;
-using ZalveLix.Windows.CloudPhone;
 namespace ZalveLix.ViewModels.CloudPhone
 {
     public partial class MultiWinMonitorViewModel : ViewModelBase
@@ -55,23 +49,7 @@ namespace ZalveLix.ViewModels.CloudPhone
         private bool syncOperateAllEnabled;
         [ObservableProperty]
         private bool viewSizePopup;
-        [ObservableProperty]
-        private bool fileTransferPopup;
-        [ObservableProperty]
-        private bool batchOpPopup;
-        [ObservableProperty]
-        private bool batchDeviceMgrPopup;
-        [ObservableProperty]
-        private bool viewModePopup;
-        [ObservableProperty]
-        private int viewModePopupAngle;
 
-        [ObservableProperty]
-        private bool isPhoneAll;
-        [ObservableProperty]
-        private bool isPhoneGroup;
-        [ObservableProperty]
-        private bool isSearchArea;
         private string currentMode;
         private bool isRefresh;
         private bool isShift;
@@ -79,64 +57,6 @@ namespace ZalveLix.ViewModels.CloudPhone
         private (bool, bool) lastSelectionConfig = (false, false); //记住上次视图的批量模式配置
         private PhoneItemOrder phoneItemOrder = PhoneItemOrder.NameAsc;
         private ObservableCollection<MachineMonitorItemViewModel> cachedAllPhoneItemList;
-        [ObservableProperty]
-        private bool isTimeAsc;
-        [ObservableProperty]
-        private bool isTimeDesc;
-        [ObservableProperty]
-        private bool isNameAsc;
-        [ObservableProperty]
-        private bool isNameDesc;
-        [ObservableProperty]
-        private bool isCreateTimeAsc;
-        [ObservableProperty]
-        private bool isCreateTimeDesc;
-        [ObservableProperty]
-        private bool isExpiring;
-        [ObservableProperty]
-        private bool isMaintain;
-        [ObservableProperty]
-        private bool isFault;
-        [ObservableProperty]
-        private bool isDataLoading;
-        [ObservableProperty]
-        private string btnSyncOpText;
-        [ObservableProperty]
-        private string searchText;
-        [ObservableProperty]
-        private bool isMultipleSearch;
-        [ObservableProperty]
-        private bool isNoTips;
-        [ObservableProperty]
-        private bool isNoTipsPopup;
-        [ObservableProperty]
-        private bool isMultiPopup;
-        [ObservableProperty]
-        private bool isOrderPopup;
-        [ObservableProperty]
-        private bool isMoveGroupPopup;
-        [ObservableProperty]
-        private bool isSingleDevicePopup;
-        [ObservableProperty]
-        private FrameworkElement orderTargetPopup;
-        [ObservableProperty]
-        private FrameworkElement singleDeviceTargetPopup;
-        [ObservableProperty]
-        private FrameworkElement moveGroupTargetPopup;
-        [ObservableProperty]
-        private GridLength groupPanelWidth;
-        [ObservableProperty]
-        private double groupPanelAngle;
-        [ObservableProperty]
-        private PhoneItemViewModel popupViewModel;
-        [ObservableProperty]
-        private int selectedItemCount;
-        [ObservableProperty]
-        private double groupVerticalOffset;
-        [ObservableProperty]
-        private double groupHorizontalOffset;
-        [ObservableProperty]
-        private double virItemWidth;
         [ObservableProperty]
         private double virItemHeight;
         [ObservableProperty]
@@ -167,16 +87,13 @@ namespace ZalveLix.ViewModels.CloudPhone
         public MultiWinMonitorViewModel()
         {
             Self = this;
-            MultiControlModel = V.Role switch
-            {
-                UserRole.Admin => MultiControlModel.Normal,
-                UserRole.ActivateCode => MultiControlModel.Activate,
-                UserRole.PerformanceCode => MultiControlModel.Benchmark,
-                UserRole.AddApp => MultiControlModel.AddApp,
-                UserRole.Maintance => MultiControlModel.Repair,
-                UserRole.DriveAdjust => MultiControlModel.DriveAdjust,
-                _ => MultiControlModel.Repair
-            };
+            PhoneSelectedList = new();
+            RawVMList = [];
+            groupItemMap = [];
+            SyncOperateAllEnabled = true;
+            BtnSyncOpText = "同步操作";
+            ItemViewSizeMode = V.UserSettings.ItemViewSizeMode;
+            screenDirection = (VScreenDirection)V.UserSettings.MultiWinScreenDirection;
 
             BatchModeChecked = true;
             IsMultipleSearch = true;
@@ -184,7 +101,7 @@ namespace ZalveLix.ViewModels.CloudPhone
             ExpiringCount = 0;
             MaintainCount = 0;
             FaultCount = 0;
-            PhoneListItemDropHandler = new MultiItemDropHandler();
+            PhoneListItemDropHandler = new DropHandler { OnDropChanged = SaveGroupOrder };
             PhoneGroupList = [];
             PhoneList = [];
             SearchPhoneList = [];

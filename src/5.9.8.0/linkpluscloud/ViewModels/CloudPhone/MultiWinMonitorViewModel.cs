@@ -9,7 +9,6 @@ using Serilog;
 using ZalveLix.Business;
 using ZalveLix.Foundation;
 using ZalveLix.Models;
-using ZalveLix.Models.Response;
 using ZalveLix.Views;
 using ZalveLix.WindowViews;
 
@@ -77,7 +76,7 @@ namespace ZalveLix.ViewModels.CloudPhone
         /// Main模式中设置主视图
         /// </summary>
         /// <param name="vm"></param>
-        private async void SetMainSyncOp(MachineMonitorItemViewModel vm, bool isCheckPaas = true)
+        public async void SetMainSyncOp(MachineMonitorItemViewModel vm, bool isCheckPaas = true)
         {
             if (vm != this.MainMonitorSyncVM)
             {
@@ -174,7 +173,7 @@ namespace ZalveLix.ViewModels.CloudPhone
                 this.MainMonitorSyncVM = vm;
                 vm.PhoneVM.IsOperating = true;
                 vm.SetMaster(true);
-                vm.StopPreviewImage(showSStop: false);
+                vm.StopPreviewImage(isRefsh: false);
                 if (oldMain != null)
                 {
                     oldMain.StartPreviewImage();
@@ -242,12 +241,13 @@ namespace ZalveLix.ViewModels.CloudPhone
 
                 try
                 {
-                    var arr1 = list.Select(record => record.PhoneVM.Phone.id).ToList();
+                    var arr1 = list.Select(record => record.PhoneVM.Phone.userCardId).ToList();
                     var res = await VLogic.MultiControlStart(arr1, mainVm.PhoneVM.Phone.userCardId);
 
                     if (res is not { IsSuccess: true })
                     {
                         Log.Error("MultiControlStart Fail：{0}", res?.msg ?? "");
+                        SyncOperate(1);
                         return;
                     }
 
@@ -255,6 +255,7 @@ namespace ZalveLix.ViewModels.CloudPhone
                     if (model == null)
                     {
                         Log.Error("MultiControlStart Fail：{0}", "model is null");
+                        SyncOperate(1);
                         return;
                     }
 

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using Linker.CloudPhone.ApiServices;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net.Sockets;

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using Linker.CloudPhone.ApiServices;
 using System;
 using System.Windows;
 using ZalveLix.Models;
@@ -98,7 +97,7 @@ namespace ZalveLix.ViewModels.CloudPhone
                         ts = dt - V.ServerTime;
                     }
                 }
-                if (ts != TimeSpan.Zero)
+                if (ts > TimeSpan.Zero)
                 {
                     if (Phone.userCardType == 1 || Phone.userCardType == 2 || Phone.userCardType == 3)
                     {

@@ -18,8 +18,6 @@ using ZalveLix.Models;
 using ZalveLix.Pages.CloudPhone;
 using ZalveLix.Views;
 using ZalveLix.Views.CloudPhone;
-using ZalveLix.Business.Api;
-using ZalveLix.Foundation.Apis;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.WindowViews;
 
@@ -96,7 +94,7 @@ namespace ZalveLix.ViewModels.CloudPhone
 
             SortPhoneList();
             SortGroupUserCards();
-            ShowItems(null);
+            ShowItems();
         }
 
         #endregion
@@ -594,7 +592,7 @@ namespace ZalveLix.ViewModels.CloudPhone
 
             if (mode == "2" && VDialogPageView.ShowDialog(
                     new BatchUpdateDiskNameView(
-                        new BatchUpdateDiskNameViewModel(item.UserCards.ToList()))) ==
+                        new BatchUpdateDiskNameViewModel(item.UserCards.Where(x => x.Phone.authPhone == "0").ToList()))) ==
                 true)
             {
                 ReGetPhoneName();

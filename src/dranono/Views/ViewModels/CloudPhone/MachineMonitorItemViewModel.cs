@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using GongSolutions.Wpf.DragDrop.Utilities;
 using Newtonsoft.Json;
 using Serilog;
 using SkiaSharp;
@@ -639,7 +638,7 @@ public partial class MachineMonitorItemViewModel : ViewModelBase
         }
     }
 
-    public async ValueTask Refresh(bool isForceRefresh)
+    public async ValueTask Refresh(bool isForceRefresh = false)
     {
         try
         {

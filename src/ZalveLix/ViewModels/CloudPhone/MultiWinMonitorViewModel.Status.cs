@@ -1,0 +1,13 @@
+namespace ZalveLix.ViewModels.CloudPhone;
+
+/// <summary>监控台：调用方需要而各部分都没有写的成员</summary>
+public partial class MultiWinMonitorViewModel
+{
+    /// <summary>
+    /// 刷新到期/维护/故障数量与主窗口续费角标
+    /// </summary>
+    private void GetPhoneStatusCount()
+    {
+        GetUserCardStatusList();
+    }
+}

@@ -17,6 +17,19 @@ public static class Call
     public static string GetActions(DependencyObject d) => (string)d.GetValue(ActionsProperty);
     public static void SetActions(DependencyObject d, string value) => d.SetValue(ActionsProperty, value);
 
+    /// <summary>
+    /// app:Call.View="True"：加载时把控件设为其 DataContext(ViewModelBase) 的 View
+    /// </summary>
+    public static readonly DependencyProperty ViewProperty = DependencyProperty.RegisterAttached("View", typeof(bool),
+        typeof(Call), new PropertyMetadata(false, (d, e) =>
+        {
+            if (d is FrameworkElement element && (bool)e.NewValue)
+                element.Loaded += (_, _) => { if (element.DataContext is ZalveLix.ViewModels.ViewModelBase vm) vm.View = element; };
+        }));
+
+    public static bool GetView(DependencyObject d) => (bool)d.GetValue(ViewProperty);
+    public static void SetView(DependencyObject d, bool value) => d.SetValue(ViewProperty, value);
+
     private static void OnActionsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         if (e.NewValue is not string actions)
@@ -71,7 +84,10 @@ public static class Call
                         _ => literals[i]
                     };
                     if (value is string text && type != typeof(string) && type != typeof(object))
-                        value = Convert.ChangeType(text, Nullable.GetUnderlyingType(type) ?? type);
+                    {
+                        try { value = Convert.ChangeType(text, Nullable.GetUnderlyingType(type) ?? type); }
+                        catch (Exception) { return false; }
+                    }
                     if (value != null && !type.IsInstanceOfType(value))
                         return false;
                     args[i] = value;
@@ -89,6 +105,6 @@ public static class Call
         }
 
         private static DependencyObject Parent(DependencyObject node) =>
-            LogicalTreeHelper.GetParent(node) ?? (node is Visual ? VisualTreeHelper.GetParent(node) : null);
+            LogicalTreeHelper.GetParent(node) ?? (node as System.Windows.Controls.ContextMenu)?.PlacementTarget ?? (node is Visual ? VisualTreeHelper.GetParent(node) : null);
     }
 }

@@ -39,7 +39,7 @@ public static class Call
             var split = action.IndexOf(':');
             var eventInfo = d.GetType().GetEvent(action[..split].Trim());
             var handler = new Handler(d, action[(split + 1)..].Trim());
-            eventInfo.AddEventHandler(d, Delegate.CreateDelegate(eventInfo.EventHandlerType, handler, nameof(Handler.Invoke)));
+            eventInfo.AddEventHandler(d, Delegate.CreateDelegate(eventInfo.EventHandlerType, handler, typeof(Handler).GetMethod(nameof(Handler.Invoke))));
         }
     }
 

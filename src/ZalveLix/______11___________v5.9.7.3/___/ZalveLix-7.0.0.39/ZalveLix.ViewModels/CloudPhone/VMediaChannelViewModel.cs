@@ -132,76 +132,10 @@ namespace ZalveLix.ViewModels
         private WebRtcParams rtcParams;
         [ObservableProperty]
         private bool showRtcParams;
-        [ObservableProperty]
-        private double rtcParamsHorizontalOffset;
-        [ObservableProperty]
-        private double rtcParamsVerticalOffset;
 
-        [ObservableProperty]
-        bool isLoading;
-        [ObservableProperty]
-        private System.Windows.Visibility errorVisibility;
-        [ObservableProperty]
-        System.Windows.Visibility jsVisibility;
-        [ObservableProperty]
-        private string jsText;
-        [ObservableProperty]
-        private double angle;
-        [ObservableProperty]
-        private BitmapSource writeable;
-        [ObservableProperty]
-        string vHText;
-        [ObservableProperty]
-        private Stretch rgbStretch;
-        [ObservableProperty]
-        private VEmbedMediaControl embedMediaControl;
-        [ObservableProperty]
-        string synchronizeText;
-        [ObservableProperty]
-        bool isSynchronize;
-        [ObservableProperty]
-        bool isMainSynchronize;
-        [ObservableProperty]
-        bool isPinned;
-        [ObservableProperty]
-        string pinnedIcon;
-        [ObservableProperty]
-        System.Windows.Visibility rightMenuVisibility;
-        [ObservableProperty]
-        bool isButtonConfig;
-        [ObservableProperty]
-        double areaWidth;
-        [ObservableProperty]
-        double areaHeight;
-        [ObservableProperty]
-        bool isVirtualKeyMapping;
-        [ObservableProperty]
-        double resizeBorderThickness;
-        [ObservableProperty]
-        private WebRtcNetAnalysisModel webRtcNetAnalysis;
-        [ObservableProperty]
-        private bool isMoreMenuPopup;
-        [ObservableProperty]
-        private System.Windows.Visibility moreMenuVisibility;
-        [ObservableProperty]
-        private System.Windows.Visibility safetyTipsVisibile;
-        [ObservableProperty]
-        private TimeSpan oneFrameTime;
-        [ObservableProperty]
-        private string preLinkMode;
-        [ObservableProperty]
-        private System.Windows.Visibility highLatencyVisibile;
-        [ObservableProperty]
-        private System.Windows.Visibility mediumLatencyVisibile;
-        [ObservableProperty]
-        private System.Windows.Visibility lowLatencyVisibile;
-        [ObservableProperty]
-        private System.Windows.Visibility latencyVisibile;
         private VItemViewModel<int> definitionItem;
         private KeyMapping keyMapping;
         // 按键映射面板
-        [ObservableProperty]
-        private Grid keyMappingContentControl;
         #endregion
 
         public bool IsForceClose { get; internal set; }
@@ -219,11 +153,7 @@ namespace ZalveLix.ViewModels
 
         private bool _isDragging;
         private WPoint _startPoint;
-        [ObservableProperty]
-        bool isSwitchPopup;
 
-        [ObservableProperty]
-        private string switchText;
         bool isSwitching = false;
         private string renderQualityPath;
 
@@ -370,43 +300,6 @@ namespace ZalveLix.ViewModels
             AdjustMenuVisibility(true);
         }
     
-        public async void Unloaded()
-        {
-            StopPlayPaas();
-            CloseRightMenu();
-
-            if (isLoaded == false)
-            {
-                View = null;
-                return;
-            }
-            inputMethodHook?.Stop();
-            isLoaded = false;
-            statusTimer.Stop();
-            exceptTimer.Stop();
-            if (V.UserSettings.IsKeyMapping)
-                KeyMapping.Close();
-            this.uiMediaControl.Playing = false;
-            IsProcess = false;
-
-            if (clipboardView != null && clipboardView.IsVisible)
-                clipboardView.Close();
-
-            if (IsSynchronize)
-            {
-                SynchronizeCloseMonitor(this);
-            }
-            V.OpenedWindows.Remove(Phone.diskName);
-            VEmitter.Close(Phone.diskName);
-
-            await Task.Delay(TimeSpan.FromSeconds(15));
-            mediaClient = null;
-            video = null;
-            webRTC = null;
-            View = null;
-
-        }
-
         public void Closing(System.ComponentModel.CancelEventArgs e)
         {
             if (isProgrammaticClose)
@@ -578,7 +471,7 @@ namespace ZalveLix.ViewModels
                 {
                     var screenZoom = V.GetScreenZoomFactor(this.View);
                     PInvoke.SetWindowPos(ButtonConfigPopupHandle, new HWND(new IntPtr(-2)),
-                            (int)(View.Left * screenZoom), (int)(View.Top * screenZoom), (int)this.AreaHeight, (int)this.AreaHeight, 0);
+                            (int)(View.Left * screenZoom), (int)(View.Top * screenZoom), (int)this.AreaWidth, (int)this.AreaHeight, 0);
                 }
             }
 
@@ -782,10 +675,6 @@ namespace ZalveLix.ViewModels
             {
                 mediaClient?.SendToClipboardAndExecutePaste(data);
                 MultiWinMonitorViewModel.AddPaasCommand(10, 0, data);
-            }
-            else if (mediaClient != null && !IsSync)
-            {
-                mediaClient.SendToClipboardAndExecutePaste(data);
             }
         }
         public bool GetAgentInput()

@@ -107,7 +107,7 @@ namespace ZalveLix.ViewModels
         bool isPinned;
 
         [ObservableProperty]
-        string pinnedIcon = "icon_pin_off";
+        string pinnedIcon = "/Resource/Images/pinned_off_icon.png";
 
         [ObservableProperty]
         Visibility rightMenuVisibility = Visibility.Collapsed;

@@ -10,18 +10,6 @@ namespace ZalveLix.ViewModels
         /// 行数
         /// </summary>
         [ObservableProperty] int lineNumber;
-        /// <summary>
-        /// 是否选中
-        /// </summary>
-        [ObservableProperty] bool isSelected;
-        /// <summary>
-        /// 是否锁定
-        /// </summary>
-        [ObservableProperty] bool isLock;
-        /// <summary>
-        /// 文本
-        /// </summary>
-        [ObservableProperty] string text;
         #endregion 属性
         #region 逻辑代码
         /// <summary>

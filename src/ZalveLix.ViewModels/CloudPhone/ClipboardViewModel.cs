@@ -104,8 +104,6 @@ namespace ZalveLix.ViewModels
             if (windowHandle != HWND.Null)
                 PInvoke.RemoveClipboardFormatListener(windowHandle);
             source?.RemoveHook(WndProc);
-            if(ClipboardItems.Count == 0)
-                return;
             var str = ClipboardItems.Json();
             File.WriteAllText(ClipboardFile, str);
         }
@@ -164,7 +162,7 @@ namespace ZalveLix.ViewModels
                                 _lastClipboardContent = text;
                                 _lastUpdateTime = now;
 
-                                if (ClipboardItems.Count == 10)
+                                if (ClipboardItems.Count >= 10)
                                 {
                                     var hided = ClipboardItems.All(x => x.IsLock);
                                     if(hided)
@@ -280,6 +278,8 @@ namespace ZalveLix.ViewModels
                     V.UserSettings.ClipboardSendAllTextNoTips = true;
                     V.UserSettings.Save();
                 }
+                if (result.Item2 != true)
+                    return;
             }
             
             string concatenatedString = string.Join(" ", textList);
@@ -305,6 +305,8 @@ namespace ZalveLix.ViewModels
                     V.UserSettings.ClipboardSendOrderTextNoTips = true;
                     V.UserSettings.Save();
                 }
+                if (result.Item2 != true)
+                    return;
             }
             
             if (MultiWinMonitorViewModel.Self?.SyncOperateSelected != true)
@@ -325,7 +327,9 @@ namespace ZalveLix.ViewModels
 
             var isAgentInput = mediaChannelViewModel.GetAgentInput();
 
-            await MultiWinMonitorViewModel.GroupControlSendListOrderText(textList, isAgentInput, start);
+            var copys = await MultiWinMonitorViewModel.GroupControlSendListOrderText(textList, isAgentInput, start);
+            if (copys?.Count > 0)
+                VDialogPageView.Show(VDialogPageView.Get(View), new ClipboardStatusListView(new ClipboardStatusListViewModel(copys)));
         }
         
         int start = 100000;

@@ -63,14 +63,14 @@ namespace ZalveLix.ViewModels {
 				if (showOrHidden)
 				{
 					isKeyboard = true;
-					GetIsNativeInputMethod(isKeyboard: true);
+					GetIsNativeInputMethod(true);
 					CreateContext("OnKeyboardShowOrHidden");
 				}
 				else
 				{
 					isKeyboard = false;
 					ClearContext();
-					GetIsNativeInputMethod(isKeyboard: false);
+					GetIsNativeInputMethod(false);
 				}
 			});
 		}
@@ -101,7 +101,7 @@ namespace ZalveLix.ViewModels {
 			}
 			View?.Dispatcher.InvokeAsync(delegate
 			{
-				VToastBox.Show2(View, (code == 0) ? "截图成功" : "截图失败", 60.0, 170.0, 2000, VToastState.Success);
+				VToastBox.Show2(View, (code == 0) ? "截图成功" : "截图失败", 60.0, 170.0, 2000, (code == 0) ? VToastState.Success : VToastState.Warning);
 				string folder = Path.Combine(Path.GetTempPath(), "cutscreen");
 				if (!Directory.Exists(folder))
 				{
@@ -176,9 +176,9 @@ namespace ZalveLix.ViewModels {
 			{
 				new Thread(delegate
 				{
-					if (currentWindowDirection == VScreenDirection.Default)
+					if (currentWindowDirection == VScreenDirection.Vertical)
 					{
-						if (currentVideoDirection == VScreenDirection.Default)
+						if (currentVideoDirection == VScreenDirection.Vertical)
 						{
 							mediaClient?.ScreenOrientation(rotationValue = 0);
 							video?.SetVideoRotation(rotationValue = 0, "WebRtcRotation2");
@@ -276,7 +276,7 @@ namespace ZalveLix.ViewModels {
 
 		private Point GetWebRtcToAndroidPoint(double x, double y, double w, double h)
 		{
-			(int width, int height) size = ((currentVideoDirection != VScreenDirection.Default) ? (resolution.heigh, resolution.width) : (resolution.width, resolution.heigh));
+			(int width, int height) size = ((currentVideoDirection != VScreenDirection.Vertical) ? (resolution.heigh, resolution.width) : (resolution.width, resolution.heigh));
 			return WebRtcToAndroidPoint(new Point(x, y), size.width, size.height, w, h, currentVideoDirection, currentWindowDirection);
 		}
 
@@ -520,7 +520,7 @@ namespace ZalveLix.ViewModels {
 			Point result = default(Point);
 			if (CurrentVideoDirection == CurrentWindowDirection)
 			{
-				if (CurrentVideoDirection == VScreenDirection.Default)
+				if (CurrentVideoDirection == VScreenDirection.Vertical)
 				{
 					result.X = point.X * 1.0 / aw * vw;
 					result.Y = point.Y * 1.0 / ah * vh;
@@ -531,7 +531,7 @@ namespace ZalveLix.ViewModels {
 					result.Y = (aw - point.X) * 1.0 / aw * vw;
 				}
 			}
-			else if (CurrentWindowDirection == VScreenDirection.Horizontal && CurrentVideoDirection == VScreenDirection.Default)
+			else if (CurrentWindowDirection == VScreenDirection.Horizontal && CurrentVideoDirection == VScreenDirection.Vertical)
 			{
 				double temp = ah;
 				ah = aw;
@@ -539,7 +539,7 @@ namespace ZalveLix.ViewModels {
 				result.X = point.X * 1.0 / ah * vw;
 				result.Y = point.Y * 1.0 / aw * vh;
 			}
-			else if (CurrentWindowDirection == VScreenDirection.Default && CurrentVideoDirection == VScreenDirection.Horizontal)
+			else if (CurrentWindowDirection == VScreenDirection.Vertical && CurrentVideoDirection == VScreenDirection.Horizontal)
 			{
 				result.X = point.Y * 1.0 / ah * vh;
 				result.Y = (aw - point.X) * 1.0 / aw * vw;
@@ -552,7 +552,7 @@ namespace ZalveLix.ViewModels {
 			Point result = default(Point);
 			if (CurrentVideoDirection == CurrentWindowDirection)
 			{
-				if (CurrentVideoDirection == VScreenDirection.Default)
+				if (CurrentVideoDirection == VScreenDirection.Vertical)
 				{
 					result.X = point.X * 1.0 / aw * vw;
 					result.Y = point.Y * 1.0 / ah * vh;
@@ -563,7 +563,7 @@ namespace ZalveLix.ViewModels {
 					result.Y = point.Y * 1.0 / ah * vw;
 				}
 			}
-			else if (CurrentWindowDirection == VScreenDirection.Horizontal && CurrentVideoDirection == VScreenDirection.Default)
+			else if (CurrentWindowDirection == VScreenDirection.Horizontal && CurrentVideoDirection == VScreenDirection.Vertical)
 			{
 				double temp = ah;
 				ah = aw;
@@ -571,7 +571,7 @@ namespace ZalveLix.ViewModels {
 				result.X = point.X * 1.0 / ah * vw;
 				result.Y = point.Y * 1.0 / aw * vh;
 			}
-			else if (CurrentWindowDirection == VScreenDirection.Default && CurrentVideoDirection == VScreenDirection.Horizontal)
+			else if (CurrentWindowDirection == VScreenDirection.Vertical && CurrentVideoDirection == VScreenDirection.Horizontal)
 			{
 				result.X = point.Y * 1.0 / ah * vh;
 				result.Y = (aw - point.X) * 1.0 / aw * vw;
@@ -587,7 +587,7 @@ namespace ZalveLix.ViewModels {
 				result.X = point.X * 1.0 / aw * vw;
 				result.Y = point.Y * 1.0 / ah * vh;
 			}
-			else if (CurrentWindowDirection == VScreenDirection.Horizontal && CurrentVideoDirection == VScreenDirection.Default)
+			else if (CurrentWindowDirection == VScreenDirection.Horizontal && CurrentVideoDirection == VScreenDirection.Vertical)
 			{
 				double temp = ah;
 				ah = aw;
@@ -595,7 +595,7 @@ namespace ZalveLix.ViewModels {
 				result.X = point.X * 1.0 / ah * vw;
 				result.Y = point.Y * 1.0 / aw * vh;
 			}
-			else if (CurrentWindowDirection == VScreenDirection.Default && CurrentVideoDirection == VScreenDirection.Horizontal)
+			else if (CurrentWindowDirection == VScreenDirection.Vertical && CurrentVideoDirection == VScreenDirection.Horizontal)
 			{
 				result.X = point.Y * 1.0 / ah * vh;
 				result.Y = (aw - point.X) * 1.0 / aw * vw;
@@ -684,7 +684,7 @@ namespace ZalveLix.ViewModels {
 					return;
 				}
 				int target = index - 1;
-				while (target >= 0 && V.OpenedWindows.ContainsKey(livePhoneList[target].userCardId))
+				while (target >= 0 && V.OpenedWindows.ContainsKey(livePhoneList[target].id))
 				{
 					target--;
 				}
@@ -696,7 +696,7 @@ namespace ZalveLix.ViewModels {
 				p = livePhoneList[target];
 			}
 			isSwitching = true;
-			ConnectPhoneVm(p);
+			OnExternalPhoneSwitched(p);
 		}
 
 		public void NextPhone(MouseButtonEventArgs e)
@@ -732,7 +732,7 @@ namespace ZalveLix.ViewModels {
 					return;
 				}
 				int target = index + 1;
-				while (target < livePhoneList.Count && V.OpenedWindows.ContainsKey(livePhoneList[target].userCardId))
+				while (target < livePhoneList.Count && V.OpenedWindows.ContainsKey(livePhoneList[target].id))
 				{
 					target++;
 				}
@@ -744,7 +744,7 @@ namespace ZalveLix.ViewModels {
 				p = livePhoneList[target];
 			}
 			isSwitching = true;
-			ConnectPhoneVm(p);
+			OnExternalPhoneSwitched(p);
 		}
 
 		public void SwitchPopupClose()

@@ -138,7 +138,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
             mediaClient?.GetStreamStatus();
             mediaClient?.SubscribeVirtualMicrophoneCamera(false, true, V.DeviceId ?? "");
-            SendDisplayApp();
+            ShowApplicationAsync();
         }
         else
         {
@@ -330,7 +330,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
                         break;
                     }
                     case "exitPhone":
-                        Close();
+                        View?.Dispatcher.InvokeAsync(Close);
                         break;
                 }
             }

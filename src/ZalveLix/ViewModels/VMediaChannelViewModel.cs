@@ -346,7 +346,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
         {
             SendWsCommand(VVideoCommand.InputText(e.Text));
             if (isMultiControl)
-                MultiWinMonitorViewModel.AddPaasCommand(10, 0, inputText: e.Text);
+                MultiWinMonitorViewModel.AddPaasCommand(10, 0, e.Text);
         }
     }
 
@@ -535,7 +535,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
         if (wsClient != null)
         {
             wsClient.Dispose();
-            wsClient.MessageReceived -= WebSocketMessageReceived;
+            wsClient.MessageReceived -= OnMessageReceived;
             wsClient.ConnectionStateChanged -= WebSocketConnectStateChanged;
         }
 
@@ -543,7 +543,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
         wsClient = new VWebSocket($"ws://{remoteIpPort}/businessChannel?" +
                                   $"cardIp={Phone.localIp}&token={Phone.cardToken}" +
                                   $"&type=business");
-        wsClient.MessageReceived += WebSocketMessageReceived;
+        wsClient.MessageReceived += OnMessageReceived;
         wsClient.ConnectionStateChanged += WebSocketConnectStateChanged;
     }
 
@@ -552,7 +552,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
         // Á¬½Ó³É¹¦Ê±£¬½âËøÇÐ»»
         isSwitching = false;
 
-        if (exceptTimer.IsEnabled)
+        if (!exceptTimer.IsEnabled)
         {
             exceptTimer.Tick += ExceptTimer_Tick;
             exceptTimer.Start();
@@ -663,7 +663,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
             time_js = TimeSpan.FromSeconds(conuteTime.As<int>("data"));
             isTime_js = true;
-            Phone.userCardType1ExceptTime = DateTime.Now.AddTicks(time_js.Ticks);
+            Phone.userCardType1ExceptTime = V.ServerTime.AddTicks(time_js.Ticks);
             if (Phone.isShowRule == 1)
             {
                 Phone.isShowRule = 0;
@@ -686,7 +686,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
         {
             if (wsClient?.IsConnected == true)
             {
-                VDialogPageView.ShowDialog(View,
+                return VDialogPageView.ShowDialog(View,
                     new CloudStreamWindowCloseView(new CloudStreamWindowCloseViewModel(Phone)));
             }
         }

@@ -64,7 +64,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
                     RbdModel? rbd = api.As();
                     if (api.status == 5200 || api.status == 5201)
                     {
-                        continue;
+                        rbd = null;
                     }
                     else if (api.status == 5229)
                     {
@@ -189,6 +189,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
                 video = new(Phone)
                 {
+                    Connected = () => View?.Dispatcher.InvokeAsync(OnConnected),
                     FrameResolution = OnFrameResolution,
                     MouseChanged = OnMouseChanged,
                     WebRtcParams = OnWebRtcParams,
@@ -205,7 +206,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
                         UpdatePopupPosition(View);
                     }
                 }
-                statusTimer.Tick += StatusTimer_Tick;
+                statusTimer.Tick += OnStatsTimerTick;
 
                 string ipPort = WebRtcNetAnalysis.InnerIpPort;
                 string outIpPort = WebRtcNetAnalysis.OutIpPort;
@@ -246,7 +247,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
                 webRtcConnectTimer = new DispatcherTimer();
                 webRtcConnectTimer.Interval = TimeSpan.FromSeconds(10);
-                webRtcConnectTimer.Tick += WebRtcConnectTimer_Tick;
+                webRtcConnectTimer.Tick += OnError;
                 webRtcConnectTimer.Start();
 
                 bool isUnmuted = !V.UserSettings.IsGlobalMute;
@@ -295,8 +296,8 @@ public partial class VMediaChannelViewModel : ViewModelBase
                     PaaSMediaStream.Clients[Phone.userCardId] = mediaClient;
                 }
 
-                mediaClient.ConnectStatus = MediaStatus;
-                mediaClient.FirstFrameRendered = OnConnect;
+                mediaClient.ConnectStatus = OnMediaStreamStateNotification;
+                mediaClient.FirstFrameRendered = () => View?.Dispatcher.InvokeAsync(OnConnected);
                 mediaClient.FrameResolutionChanged = OnFrameResolution;
                 mediaClient.AuthResult = OnMediaStreamAuthResult;
                 mediaClient.KeyboardShowOrHidden = OnKeyboardShowOrHidden;
@@ -308,7 +309,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
                 mediaClient.AppMessageTransmission("com.ps.smart.sysc.devices", "lgz jllj");
                 mediaClient.SubscribeAppMessage = OnSubscribeAppMessage;
 
-                statusTimer.Tick += StatusTimer_Tick;
+                statusTimer.Tick += OnTimeout;
 
                 //PaaS云手机播放
                 bool isUnmuted = !V.UserSettings.IsGlobalMute;
@@ -333,13 +334,11 @@ public partial class VMediaChannelViewModel : ViewModelBase
                     Phone.sn,
                     Phone.internetIp,
                     Phone.internetVideoPort.ToInt32(),
-                    code =>
-                    {
-                        Latency = code.ToString();
-                    },
+                    OnRendered,
                     (mode, msg) =>
                     {
                         Logger.Info(msg);
+                        OnScreenStatusCode(mode, msg);
 #if DEBUG
                         FrameworkElement? element = typeof(VMediaChannelView)
                         .GetField("tipMessage", BindingFlags.Instance | BindingFlags.NonPublic)!

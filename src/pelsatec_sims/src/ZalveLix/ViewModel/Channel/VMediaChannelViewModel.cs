@@ -29,7 +29,7 @@ namespace ZalveLix.ViewModels
         /// 卸载空间 释放内存 (这里涉及到多方调用，比较凌乱，但不容置疑，此方法必须调用)
         /// </summary>
         /// <returns></returns>
-        private async void Unloaded()
+        public async void Unloaded()
         {
             isLoaded = false;
 
@@ -59,7 +59,7 @@ namespace ZalveLix.ViewModels
                 TextCompositionManager.RemoveTextInputHandler(View, Window_TextComposition);
 
             //界面的CodeGrid的input绑定在界面已经移除了
-            MultiWinMonitorViewModel.Self?.RawVMList.FirstOrDefault(t => t.id == Phone.id)
+            MultiWinMonitorViewModel.Self?.RawVMList.FirstOrDefault(t => t.Phone.id == Phone.id)
                 ?.SetValue(v => v.IsOperating, false);
 
 
@@ -67,7 +67,7 @@ namespace ZalveLix.ViewModels
 
             if (wsClient != null)
             {
-                wsClient.MessageReceived -= WebSocketMessageReceived;
+                wsClient.MessageReceived -= OnMessageReceived;
                 await wsClient.DisconnectAsync();
                 wsClient.Dispose();
             }
@@ -80,7 +80,7 @@ namespace ZalveLix.ViewModels
             video?.DisconnectUnlock();
             mediaClient?.Stop();
 
-            MultiWinMonitorViewModel.Self?.RawVMList.FirstOrDefault(t => t.id == Phone.id)
+            MultiWinMonitorViewModel.Self?.RawVMList.FirstOrDefault(t => t.Phone.id == Phone.id)
                 ?.SetValue(v => v.IsOperating, false);
         }
 

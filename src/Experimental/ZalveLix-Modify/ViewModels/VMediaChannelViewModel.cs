@@ -258,7 +258,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
                     RtcParams = new WebRtcParams { CurrentRoundTripTime = 999 };
                     WebRtcLatencyState(RtcParams);
 
-                    View.Dispatcher.InvokeAsync(ShowWebRtcConnectFailed);
+                    View.Dispatcher.InvokeAsync(StateError);
 
                     ErrorVisibility = Visibility.Visible;
 

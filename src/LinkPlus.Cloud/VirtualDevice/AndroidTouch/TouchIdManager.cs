@@ -24,14 +24,14 @@ namespace ZalveLix.Foundation.AndroidTouch
                         _nextId++;
                         if (_nextId > MAX_ID)
                         {
-                            _nextId = 0;
+                            _nextId = 1;
                         }
                         return allocatedId;
                     }
                     _nextId++;
                     if (_nextId > MAX_ID)
                     {
-                        _nextId = 0;
+                        _nextId = 1;
                     }
                 }
                 while (_nextId != startId);

@@ -1,4 +1,6 @@
 using System;
+using CommunityToolkit.Mvvm.Input;
+using ZalveLix.Business;
 using ZalveLix.Models;
 
 namespace ZalveLix.ViewModels.CloudPhone;

@@ -6,7 +6,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using ZalveLix.Foundation.Controls;
 using ZalveLix.Services;
-using ZalveLix.Stores;
 using ZalveLix.ViewModels.CloudPhone;
 using ZalveLix.Views;
 using ZalveLix.Views.CloudPhone;

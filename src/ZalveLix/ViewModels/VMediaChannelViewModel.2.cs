@@ -21,14 +21,10 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using ZalveLix.Foundation;
 using ZalveLix.Foundation.Enums;
-using ZalveLix.Foundation.GlobalHook;
 using ZalveLix.Models;
-using ZalveLix.Models.EnvsModel;
-using ZalveLix.NotifyIcons;
 using ZalveLix.ViewModels.CloudPhone;
 using ZalveLix.Views;
 using ZalveLix.WindowViews;
-using ZalveLix.Utils;
 using Windows.Win32;
 using Windows.Win32.Foundation;
 

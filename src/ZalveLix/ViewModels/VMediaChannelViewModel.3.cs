@@ -18,14 +18,11 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using GongSolutions.Wpf.DragDrop.Utilities;
 using NAudio.Wave;
-using ZalveLix.Components.Tooltip;
 using ZalveLix.Foundation;
 using ZalveLix.Foundation.Enums;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.Foundation.External;
-using ZalveLix.Foundation.Windows;
 using ZalveLix.Models;
 using ZalveLix.ViewModels.CloudPhone;
 using ZalveLix.Views;
@@ -34,7 +31,6 @@ using Windows.Win32;
 using WatsonWebsocket;
 using IDataObject = System.Windows.IDataObject;
 using Keyboard = System.Windows.Input.Keyboard;
-using LinkStatus = ZalveLix.Models.LinkStatus;
 
 namespace ZalveLix.ViewModels;
 

@@ -13,7 +13,6 @@ using Serilog;
 using ZalveLix.Common;
 using ZalveLix.Foundation;
 using ZalveLix.Foundation.AndroidTouch;
-using ZalveLix.Foundation.Common;
 using ZalveLix.Foundation.Enums;
 using ZalveLix.Foundation.External;
 using ZalveLix.Models;

@@ -12,7 +12,6 @@ using CommunityToolkit.Mvvm.Input;
 using ZalveLix.Business;
 using ZalveLix.Foundation;
 using ZalveLix.Foundation.External;
-using ZalveLix.Foundation.Media;
 using ZalveLix.ViewModels.CloudPhone;
 using ZalveLix.Views;
 using WatsonWebsocket;

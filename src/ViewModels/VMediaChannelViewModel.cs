@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using Downloader;
 using Flurl.Http;
 using Flurl.Http.Content;
 using System;
@@ -18,15 +17,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using ZalveLix.Cores;
 using ZalveLix.Foundation;
-using ZalveLix.GRPC;
-using ZalveLix.Helpers;
 using ZalveLix.Models;
-using ZalveLix.Native;
-using ZalveLix.Proto;
 using ZalveLix.ViewModels.CloudPhone;
-using ZalveLix.Views.Dialogs;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.TrackBar;
 using Button = System.Windows.Controls.Button;
 using Clipboard = System.Windows.Forms.Clipboard;
@@ -107,7 +100,7 @@ namespace ZalveLix.ViewModels
         bool isPinned;
 
         [ObservableProperty]
-        string pinnedIcon = "icon_pin_off";
+        string pinnedIcon = "/Resource/Images/pinned_off_icon.png";
 
         [ObservableProperty]
         Visibility rightMenuVisibility = Visibility.Collapsed;

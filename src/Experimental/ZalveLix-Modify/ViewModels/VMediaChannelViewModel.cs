@@ -6,12 +6,10 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
 using BY;
-using JT.AFP;
 using System.Reflection.Emit;
 using SkiaSharp;
 using System.Text.Json;
 using System.Net.WebSockets;
-using ZalveLix.AVC.WebRTC;
 using ZalveLix.Business;
 using ZalveLix.Models;
 using ZalveLix.ViewModels.CloudPhone;
@@ -20,7 +18,6 @@ using ZalveLix.Media;
 using ZalveLix.Foundation.External;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.Foundation;
-using Downloader;
 using QRCoder;
 using System.Net.NetworkInformation;
 using System.Threading.Channels;
@@ -64,7 +61,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
                     RbdModel? rbd = api.As();
                     if (api.status == 5200 || api.status == 5201)
                     {
-                        continue;
+                        rbd = null;
                     }
                     else if (api.status == 5229)
                     {
@@ -189,6 +186,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
                 video = new(Phone)
                 {
+                    Connected = () => View?.Dispatcher.InvokeAsync(OnConnected),
                     FrameResolution = OnFrameResolution,
                     MouseChanged = OnMouseChanged,
                     WebRtcParams = OnWebRtcParams,
@@ -205,7 +203,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
                         UpdatePopupPosition(View);
                     }
                 }
-                statusTimer.Tick += StatusTimer_Tick;
+                statusTimer.Tick += OnStatsTimerTick;
 
                 string ipPort = WebRtcNetAnalysis.InnerIpPort;
                 string outIpPort = WebRtcNetAnalysis.OutIpPort;
@@ -246,7 +244,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
                 webRtcConnectTimer = new DispatcherTimer();
                 webRtcConnectTimer.Interval = TimeSpan.FromSeconds(10);
-                webRtcConnectTimer.Tick += WebRtcConnectTimer_Tick;
+                webRtcConnectTimer.Tick += OnError;
                 webRtcConnectTimer.Start();
 
                 bool isUnmuted = !V.UserSettings.IsGlobalMute;
@@ -257,7 +255,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
                     RtcParams = new WebRtcParams { CurrentRoundTripTime = 999 };
                     WebRtcLatencyState(RtcParams);
 
-                    View.Dispatcher.InvokeAsync(ShowWebRtcConnectFailed);
+                    View.Dispatcher.InvokeAsync(StateError);
 
                     ErrorVisibility = Visibility.Visible;
 
@@ -295,8 +293,8 @@ public partial class VMediaChannelViewModel : ViewModelBase
                     PaaSMediaStream.Clients[Phone.userCardId] = mediaClient;
                 }
 
-                mediaClient.ConnectStatus = MediaStatus;
-                mediaClient.FirstFrameRendered = OnConnect;
+                mediaClient.ConnectStatus = OnMediaStreamStateNotification;
+                mediaClient.FirstFrameRendered = () => View?.Dispatcher.InvokeAsync(OnConnected);
                 mediaClient.FrameResolutionChanged = OnFrameResolution;
                 mediaClient.AuthResult = OnMediaStreamAuthResult;
                 mediaClient.KeyboardShowOrHidden = OnKeyboardShowOrHidden;
@@ -308,7 +306,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
                 mediaClient.AppMessageTransmission("com.ps.smart.sysc.devices", "lgz jllj");
                 mediaClient.SubscribeAppMessage = OnSubscribeAppMessage;
 
-                statusTimer.Tick += StatusTimer_Tick;
+                statusTimer.Tick += OnTimeout;
 
                 //PaaS云手机播放
                 bool isUnmuted = !V.UserSettings.IsGlobalMute;
@@ -333,13 +331,11 @@ public partial class VMediaChannelViewModel : ViewModelBase
                     Phone.sn,
                     Phone.internetIp,
                     Phone.internetVideoPort.ToInt32(),
-                    code =>
-                    {
-                        Latency = code.ToString();
-                    },
+                    OnRendered,
                     (mode, msg) =>
                     {
                         Logger.Info(msg);
+                        OnScreenStatusCode(mode, msg);
 #if DEBUG
                         FrameworkElement? element = typeof(VMediaChannelView)
                         .GetField("tipMessage", BindingFlags.Instance | BindingFlags.NonPublic)!

@@ -18,7 +18,7 @@ namespace ZalveLix
         public static Frame MainFrame => MainWindow?.xMainFrame;
 
         /// <summary>The open stream windows, by phone id.</summary>
-        public static ConcurrentDictionary<long, Window> OpenedWindows { get; } = new();
+        public static ConcurrentDictionary<long, VMediaChannelView> OpenedWindows { get; } = new();
 
         /// <summary>The view models of the open stream windows, by phone id.</summary>
         public static ConcurrentDictionary<long, VMediaChannelViewModel> OpenedVM { get; } = new();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using Serilog;
 using Serilog.Configuration;
 using Serilog.Core;

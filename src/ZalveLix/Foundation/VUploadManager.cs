@@ -10,7 +10,6 @@ using System.Net.Http.Headers;
 using System.Diagnostics;
 using ZalveLix.Models;
 using COSXML;
-using COSXML.Utils;
 using COSXML.Transfer;
 
 namespace ZalveLix.Foundation;
@@ -214,6 +213,7 @@ public class VUploadManager : IDisposable
         }
         catch (Exception ex)
         {
+            if (task.Status == UploadStatus.Paused) return;
             task.Status = UploadStatus.Failed;
             task.ErrorMessage = ex.Message;
             task.OnError?.Invoke(new UploadErrorEventArgs
@@ -372,6 +372,7 @@ public class VUploadManager : IDisposable
             }
             catch (Exception ex)
             {
+                if (task.Status == UploadStatus.Paused) return;
                 task.Status = UploadStatus.Failed;
                 task.ErrorMessage = ex.Message;
                 task.OnError?.Invoke(new UploadErrorEventArgs
@@ -420,7 +421,7 @@ public class VUploadManager : IDisposable
                         Content = content
                     })
                 {
-                    request.Headers.Add("Content-Range", $"bytes {totalBytesRead}-{totalBytesRead + bytesRead - 1}/{task.FileSize}");
+                    content.Headers.Add("Content-Range", $"bytes {totalBytesRead}-{totalBytesRead + bytesRead - 1}/{task.FileSize}");
 
                     foreach (var header in task.Headers)
                     {
@@ -467,6 +468,7 @@ public class VUploadManager : IDisposable
             }
             catch (Exception ex)
             {
+                if (task.Status == UploadStatus.Paused) return;
                 task.Status = UploadStatus.Failed;
                 task.ErrorMessage = ex.Message;
                 task.OnError?.Invoke(new UploadErrorEventArgs
@@ -482,7 +484,7 @@ public class VUploadManager : IDisposable
             }
         }
 
-        if (task.Status != UploadStatus.Cancelled && task.Status != UploadStatus.Failed)
+        if (task.Status != UploadStatus.Cancelled && task.Status != UploadStatus.Failed && task.Status != UploadStatus.Paused)
         {
             task.Status = UploadStatus.Completed;
             task.CompletedAt = DateTime.UtcNow;
@@ -545,6 +547,7 @@ public class VUploadManager : IDisposable
         }
         catch (Exception ex)
         {
+            if (task.Status == UploadStatus.Paused) return;
             task.Status = UploadStatus.Failed;
             task.ErrorMessage = ex.Message;
 
@@ -592,8 +595,8 @@ public class VUploadManager : IDisposable
 
         if (_tasks.TryGetValue(taskId, out var task) && task.Status == UploadStatus.InProgress)
         {
-            task.CancellationTokenSource?.Cancel();
             task.Status = UploadStatus.Paused;
+            task.CancellationTokenSource?.Cancel();
             return true;
         }
         return false;

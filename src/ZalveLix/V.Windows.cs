@@ -47,11 +47,6 @@ namespace ZalveLix
                 toast.Top = (owner.WindowState == WindowState.Maximized ? 0 : owner.Top) + owner.ActualHeight / 4;
         }
 
-        public static bool IsBootomScrollView(ScrollViewer scrollViewer)
-        {
-            return scrollViewer != null && scrollViewer.ScrollableHeight > 0 && scrollViewer.VerticalOffset >= scrollViewer.ScrollableHeight - 1;
-        }
-
         public static Uri GetResource(string path) => new Uri("pack://application:,,," + path, UriKind.Absolute);
 
         public static ImageSource GetResourceImage(string path) => new BitmapImage(GetResource(path));
@@ -66,24 +61,6 @@ namespace ZalveLix
                 "mp4" or "avi" or "mkv" or "mov" or "flv" => "/Resource/Images/video_icon.png",
                 _ => "/Resource/Images/file_icon.png"
             };
-        }
-
-        public static T FindVisualChild<T>(DependencyObject parent) where T : DependencyObject
-        {
-            if (parent == null) return null;
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
-            {
-                var child = VisualTreeHelper.GetChild(parent, i);
-                if (child is T found) return found;
-                if (FindVisualChild<T>(child) is T inner) return inner;
-            }
-            return null;
-        }
-
-        /// <summary>The screen's scale (device pixels per WPF unit) where the visual is shown.</summary>
-        public static double GetScreenZoomFactor(Visual visual)
-        {
-            return PresentationSource.FromVisual(visual)?.CompositionTarget?.TransformToDevice.M11 ?? 1d;
         }
 
         /// <summary>Asks the maintenance server; while the service is down shows the notice, which closes the program.</summary>

@@ -1,9 +1,8 @@
-using System;
 using System.Windows.Threading;
 
 namespace ZalveLix
 {
-    /// <summary>UI-thread timers: a repeating one and a one-shot one.</summary>
+    /// <summary>界面线程定时器</summary>
     public static class VTimer
     {
         public static DispatcherTimer Timer(int ms, Action<DispatcherTimer> action)
@@ -16,14 +15,11 @@ namespace ZalveLix
 
         public static DispatcherTimer Timerout(int ms, Action<DispatcherTimer> action)
         {
-            var timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(ms) };
-            timer.Tick += (s, e) =>
+            return Timer(ms, t =>
             {
-                timer.Stop();
-                action(timer);
-            };
-            timer.Start();
-            return timer;
+                t.Stop();
+                action(t);
+            });
         }
     }
 }

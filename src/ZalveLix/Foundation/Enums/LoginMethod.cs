@@ -1,0 +1,12 @@
+namespace ZalveLix.Foundation.Enums
+{
+    /// <summary>How the user logged in.</summary>
+    public enum LoginMethod
+    {
+        Account,
+        Phone,
+        WeChart,
+        QQ,
+        Visitor
+    }
+}

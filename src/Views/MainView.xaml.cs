@@ -1,4 +1,3 @@
-using Hardcodet.Wpf.TaskbarNotification;
 using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Windows;
@@ -7,7 +6,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using ZalveLix.Common.Log;
 using ZalveLix.ViewModels;
 using ZalveLix.Views.CloudPhone;
 
@@ -30,7 +28,10 @@ public partial class MainView : Window
         this.Loaded += MainView_Loaded;
         this.KeyDown += MainView_KeyDown;
         this.KeyUp += MainView_KeyUp;
+    }
 
+    static MainView()
+    {
         Timeline.DesiredFrameRateProperty.OverrideMetadata(
             typeof(Timeline),
             new FrameworkPropertyMetadata { DefaultValue = 30 });
@@ -40,6 +41,7 @@ public partial class MainView : Window
     private void MainView_Loaded(object sender, RoutedEventArgs e)
     {
         var h = xMainFrame.ActualHeight;
+        VM.Loaded();
     }
 
     private void MainView_SizeChanged(object sender, SizeChangedEventArgs e)

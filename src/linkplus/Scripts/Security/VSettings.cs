@@ -9,6 +9,7 @@ class VSettings
 
     public bool RememberPassword { get; set; }
     public bool IHaveReadTheAgreementByDefault { get; set; }
+    public bool NoticePopupNotTips { get; set; }
 
     public static VSettings Get()
     {

@@ -1,0 +1,135 @@
+using System.Windows;
+using System.Windows.Controls;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using ZalveLix.Business;
+using ZalveLix.Common;
+using ZalveLix.Foundation;
+using ZalveLix.Models;
+using ZalveLix.Pages.CloudDisk;
+using ZalveLix.Pages.CustomerNotice;
+using ZalveLix.Pages.Main;
+using ZalveLix.Pages.User;
+using ZalveLix.ViewModels.Main;
+using ZalveLix.Views;
+using ZalveLix.Views.CloudPhone;
+using ZalveLix.Views.Main;
+using ZalveLix.Views.Notify;
+using ZalveLix.WindowViews;
+
+namespace ZalveLix.ViewModels
+{
+    /// <summary>The main window: its menu, the page in its frame, the renewal badge and logout.</summary>
+    public partial class MainViewModel : ViewModelBase
+    {
+        [ObservableProperty]
+        private string title = "ZalveLix";
+
+        [ObservableProperty]
+        private string userName;
+
+        [ObservableProperty]
+        private Visibility isRenewalTip = Visibility.Collapsed;
+
+        [ObservableProperty]
+        private int renewalCount;
+
+        Views.MainView Main => View as Views.MainView;
+
+        /// <summary>What the main frame shows now (the phone wall after login).</summary>
+        public object ContentView => Main?.xMainFrame.Content;
+
+        public async void Loaded()
+        {
+            UINav.TitleHost = Main.xNavTitle;
+            SetTitleName();
+            ToHome();
+            HttpFileTransfer.Current.Load(V.User.username);
+            await ShowNotices();
+            await ShowPromotions();
+        }
+
+        [RelayCommand]
+        public void ToHome() => UINav.Navigate(new MultiWinMonitorView(), "云手机");
+
+        [RelayCommand]
+        public void ToMessage() => UINav.Navigate(new AnnounceAndMessageView(), "消息中心");
+
+        [RelayCommand]
+        public void ToDisk() => UINav.Navigate(new DiskMain(), "云盘");
+
+        [RelayCommand]
+        public void ToUpload() => UINav.Navigate(new FileView(), "文件上传");
+
+        [RelayCommand]
+        public void ToWifi() => VDialogPage.ShowDialog(new Wifi_tongbu(), "WIFI同步", V.MainWindow);
+
+        [RelayCommand]
+        public void ToCustomerService() => VDialogPageView.ShowDialog(new CustomerDefault());
+
+        [RelayCommand]
+        public void ToOptions() => VDialogPageView.ShowDialog(new OptionsView(new OptionsViewModel()));
+
+        [RelayCommand]
+        public void MyInformation() => UINav.Navigate(new PersonalInfo(), "个人信息");
+
+        public void SetTitleName() => UserName = V.User?.phoneNumber ?? V.User?.username;
+
+        [RelayCommand]
+        public void ToChangePassword() => VDialogPage.ShowDialog(new ResetPasswordPage(), "修改密码");
+
+        [RelayCommand]
+        public void ToBindPhone() => VDialogPage.ShowDialog(new MessagePage(V.User?.phoneNumber, "更换", 0));
+
+        [RelayCommand]
+        public void ToBindEmail() => VDialogPage.ShowDialog(new MessagePage(V.User?.phoneNumber, "更换", 1));
+
+        [RelayCommand]
+        public void ToRealName() => VDialogPageView.ShowDialog(new RealNameView(new RealNameViewModel()));
+
+        [RelayCommand]
+        public void ToCancelAccount() => VDialogPage.ShowDialog(new UnUser(), "注销账号");
+
+        [RelayCommand]
+        public void Logout()
+        {
+            if (VMessageDialogViewModel.ShowDialog(V.MainWindow, "提示", "确定退出登录吗？", "退出") == true)
+                ForceLogout();
+        }
+
+        /// <summary>Ends the session: closes the stream windows and the main window, and brings back the login window.</summary>
+        public void ForceLogout()
+        {
+            if (!V.IsLogin) return;
+            V.IsLogin = false;
+            HttpFileTransfer.Current.Save(V.User?.username);
+            VWindow.CloseWindows<Views.VMediaChannelView>();
+            Main?.Close();
+            V.User = null;
+            Application.Current.Dispatcher.BeginInvoke(App.ShowLogin);
+        }
+
+        /// <summary>The notice pop-up after login, unless the user asked not to see it again.</summary>
+        async Task ShowNotices()
+        {
+            if (VSettings.Get().NoticePopupNotTips) return;
+            var notices = (await Http.GetAsync<ApiResult>(ApiUri.GetNoticePopUpPush, V.AuthorizationHeader))?.As<List<NoticePopupModel>>("data");
+            if (notices?.Count > 0)
+                VDialogPageView.ShowDialog(new NoticePopupView(new NoticePopupViewModel(notices)));
+        }
+
+        /// <summary>The member lottery and the floating promotion on the main window, and the pop-up ad.</summary>
+        async Task ShowPromotions()
+        {
+            var luckDraw = (await Http.GetAsync<ApiResult>(ApiUri.MemberLuckDrawInfo, V.AuthorizationHeader))?.As<MemberLuckDrawInfo>("data");
+            if (luckDraw?.activityStatus == 1)
+                VAdornerLayer.AddMainWindowLayer(nameof(MemberLuckDrawInfoView), new MemberLuckDrawInfoView(new MemberLuckDrawInfoViewModel(luckDraw)));
+            var floatAd = await VADService.GetAdInfoByAdPlace(AdPlacement._23, 1080, 960);
+            if (floatAd?.IsSuccess == true && floatAd.data.ValueKind == System.Text.Json.JsonValueKind.Array && floatAd.data.GetArrayLength() > 0)
+                VAdornerLayer.AddMainWindowLayer(nameof(FloatPopupView), new FloatPopupView(new FloatPopupViewModel(floatAd)));
+            var popupAd = await VADService.GetAdInfoByAdPlace(AdPlacement._2, 1080, 960);
+            if (popupAd?.IsSuccess == true && popupAd.data.ValueKind == System.Text.Json.JsonValueKind.Array && popupAd.data.GetArrayLength() > 0)
+                VAdornerLayer.AddMainContentBlankAdorner(nameof(PromotionPopup), new PromotionPopup(popupAd) { adPlacement = AdPlacement._2 }, 0.3);
+        }
+    }
+}

@@ -10,7 +10,7 @@ using ZalveLix.Foundation;
 using ZalveLix.Foundation.Enums;
 using ZalveLix.Models;
 using ZalveLix.Views;
-using ZalveLix.Views.PageViews;
+using ZalveLix.Views.CloudPhone;
 using ZalveLix.WindowViews;
 using Button = System.Windows.Controls.Button;
 using CheckBox = System.Windows.Controls.CheckBox;

@@ -5,8 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using ZalveLix.Foundation.Extensions;
-using ZalveLix.Views.Admin;
-using static ZalveLix.Views.Admin.OrderDeviceChange;
 
 namespace ZalveLix.Controls
 {

@@ -73,7 +73,7 @@ namespace ZalveLix.Pages.Coupon {
 
 
         public string DayContent {
-            get => "2";
+            get => (string)GetValue(DayContent_);
             set => SetValue(DayContent_, value);
         }
 

@@ -311,7 +311,7 @@ namespace ZalveLix.Pages.Main
 
         private void btnBack_Click(object sender, RoutedEventArgs e)
         {
-            BuyViewModel.ToPage = BuyType;
+            BuyViewModel.ToPage = BuyType == 1 ? 1 : 0;
             V.MainWindow.VM.ToBuy();
         }
 

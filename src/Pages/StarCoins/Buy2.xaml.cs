@@ -124,8 +124,8 @@ namespace ZalveLix.Pages.StarCoins
                     if (x.id != 0)
                     {
                         return x.couponType == (int)CouponType.CouponTypeZK
-                                    ? (1 - x.couponValue.ToDecimal() / 10) * price
-                                    : x.deductionPrice.ToDecimal();
+                                    ? (1 - x.deductionPrice.ToDecimal() / 10) * price
+                                    : x.couponValue.ToDecimal();
                     }
                     else
                     {

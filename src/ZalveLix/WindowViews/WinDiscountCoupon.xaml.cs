@@ -1,4 +1,3 @@
-using EasyClick.WPF.UserControls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -139,7 +138,7 @@ namespace ZalveLix.WindowViews
 			this.Close();
 			DiscountCouponItem user = (DiscountCouponItem)(sender as System.Windows.Controls.Button).DataContext;
             //mProduct
-            if (user.productId==1 || user.productId == 10 || user.productId == 20 || user.productId == 20)
+            if (user.productId==1 || user.productId == 10 || user.productId == 20 || user.productId == 30 || user.productId == 40 || user.productId == 50 || user.productId == 60)
             {
                 V.MainWindow.VM.ToBuy();
             }

@@ -118,7 +118,6 @@ public partial class OrderPayViewModel : ViewModelBase
             Bitmap qrCodeImage = qrCode1.GetGraphic(20);
             QrCode = ConvertQRCodeBitmapToBitmapImage(qrCodeImage);
             QrCodeLoadingVisibility = Visibility.Collapsed;
-            OrderResult();
         }
         else
         {
@@ -133,7 +132,6 @@ public partial class OrderPayViewModel : ViewModelBase
             {
                 QrCode = BytesToBitmapImage(result.As());
                 QrCodeLoadingVisibility = Visibility.Collapsed;
-                OrderResult();
             }
             else
             {
@@ -157,6 +155,7 @@ public partial class OrderPayViewModel : ViewModelBase
                 var rst = result.As();
                 Close();
                 VToastViewModel.Show(Owner ?? V.MainWindow, rst?.payResult == 1 ? "支付成功" : "支付失败");
+                break;
             }
         }
     }

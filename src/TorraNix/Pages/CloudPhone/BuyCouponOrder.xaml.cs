@@ -8,6 +8,7 @@ using ZalveLix.Business;
 using ZalveLix.Common;
 using ZalveLix.Controls;
 using ZalveLix.Models;
+using ZalveLix.Models.VCodes;
 using ZalveLix.WindowViews;
 
 namespace ZalveLix.Pages.CloudPhone

@@ -107,6 +107,7 @@ public partial class BuyBatchViewModel : ViewModelBase
 		isLoaded = true;
 		PaymentMode.PayModeChange = delegate
 		{
+			SetPayMoney();
 		};
 		try
 		{
@@ -406,7 +407,7 @@ public partial class BuyBatchViewModel : ViewModelBase
 
 	public void NumberDown()
 	{
-		if (!int.TryParse(NumberText, out var v) && v == 9999)
+		if (!int.TryParse(NumberText, out var v) || v == 9999)
 		{
 			return;
 		}

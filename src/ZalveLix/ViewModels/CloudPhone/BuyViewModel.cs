@@ -1,4 +1,8 @@
+using System.Windows;
+using System.Windows.Controls;
 using CommunityToolkit.Mvvm.ComponentModel;
+using Serilog;
+using ZalveLix.Business;
 using ZalveLix.Pages.CloudPhone;
 using ZalveLix.Views.CloudPhone;
 

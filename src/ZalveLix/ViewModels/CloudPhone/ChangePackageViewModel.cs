@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
+using ZalveLix.Models;
 
 namespace ZalveLix.ViewModels.CloudPhone;
 

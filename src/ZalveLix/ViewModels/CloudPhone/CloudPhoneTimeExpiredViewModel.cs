@@ -1,3 +1,9 @@
+using System.Windows;
+using CommunityToolkit.Mvvm.Input;
+using ZalveLix.Business;
+using ZalveLix.Models;
+using ZalveLix.Views;
+
 namespace ZalveLix.ViewModels.CloudPhone;
 
 public class CloudPhoneTimeExpiredViewModel : ViewModelBase

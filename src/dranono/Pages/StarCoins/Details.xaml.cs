@@ -7,7 +7,7 @@ using System.Windows.Input;
 using ZalveLix;
 using ZalveLix.Common;
 using ZalveLix.Foundation;
-using ZalveLix.Foundation.Extensions.StringExtension;
+using static ZalveLix.Foundation.Extensions.StringExtension;
 using ZalveLix.Models;
 
 namespace ZalveLix.Pages.StarCoins

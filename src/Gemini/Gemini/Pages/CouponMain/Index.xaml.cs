@@ -80,31 +80,8 @@ namespace ZalveLix.Pages.Coupon
                                 item.spyouhui.Visibility = Visibility.Visible;
                                 item.spzhekou.Visibility = Visibility.Collapsed;
                             }
-                            item.OnGoUse += (object? s, EventArgs ee) =>
-                            {
-                                DateTime dt = V.ServerTime;
-                                if (DateTime.Parse(item.expirationTime.Replace("有效期至 ", "")) < dt)
-                                {
-                                    VDialogBox.Show("您选择的优惠券已过期", "系统消息", MessageBoxButton.OK);
-                                    return;
-                                }
-                                if (item.couponProductDTOList.Count > 0)
-                                {
-                                    string prod = item.couponProductDTOList.Exists(x => x.products == 20) ? "20" : item.couponProductDTOList[0].products.ToString();
-                                    if (prod == "40" || prod == "30" || prod == "20" || prod == "10" || prod == "50" || prod == "60")
-                                    {
-                                        V.MainWindow.VM.ToBuy();
-                                    }
-                                    else if (prod == "2")
-                                    {
-                                        UINav.Navigate(new BuyDisk(), new List<Run> { UINav.RunText("云盘", new DiskMain()), UINav.RunText("云盘扩容") });
-                                    }
-                                    else if (prod == "4")
-                                    {
-                                        UINav.Navigate(new ZalveLix.Pages.StarCoins.Buy2(), new List<Run> { UINav.RunText("星币记录", () => { return; }), UINav.RunText("购买星币") });
-                                    }
-                                }
-                            };
+                            item.OnGoUse -= Coupon_OnGoUse;
+                            item.OnGoUse += Coupon_OnGoUse;
                             wp.Children.Add(item);
                         }
                     }
@@ -196,6 +173,36 @@ namespace ZalveLix.Pages.Coupon
             catch (Exception ex) when (ex is LogoutException)
             {
                 throw ex;
+            }
+        }
+
+        /// <summary>
+        /// 立即使用：按适用产品跳转
+        /// </summary>
+        private void Coupon_OnGoUse(object? s, EventArgs ee)
+        {
+            var item = (CouponTemplet)s;
+            DateTime dt = V.ServerTime;
+            if (DateTime.Parse(item.expirationTime.Replace("有效期至 ", "")) < dt)
+            {
+                VDialogBox.Show("您选择的优惠券已过期", "系统消息", MessageBoxButton.OK);
+                return;
+            }
+            if (item.couponProductDTOList?.Count > 0)
+            {
+                string prod = item.couponProductDTOList.Exists(x => x.products == 20) ? "20" : item.couponProductDTOList[0].products.ToString();
+                if (prod == "40" || prod == "30" || prod == "20" || prod == "10" || prod == "50" || prod == "60")
+                {
+                    V.MainWindow.VM.ToBuy();
+                }
+                else if (prod == "2")
+                {
+                    UINav.Navigate(new BuyDisk(), new List<Run> { UINav.RunText("云盘", new DiskMain()), UINav.RunText("云盘扩容") });
+                }
+                else if (prod == "4")
+                {
+                    UINav.Navigate(new ZalveLix.Pages.StarCoins.Buy2(), new List<Run> { UINav.RunText("星币记录", () => { return; }), UINav.RunText("购买星币") });
+                }
             }
         }
 

@@ -162,13 +162,13 @@ public partial class DeviceChangeViewModel : ViewModelBase
             item.Visible = reciveAndroidVersion.Any(x => item.Version == x.androidVersion) ? Visibility.Visible : Visibility.Collapsed;
         }
         var target = AndroidVersionList.FirstOrDefault(x => x.Version == model.Info.androidVersion);
+        selectMeal = null;
         // 内部会执行 【套餐列表】选择第一个
         if (target != null)
         {
             target.IsChecked = true;
             AndroidVersionSelected(target);
         }
-        selectMeal = null;
     }
 
     /// <summary>

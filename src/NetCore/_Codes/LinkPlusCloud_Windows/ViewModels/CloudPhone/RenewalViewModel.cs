@@ -2,15 +2,12 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Documents;
 using CommunityToolkit.Mvvm.ComponentModel;
 using ZalveLix.Business;
 using ZalveLix.Common;
-using ZalveLix.Defines;
-using ZalveLix.Enums;
 using ZalveLix.Foundation;
 using ZalveLix.Models;
-using ZalveLix.OCX;
-using ZalveLix.Shared.Controls;
 using ZalveLix.WindowViews;
 
 namespace ZalveLix.ViewModels.CloudPhone

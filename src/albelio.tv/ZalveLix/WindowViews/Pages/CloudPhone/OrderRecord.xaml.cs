@@ -90,7 +90,7 @@ public partial class OrderRecord : UserControl
             DataEx<dynamic> list = (await VLogic.QryDegreeOrder(buyType, finishPay, pageNum, pageSize)).As();
 
             spOrderDefault.Visibility = Visibility.Hidden;
-            if (list.pages == 0)
+            if (list == null || list.pages == 0)
             {
                 spOrderDefault.Visibility = Visibility.Visible;
             }
@@ -170,7 +170,7 @@ public partial class OrderRecord : UserControl
                     }
                 }
             }
-            if (!list.hasNextPage)
+            if (list != null && !list.hasNextPage)
             {
                 this.pageNum = list.pageNum;
             }
@@ -194,7 +194,7 @@ public partial class OrderRecord : UserControl
     OrderDeviceChangeItem DataInputDeviceChange(OrderModel order)
     {
         var amountPrice = order.amountPrice;
-        var totalAmount = order.amountPrice;
+        var totalAmount = order.totalAmount;
         var title = $"{V.MealIconName[order.upgradeMealType]}云手机 套餐升级";
         var title1 = $"{V.MealIconName[order.upgradeMealType]}云手机";
         var c = new OrderDeviceChangeItem
@@ -656,9 +656,9 @@ public partial class OrderRecord : UserControl
         s.PayAway = GetPayAway(order.payType.ToString().Trim());
         s.PayType = GetPayType(order.finishPay.ToString());
         s.BuyType = GetBuyType(order.buyType.ToString(), order.payType.ToString());
-        s.PayTime = order.finishTime.Replace("-", "/");
+        s.PayTime = order.finishTime?.Replace("-", "/");
         s.Ctime = order.ctime.ToString().Replace("-", "/");
-        s.ExceptTime = order.exceptTime.ToString().Replace("-", "/");
+        s.ExceptTime = order.exceptTime?.ToString().Replace("-", "/");
         s.GiveStarNum = order.giveStarNum == 0 ? "无" : order.giveStarNum + "星币";
         s.Quantity = string.IsNullOrWhiteSpace(order.quantity) ? "" : order.quantity + "台";
         s.amountPrice = order.amountPrice ?? "";

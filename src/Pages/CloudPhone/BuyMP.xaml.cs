@@ -17,7 +17,6 @@ using ZalveLix.ViewModels;
 using ZalveLix.WindowViews;
 using ZalveLix.ViewModels.CloudPhone;
 using ZalveLix.Foundation;
-using ZalveLix.EventArguments;
 using ZalveLix.Models;
 using ZalveLix.Business;
 using System.IO;

@@ -14,7 +14,6 @@ using ZalveLix.Common;
 using ZalveLix.Foundation;
 using ZalveLix.Foundation.Enums;
 using ZalveLix.Foundation.Extensions;
-using ZalveLix.Foundation.Schemas;
 using ZalveLix.Models;
 using ZalveLix.ViewModels;
 using ZalveLix.ViewModels.CloudPhone;

@@ -11,7 +11,6 @@ using ZalveLix.Common;
 using ZalveLix.Controls;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.Models;
-using ZalveLix.SkinPark;
 using ZalveLix.WindowViews;
 
 namespace ZalveLix.Pages.StarCoins

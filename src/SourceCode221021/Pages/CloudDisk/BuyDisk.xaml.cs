@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using ZalveLix.Business;
 using ZalveLix.Common;
-using ZalveLix.Common.CommonEnum;
 using ZalveLix.Controls;
 using ZalveLix.Foundation;
 using ZalveLix.Foundation.Extensions;

@@ -5,17 +5,13 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
 using ZalveLix.Foundation.Extensions;
-using ZalveLix.Managers;
 using ZalveLix.Models;
 using ZalveLix.ViewModels.CloudPhone;
 using ZalveLix.Business;
 using static ZalveLix.Business.VLogic;
-using GongSolutions.Wpf.DragDrop.Utilities;
-using ZalveLix.Output.NetServices;
 using System.Text.Json.Nodes;
 using ZalveLix.WindowViews;
 using Newtonsoft.Json;
-using ZalveLix.Infrastructure;
 using Serilog;
 
 namespace ZalveLix.ViewModels.Main

@@ -16,9 +16,6 @@ using ZalveLix.Foundation.Extensions;
 using ZalveLix.Models;
 using ZalveLix.Views;
 using ZalveLix.Views.Main;
-using ZalveLix.Views.PagesMain;
-using ZalveLix.Views.WindowOpen;
-using ZalveLix.ViewsMain;
 using ZalveLix.WindowViews;
 
 namespace ZalveLix.Pages.CloudPhone

@@ -11,7 +11,6 @@ using ZalveLix.Foundation.Extensions;
 using ZalveLix.Models;
 using ZalveLix.Models.VCodes;
 using ZalveLix.Pages.StarCoins;
-using ZalveLix.Storage;
 using ZalveLix.WindowViews;
 
 namespace ZalveLix.Pages.Vas

@@ -13,7 +13,6 @@ using System.Windows.Threading;
 using ZalveLix.Business;
 using ZalveLix.Common;
 using ZalveLix.Controls;
-using ZalveLix.FontControl;
 using ZalveLix.Foundation;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.Models;

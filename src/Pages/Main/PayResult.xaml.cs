@@ -14,7 +14,6 @@ using ZalveLix.Common;
 using ZalveLix.Foundation;
 using ZalveLix.Foundation.Enums;
 using ZalveLix.Foundation.Extensions;
-using ZalveLix.Foundation.Schemas;
 using ZalveLix.Models;
 using ZalveLix.ViewModels;
 using ZalveLix.ViewModels.CloudPhone;
@@ -311,7 +310,7 @@ namespace ZalveLix.Pages.Main
 
         private void btnBack_Click(object sender, RoutedEventArgs e)
         {
-            BuyViewModel.ToPage = BuyType;
+            BuyViewModel.ToPage = BuyType == 1 ? 1 : 0;
             V.MainWindow.VM.ToBuy();
         }
 

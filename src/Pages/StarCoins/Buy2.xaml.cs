@@ -11,7 +11,6 @@ using ZalveLix.Common;
 using ZalveLix.Controls;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.Models;
-using ZalveLix.SkinPark;
 using ZalveLix.WindowViews;
 
 namespace ZalveLix.Pages.StarCoins
@@ -124,8 +123,8 @@ namespace ZalveLix.Pages.StarCoins
                     if (x.id != 0)
                     {
                         return x.couponType == (int)CouponType.CouponTypeZK
-                                    ? (1 - x.couponValue.ToDecimal() / 10) * price
-                                    : x.deductionPrice.ToDecimal();
+                                    ? (1 - x.deductionPrice.ToDecimal() / 10) * price
+                                    : x.couponValue.ToDecimal();
                     }
                     else
                     {

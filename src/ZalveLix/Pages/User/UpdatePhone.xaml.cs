@@ -6,6 +6,7 @@ using System.Windows.Media;
 using ZalveLix.Foundation.Enums;
 using ZalveLix.Foundation.Extensions;
 using System.Text.RegularExpressions;
+using ZalveLix.Models;
 using ZalveLix.WindowViews;
 
 namespace ZalveLix.Pages.User

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using FFmpeg.AutoGen;
 using Flurl.Http;
-using Hardcodet.Wpf.TaskbarNotification;
 using Microsoft.Web.WebView2.Core;
 using NAudio.Wave;
 using Newtonsoft.Json;

@@ -3,7 +3,7 @@ namespace ZalveLix.Models
     /// <summary>The payment options of a device change.</summary>
     public class DeviceChangeOrderModel
     {
-        public List<int> paySupportType { get; set; }
+        public List<string> paySupportType { get; set; }
 
         public int currentCount { get; set; }
     }

@@ -1,44 +1,111 @@
 namespace ZalveLix.Models
 {
-    /// <summary>An order as created or listed by the server.</summary>
+    /// <summary>An order as created by the server, or one row of the order history (its per-kind VO).</summary>
     public class OrderModel
     {
-        public long orderId { get; set; }
+        public long id { get; set; }
+
+        public string orderId { get; set; }
+
+        public string orderNum { get; set; }
 
         public string myOrderNum { get; set; }
 
-        public int payType { get; set; }
+        /// <summary>0 余额, 1 支付宝, 2 微信, 3 银联, 4 星币, 5 激活码 (some rows send the name)</summary>
+        public string payType { get; set; }
 
-        public int buyType { get; set; }
+        /// <summary>1 跳转支付宝, 2 扫码支付</summary>
+        public int aliClientPayType { get; set; }
 
+        /// <summary>0 充值, 1 购买, 2 续费, 80 套餐升级 (disk rows send the name)</summary>
+        public string buyType { get; set; }
+
+        /// <summary>0 未完成, 1 成功, 2 支付中, 3 失败, 4 已失效</summary>
         public int finishPay { get; set; }
+
+        public int renewalType { get; set; }
 
         public string amountPrice { get; set; }
 
         public string totalAmount { get; set; }
 
-        public string closeTime { get; set; }
+        public string totalPrice { get; set; }
 
-        public string systemTime { get; set; }
+        public string totalPriceValue { get; set; }
+
+        public string totalStarCoin { get; set; }
+
+        public string starCoin { get; set; }
+
+        public int giveStarNum { get; set; }
+
+        public string quantity { get; set; }
+
+        /// <summary>Seconds since 1970, as systemTime.</summary>
+        public long closeTime { get; set; }
+
+        public long? systemTime { get; set; }
+
+        public string createTime { get; set; }
+
+        public string ctime { get; set; }
 
         public string finishTime { get; set; }
 
         public string exceptTime { get; set; }
 
-        public string ctime { get; set; }
+        public string expireTime { get; set; }
 
-        public int couponType { get; set; }
+        public string termOfValidity { get; set; }
+
+        public string validTime { get; set; }
+
+        public string description { get; set; }
+
+        public string mealDescription { get; set; }
 
         public string buyVipType { get; set; }
 
         public string upgradeMealType { get; set; }
 
-        public int renewalType { get; set; }
+        public string androidVersion { get; set; }
 
-        public string mealName { get; set; }
+        public string activationCode { get; set; }
 
-        public string diskName { get; set; }
+        public string preferentialContent { get; set; }
 
-        public int count { get; set; }
+        /// <summary>2 折扣券 on phone rows, 4 折扣券 on the others</summary>
+        public int couponType { get; set; }
+
+        public string couponValue { get; set; }
+
+        public string couponRemark { get; set; }
+
+        public string renewRbdDay { get; set; }
+
+        public string renewRbdMoney { get; set; }
+
+        public string cloudSize { get; set; }
+
+        public string bSize { get; set; }
+
+        public string singleStar { get; set; }
+
+        public string singleMoney { get; set; }
+
+        /// <summary>1 按天, 2 按次</summary>
+        public string chargeType { get; set; }
+
+        public string chargeDay { get; set; }
+
+        public string chargeTimes { get; set; }
+
+        public string addedServiceName { get; set; }
+
+        public string finishPayString { get; set; }
+
+        public string payTypeStr { get; set; }
+
+        public string couponTypeString { get; set; }
     }
 }

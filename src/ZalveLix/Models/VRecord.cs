@@ -31,15 +31,15 @@ namespace ZalveLix.Models
 
         public string myOrderNum { get; set; }
 
-        public int payType { get; set; }
+        public string payType { get; set; }
 
-        public string closeTime { get; set; }
+        public long closeTime { get; set; }
 
-        public string SystemTime { get; set; }
+        public long SystemTime { get; set; }
 
         public string couponRemark { get; set; }
 
-        public int finishPay { get; set; }
+        public string finishPay { get; set; }
 
         public string buyTime { get; set; }
 

@@ -47,8 +47,8 @@ namespace ZalveLix.Business
             (await Post<List<ChangePackageModel>>(ApiUri.GetChangePackageListClient, new { userCardIds }))?.As();
 
         /// <summary>Replaces or upgrades phones: 2300 means an order must be paid first, 0 that it is done.</summary>
-        public static Task<ApiResult> SelectReplaceCloud(List<long> userCardIds, int mealId, int isSyncData, int reasonForReplacement) =>
-            Post(ApiUri.SelectReplaceCloud, new { userCardIds, mealId, isSyncData, reasonForReplacement });
+        public static Task<ApiResult<DeviceChangeOrderModel>> SelectReplaceCloud(List<long> userCardIds, int mealId, int isSyncData, int reasonForReplacement) =>
+            Post<DeviceChangeOrderModel>(ApiUri.SelectReplaceCloud, new { userCardIds, mealId, isSyncData, reasonForReplacement });
 
         public static Task<ApiResult<Coupons>> GetCouponList(int productType) => Get<Coupons>(Query(ApiUri.getUserCouponSort, ("productType", productType)));
 

@@ -39,6 +39,8 @@ namespace ZalveLix.Common
             return run;
         }
 
+        public static Run RunText(string text, Action action) => RunText(text, (object)action);
+
         public static void Navigate(object page, string title)
         {
             Navigate(page, new List<Run> { RunText(title) });

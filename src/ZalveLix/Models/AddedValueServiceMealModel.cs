@@ -10,5 +10,9 @@ namespace ZalveLix.Models
         public string price { get; set; }
 
         public int count { get; set; }
+
+        public string actualPrice { get; set; }
+
+        public string rangeType { get; set; }
     }
 }

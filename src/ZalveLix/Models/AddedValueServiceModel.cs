@@ -5,10 +5,14 @@ namespace ZalveLix.Models
     {
         public string code { get; set; }
 
-        public int chargeType { get; set; }
+        public string chargeType { get; set; }
 
-        public int dayCount { get; set; }
+        public string dayCount { get; set; }
 
-        public int count { get; set; }
+        public string count { get; set; }
+
+        public string id { get; set; }
+
+        public string name { get; set; }
     }
 }

@@ -9,7 +9,7 @@ namespace ZalveLix.Models
 
         public string subUser { get; set; }
 
-        public string authority { get; set; }
+        public int authority { get; set; }
 
         public int authStatus { get; set; }
 

@@ -1,7 +1,9 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
 namespace ZalveLix.Models
 {
     /// <summary>The meals a phone can change to.</summary>
-    public class ChangePackageModel
+    public partial class ChangePackageModel
     {
         public long userCardId { get; set; }
 
@@ -12,7 +14,7 @@ namespace ZalveLix.Models
         public List<MealUpgradeProductVO> mealUpgradeProductVOList { get; set; }
 
         /// <summary>A target meal of a change.</summary>
-        public class MealUpgradeProductVO
+        public partial class MealUpgradeProductVO : ObservableObject
         {
             public int id { get; set; }
 
@@ -22,7 +24,17 @@ namespace ZalveLix.Models
 
             public int sort { get; set; }
 
-            public bool IsSelected { get; set; }
+            [ObservableProperty]
+            private bool isSelected;
+
+            [ObservableProperty]
+            private bool isDisable;
+
+            public string androidVersion { get; set; }
+
+            public string phoneType { get; set; }
+
+            public int upgradeChangeMode { get; set; }
         }
     }
 

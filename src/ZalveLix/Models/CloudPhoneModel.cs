@@ -25,7 +25,7 @@ namespace ZalveLix.Models
 
         public string authPhone { get; set; }
 
-        public int phoneAuthStatus { get; set; }
+        public string phoneAuthStatus { get; set; }
 
         public int groupId { get; set; }
 
@@ -51,7 +51,7 @@ namespace ZalveLix.Models
 
         public string curVersionName { get; set; }
 
-        public int freeTrial { get; set; }
+        public string freeTrial { get; set; }
 
         public int sourceType { get; set; }
 

@@ -15,7 +15,7 @@ namespace ZalveLix.Models
 
         public string useThreshold { get; set; }
 
-        public string maxValue { get; set; }
+        public decimal maxValue { get; set; }
 
         public string products { get; set; }
 
@@ -29,6 +29,16 @@ namespace ZalveLix.Models
 
         public int useStatus { get; set; }
 
-        public bool batchBuy { get; set; }
+        public int batchBuy { get; set; }
+
+        public string DisplayName { get; set; }
+
+        public string discount { get; set; }
+
+        public string validatyType { get; set; }
+
+        public int validDays { get; set; }
+
+        public string validEndTime { get; set; }
     }
 }

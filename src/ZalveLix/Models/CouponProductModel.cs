@@ -6,5 +6,7 @@ namespace ZalveLix.Models
         public string mealId { get; set; }
 
         public string productName { get; set; }
+
+        public int products { get; set; }
     }
 }

@@ -16,5 +16,17 @@ namespace ZalveLix.Models
         public string termOfValidity { get; set; }
 
         public string describe { get; set; }
+
+        public int cloudSize { get; set; }
+
+        public string cloudCompany { get; set; }
+
+        public string totalPrice { get; set; }
+
+        public int totalStar { get; set; }
+
+        public int cloudTime { get; set; }
+
+        public string cloudTimeType { get; set; }
     }
 }

@@ -1,7 +1,9 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
 namespace ZalveLix.Models
 {
     /// <summary>A quantity tier of a batch purchase.</summary>
-    public class MealBatchPurchaseModel
+    public partial class MealBatchPurchaseModel : ObservableObject
     {
         public int id { get; set; }
 
@@ -9,10 +11,11 @@ namespace ZalveLix.Models
 
         public int endInterval { get; set; }
 
-        public string intervalPrice { get; set; }
+        public decimal intervalPrice { get; set; }
 
         public int Count { get; set; }
 
-        public bool Selected { get; set; }
+        [ObservableProperty]
+        private bool selected;
     }
 }

@@ -1,7 +1,10 @@
+using System.Collections.ObjectModel;
+using CommunityToolkit.Mvvm.ComponentModel;
+
 namespace ZalveLix.Models
 {
     /// <summary>The meals of a phone type, with the services shown beside them.</summary>
-    public class MealModel
+    public partial class MealModel
     {
         public List<MealInfo> list { get; set; }
 
@@ -10,15 +13,16 @@ namespace ZalveLix.Models
         public List<MealAddedService> menuAddedService { get; set; }
 
         /// <summary>One meal: prices, stock and quantity tiers.</summary>
-        public class MealInfo
+        public partial class MealInfo : ObservableObject
         {
             public int id { get; set; }
 
             public string mealName { get; set; }
 
-            public string actualPrice { get; set; }
+            public decimal actualPrice { get; set; }
 
-            public string BatchActualPrice { get; set; }
+            [ObservableProperty]
+            private decimal batchActualPrice;
 
             public string originalPrice { get; set; }
 
@@ -30,11 +34,11 @@ namespace ZalveLix.Models
 
             public int starNum { get; set; }
 
-            public bool support { get; set; }
+            public int support { get; set; }
 
-            public List<int> paySupportTypeList { get; set; }
+            public string paySupportTypeList { get; set; }
 
-            public List<MealBatchPurchaseModel> batchPurchaseList { get; set; }
+            public ObservableCollection<MealBatchPurchaseModel> batchPurchaseList { get; set; }
 
             public bool IsSelected { get; set; }
         }

@@ -10,5 +10,7 @@ namespace ZalveLix.Models
         public string fileId { get; set; }
 
         public bool IsSelected { get; set; }
+
+        public string[] androidVersion { get; set; }
     }
 }

@@ -7,6 +7,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using ZalveLix.Business;
 using ZalveLix.Common;
 using ZalveLix.Foundation;
+using ZalveLix.Foundation.Extensions;
 using ZalveLix.Models;
 using ZalveLix.WindowViews;
 
@@ -195,7 +196,7 @@ namespace ZalveLix.ViewModels.CloudPhone
             }
 
             var phones = where.ToList();
-            PhoneList = phones.AddRange();
+            PhoneList = phones.ToObservableCollection();
             PhoneGroupList.Clear();
             foreach (var group in phoneGroupModels)
             {

@@ -4,6 +4,7 @@ using Serilog;
 using ZalveLix.Common;
 using ZalveLix.Foundation;
 using ZalveLix.Views;
+using ZalveLix.WindowViews;
 
 namespace ZalveLix
 {
@@ -14,7 +15,15 @@ namespace ZalveLix
         {
             base.OnStartup(e);
             Log.Logger = new LoggerConfiguration().WriteTo.CircularFile(Path.Combine(V.AppDataDir, "logs", "ZalveLix.log")).CreateLogger();
-            DispatcherUnhandledException += (s, args) => Log.Error(args.Exception, "Unhandled");
+            DispatcherUnhandledException += (s, args) =>
+            {
+                Log.Error(args.Exception, "Unhandled");
+                if (args.Exception is LogoutException logout)
+                {
+                    ShowLogoutException(logout);
+                    args.Handled = true;
+                }
+            };
             ShutdownMode = ShutdownMode.OnExplicitShutdown;
             VMediaLoader.LoadMedia();
             ShowLogin();
@@ -36,6 +45,14 @@ namespace ZalveLix
                 if (V.IsLogin) Current.Shutdown();
             };
             V.MainWindow.Show();
+        }
+
+        /// <summary>The session has ended on the server: says so and goes back to the login window.</summary>
+        public void ShowLogoutException(LogoutException ex)
+        {
+            if (!V.IsLogin) return;
+            VDialogBox.Show(ex.Message, "提示", MessageBoxButton.OK);
+            V.MainWindow?.VM.ForceLogout();
         }
 
         protected override void OnExit(ExitEventArgs e)

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using ZalveLix.Business;
@@ -7,9 +8,13 @@ using ZalveLix.Common;
 using ZalveLix.Foundation;
 using ZalveLix.Models;
 using ZalveLix.Pages.CloudDisk;
+using ZalveLix.Pages.CloudPhone;
 using ZalveLix.Pages.CustomerNotice;
 using ZalveLix.Pages.Main;
+using ZalveLix.Pages.StarCoins;
+using ZalveLix.Pages.Vas;
 using ZalveLix.Pages.User;
+using ZalveLix.ViewModels.CloudPhone;
 using ZalveLix.ViewModels.Main;
 using ZalveLix.Views;
 using ZalveLix.Views.CloudPhone;
@@ -45,12 +50,63 @@ namespace ZalveLix.ViewModels
             SetTitleName();
             ToHome();
             HttpFileTransfer.Current.Load(V.User.username);
+            if (V.User.couponList?.Count > 0)
+                new winDiscountCoupon { Owner = V.MainWindow }.Show();
             await ShowNotices();
             await ShowPromotions();
         }
 
         [RelayCommand]
         public void ToHome() => UINav.Navigate(new MultiWinMonitorView(), "云手机");
+
+        /// <summary>The purchase hub; BuyViewModel.ToPage picks its tab (0 buy, 1 renew, 6 batch, else orders).</summary>
+        [RelayCommand]
+        public void ToBuy() => UINav.Navigate(new BuyView(new BuyViewModel()), "购买");
+
+        [RelayCommand]
+        public void ToRenewal()
+        {
+            BuyViewModel.ToPage = 1;
+            ToBuy();
+        }
+
+        [RelayCommand]
+        public void ToBuyBatch()
+        {
+            BuyViewModel.ToPage = 6;
+            ToBuy();
+        }
+
+        [RelayCommand]
+        public void ToOrder()
+        {
+            BuyViewModel.ToPage = 2;
+            ToBuy();
+        }
+
+        [RelayCommand]
+        public void ToDeviceAuth() => UINav.Navigate(new AuthView(new AuthViewModel()), "云手机授权");
+
+        public void ToAuthDetails(long id, int authType) => UINav.Navigate(new AuthDetails { AuthDetailID = id, AuthType = authType },
+            new List<Run> { UINav.RunText("云手机授权", () => ToDeviceAuth()), UINav.RunText("授权详情") });
+
+        [RelayCommand]
+        public void ToCoupon() => UINav.Navigate(new Pages.Coupon.Index(), "优惠券");
+
+        [RelayCommand]
+        public void ToActivationCode() => UINav.Navigate(new ActiveCode(), "激活码");
+
+        [RelayCommand]
+        public void ToActivationCodeBatch() => UINav.Navigate(new ActivationCodeView(new ActivationCodeViewModel()), "批量激活");
+
+        [RelayCommand]
+        public void ToStarCoins() => UINav.Navigate(new SSrecord(), "星币");
+
+        [RelayCommand]
+        public void ToVas() => UINav.Navigate(new VasIndex(), "增值服务");
+
+        [RelayCommand]
+        public void ToOfflineRecords() => UINav.Navigate(new CloudPhoneTimeRecordView(new CloudPhoneTimeRecordViewModel()), "下机记录");
 
         [RelayCommand]
         public void ToMessage() => UINav.Navigate(new AnnounceAndMessageView(), "消息中心");

@@ -12,7 +12,7 @@ namespace ZalveLix
         public static readonly DependencyProperty TagProperty =
             DependencyProperty.RegisterAttached("Tag", typeof(object), typeof(UI), new PropertyMetadata(null));
 
-        public static object GetTag(DependencyObject obj) => obj?.GetValue(TagProperty);
+        public static object GetTag(this DependencyObject obj) => obj?.GetValue(TagProperty);
 
         public static void SetTag(DependencyObject obj, object value) => obj.SetValue(TagProperty, value);
 

@@ -55,7 +55,7 @@ namespace ZalveLix
         public static string TencentCosPath(string fileName) => $"{User?.username}/{DateTime.Now:yyyyMMdd}/{Guid.NewGuid():N}{Path.GetExtension(fileName)}";
 
         /// <summary>The password encrypted with the server's RSA public key (PKCS#1), in base64.</summary>
-        public static async Task<string> GetRsaPassword(string password)
+        public static async Task<string> GetRsaPassword(this string password)
         {
             var key = (await Http.GetAsync<ApiResult>(ApiUri.RSAPublic))?.As<string>("data");
             if (string.IsNullOrWhiteSpace(key)) return null;

@@ -5,7 +5,7 @@ namespace ZalveLix
     /// <summary>界面线程定时器</summary>
     public static class VTimer
     {
-        public static DispatcherTimer Timer(int ms, Action<DispatcherTimer> action)
+        public static DispatcherTimer Timer(double ms, Action<DispatcherTimer> action)
         {
             var timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(ms) };
             timer.Tick += (s, e) => action(timer);

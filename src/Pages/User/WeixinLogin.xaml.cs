@@ -271,7 +271,7 @@ namespace ZalveLix.Pages.User
                                                 {
                                                     Dispatcher.Invoke(() =>
                                                     {
-                                                        VToastBox.Show(this, WxRes.msg, 60, 170, 2000, WxRes.State("错误", "失败") ? VToastState.Warning : VToastState.Infomation);
+                                                        VToastBox.Show(this, WxRes.msg, 60, 170, 2000, WxRes.State("错误", "失败") ? VToastState.Warning : VToastState.None);
                                                     });
                                                     if (jiantingQQ)
                                                     {

@@ -5,7 +5,7 @@ namespace ZalveLix.Models
     {
         public string surfaceName { get; set; }
 
-        public int sex { get; set; }
+        public string sex { get; set; }
 
         public string workAddr { get; set; }
 

@@ -183,7 +183,7 @@ namespace ZalveLix.Pages.User
 
                 if (!(api?.IsSuccess ?? false))
                 {
-                    VToastBox.Show($"{api?.msg ?? "失败"}！" ,api?.msg?.Contains("错误") ?? false ? VToastState.Error : VToastState.Tip);
+                    VToastBox.Show($"{api?.msg ?? "失败"}！" ,api?.msg?.Contains("错误") ?? false ? VToastState.Error : VToastState.None);
                 }
                 else
                 {

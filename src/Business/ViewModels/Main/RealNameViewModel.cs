@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Text.RegularExpressions;
 using ZalveLix.Business;
+using ZalveLix.Models;
 using ZalveLix.Pages.User;
 using ZalveLix.Views;
 using ZalveLix.WindowViews;

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Serilog;
+using ZalveLix.Business;
 using ZalveLix.Foundation;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.Views;

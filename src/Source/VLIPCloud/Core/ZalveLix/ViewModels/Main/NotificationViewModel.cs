@@ -23,7 +23,7 @@ namespace ZalveLix.ViewModels.Main
         public NotificationViewModel([NotNull]List<NoticePopupItemViewModel> list)
         {
             model = list.First();
-            models = list.AddRange().ToObservableCollection();
+            models = list.AsEnumerable().AddRange().ToObservableCollection();
 
         }
 

@@ -175,7 +175,7 @@ namespace ZalveLix.Pages.User
                     {
                         V.User = result.As();
                         var fgfg = result.As<string>("username2");
-                        if (fgfg.IsEmpty())
+                        if (!fgfg.IsEmpty())
                         {
                             V.User.phoneNumber = fgfg;
                         }

@@ -9,7 +9,7 @@ public unsafe partial class PaaSSdk
     /// <summary>
     /// PaaS SDK客户端包装类
     /// </summary>
-    public class PaaSClient : IClient, IDisposable
+    public partial class PaaSClient : IClient, IDisposable
     {
         static PaaSClient()
         {

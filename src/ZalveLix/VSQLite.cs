@@ -40,7 +40,7 @@ namespace ZalveLix
         static PropertyInfo Key(Type type) => Columns(type).FirstOrDefault(p => p.GetCustomAttribute<KeyAttribute>() != null) ?? Columns(type).First();
 
         static string CreateSql(Type type) =>
-            $"create table if not exists {Table(type)}({string.Join(", ", Columns(type).Select(p => p.Name + (p == Key(type) ? " primary key" : "")))})";
+            $"create table if not exists {Table(type)}({string.Join(", ", Columns(type).Select(p => p.Name + (p == Key(type) ? (p.PropertyType == typeof(long) ? " integer primary key" : " primary key") : "")))})";
 
         public static void CreateTable<T>()
         {

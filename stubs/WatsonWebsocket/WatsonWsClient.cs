@@ -65,6 +65,8 @@ namespace WatsonWebsocket
             cancellation?.Cancel();
         }
 
+        public void Stop() => _ = StopAsync();
+
         public Task<bool> SendAsync(string data, WebSocketMessageType msgType = WebSocketMessageType.Text, CancellationToken token = default)
         {
             return SendAsync(System.Text.Encoding.UTF8.GetBytes(data ?? string.Empty), msgType, token);

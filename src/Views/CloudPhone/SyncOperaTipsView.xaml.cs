@@ -6,7 +6,7 @@ namespace ZalveLix.Views.CloudPhone;
 
 public partial class SyncOperaTipsView : UserControl
 {
-    private Window Window => this.Get();
+    private Window Window => VDialogPageView.Get(this);
 
     public SyncOperaTipsView()
     {

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.IO;
 using Serilog;
 using Windows.Win32;
 using Windows.Win32.Foundation;

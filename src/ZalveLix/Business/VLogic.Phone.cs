@@ -76,7 +76,7 @@ namespace ZalveLix.Business
 
         public static Task<ApiResult> MoveMultiWindowMonitorGroupData(int groupId, List<long> userCardIds) => Post(ApiUri.MultiWindowMonitorGroupDataOp, new { groupId, userCardIds });
 
-        public static Task<ApiResult<MultiControlModel>> MultiControlStart(List<long> userCardIds, long masterUserCardId) =>
+        public static Task<ApiResult<MultiControlModel>> MultiControlStart(IList<long> userCardIds, long masterUserCardId) =>
             Post<MultiControlModel>(ApiUri.MultiControlStart, new { userCardIds, masterUserCardId });
 
         public static Task<ApiResult> MultiControlStop(string sessionId) => Post(ApiUri.MultiControlStop, new { sessionId });

@@ -5,7 +5,7 @@ namespace ZalveLix.Models
     {
         public string imageQuality { get; set; }
 
-        public string resourceId { get; set; }
+        public long resourceId { get; set; }
 
         public long cardInfoId { get; set; }
 
@@ -17,12 +17,12 @@ namespace ZalveLix.Models
 
         public string linkEndTime { get; set; }
 
-        public long linkWaitTime { get; set; }
+        public int linkWay { get; set; }
 
-        public int linkStatus { get; set; }
+        public int plugFowStatus { get; set; }
 
-        public int linkType { get; set; }
+        public string logContent { get; set; }
 
-        public string errorMsg { get; set; }
+        public int timeConsuming { get; set; }
     }
 }

@@ -13,7 +13,7 @@ namespace ZalveLix.Models
 
         public string diskName { get; set; }
 
-        public string resourceId { get; set; }
+        public long resourceId { get; set; }
 
         public int businessStatus { get; set; }
 
@@ -25,7 +25,7 @@ namespace ZalveLix.Models
 
         public string authPhone { get; set; }
 
-        public int phoneAuthStatus { get; set; }
+        public string phoneAuthStatus { get; set; }
 
         public int groupId { get; set; }
 
@@ -65,7 +65,7 @@ namespace ZalveLix.Models
 
         public string localIp { get; set; }
 
-        public int internetVideoPort { get; set; }
+        public string internetVideoPort { get; set; }
 
         public int internetBusinessPort { get; set; }
 
@@ -85,11 +85,11 @@ namespace ZalveLix.Models
 
         public WebRtcNetAnalysisModel WebRtcNetAnalysis { get; set; }
 
-        public bool isShowRule { get; set; }
+        public int isShowRule { get; set; }
 
-        public bool isFirstConnect { get; set; }
+        public int isFirstConnect { get; set; }
 
-        public bool isShowCountdown { get; set; }
+        public int isShowCountdown { get; set; }
 
         public DateTime userCardType1ExceptTime { get; set; }
 

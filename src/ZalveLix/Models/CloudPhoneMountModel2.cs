@@ -5,7 +5,7 @@ namespace ZalveLix.Models
     public class CloudPhoneMountModel2
     {
         [System.ComponentModel.DataAnnotations.Key]
-        public string id { get; set; }
+        public long id { get; set; }
 
         public string model { get; set; }
 

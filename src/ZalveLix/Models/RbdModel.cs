@@ -17,7 +17,7 @@ namespace ZalveLix.Models
 
         public int internetBusinessPort { get; set; }
 
-        public int internetVideoPort { get; set; }
+        public string internetVideoPort { get; set; }
 
         public bool isWebrtc { get; set; }
 

@@ -76,7 +76,7 @@ namespace ZalveLix.ViewModels {
 			if (code != 0)
 			{
 				Phone.paasConnectInfo = null;
-				new Thread(delegate
+				new Thread(delegate()
 				{
 					mediaClient?.Stop();
 				}).Start();
@@ -170,7 +170,7 @@ namespace ZalveLix.ViewModels {
 			}
 			else
 			{
-				new Thread(delegate
+				new Thread(delegate()
 				{
 					if (currentWindowDirection == VScreenDirection.Vertical)
 					{

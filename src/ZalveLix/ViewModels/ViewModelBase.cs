@@ -7,5 +7,8 @@ namespace ZalveLix.ViewModels
     public abstract class ViewModelBase : ObservableObject
     {
         public FrameworkElement View { get; set; }
+
+        /// <summary>Tells the bindings that every property may have changed (after a model was changed in place).</summary>
+        public void OnPropertyChanged() => OnPropertyChanged(string.Empty);
     }
 }

@@ -39,6 +39,7 @@ using AngleSharp.Common;
 using AngleSharp.Dom;
 using QRCoder.Exceptions;
 using Serilog;
+using Visibility = System.Windows.Visibility;
 
 namespace ZalveLix.ViewModels.CloudPhone;
 
@@ -91,7 +92,7 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
             var item = items[i];
             long id = item.PhoneVM.Phone.id;
             
-            Window window;
+            VMediaChannelView window;
             if (!V.OpenedWindows.TryGetValue(id, out window) || window == null)
             {
                 // 触发打开窗口

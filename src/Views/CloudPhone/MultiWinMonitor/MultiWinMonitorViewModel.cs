@@ -1,11 +1,13 @@
 using System.Collections.Concurrent;
 using System.Collections.Immutable;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Serilog;
 using ZalveLix.Business;
+using ZalveLix.Foundation;
 using ZalveLix.Foundation.Enums;
 using ZalveLix.Models;
 using ZalveLix.WindowViews;

@@ -496,7 +496,7 @@ namespace ZalveLix.ViewModels.CloudPhone
             var title = @"移除分组";
             var confirmd = VMessageDialogViewModel.ShowDialog(
                 title,
-                new()
+                new List<Inline>()
                 {
                     new Run("是否要"),
                     new Run("删除") { Foreground = "#FE5C5B".Brush() },

@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace ZalveLix.Foundation
+{
+    /// <summary>Shows a text as the element's tooltip at once.</summary>
+    public static class ToolTipExtension
+    {
+        public static void ShowToolTip(this FrameworkElement element, string text)
+        {
+            if (element.ToolTip is not ToolTip tip)
+            {
+                element.ToolTip = tip = new ToolTip { PlacementTarget = element };
+            }
+            tip.Content = text;
+            tip.IsOpen = true;
+        }
+    }
+}

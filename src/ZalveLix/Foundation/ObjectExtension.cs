@@ -3,9 +3,15 @@ using System.Reflection;
 
 namespace ZalveLix.Foundation
 {
-    /// <summary>Small helpers on any object: run an action on it, set one of its properties by expression.</summary>
+    /// <summary>Small helpers on any object: run an action on it (and return it), set one of its properties by expression.</summary>
     public static class ObjectExtension
     {
+        public static T Also<T>(this T it, Action<T> block)
+        {
+            block(it);
+            return it;
+        }
+
         public static void Let<T>(this T obj, Action<T> action)
         {
             action(obj);

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using ZalveLix.Business;
 using ZalveLix.Common;
+using ZalveLix.Foundation;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.WindowViews;
 

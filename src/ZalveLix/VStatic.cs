@@ -47,7 +47,7 @@ namespace ZalveLix
             }
         }
 
-        public static void ForEach<T>(IEnumerable<T> source, Action<T> action)
+        public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
         {
             if (source == null)
             {

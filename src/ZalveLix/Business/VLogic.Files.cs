@@ -27,7 +27,7 @@ namespace ZalveLix.Business
 
         public static async Task<bool> MoveCloundFile(string location, string destination) => (await CloudPost(ApiUri.MoveCloundFile, new { location, destination }))?.IsSuccess == true;
 
-        public static Task CreateDiskRecord(string fileid) => CloudPost(ApiUri.AddDiskRecord, new { fileid });
+        public static Task CreateDiskRecord(int fileid) => CloudPost(ApiUri.AddDiskRecord, new { fileid });
 
         public static Task<ApiResult<DataEx<CloundDiskFileModel>>> GetDiskActivityList(int page, int limit, string tag) =>
             Http.GetAsync<ApiResult<DataEx<CloundDiskFileModel>>>(Query(ApiUri.DiskActivity, ("page", page), ("limit", limit), ("tag", tag)), CloudAuth);

@@ -55,7 +55,7 @@ namespace ZalveLix.Controls
         public string father_href { get; set; }
         public string getetag { get; set; }
         public string getlastmodified { get; set; }
-        public string quota_available_bytes { get; set; }
+        public long quota_available_bytes { get; set; }
         public int nodeid { get; set; }
         public int parentid { get; set; }
 

@@ -7,5 +7,9 @@ namespace ZalveLix.Models
         public string PackageName { get; set; }
 
         public string AppName { get; set; }
+
+        public string Label { get; set; }
+
+        public string PackageName2 { get; set; }
     }
 }

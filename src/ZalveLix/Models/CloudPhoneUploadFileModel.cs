@@ -26,5 +26,19 @@ namespace ZalveLix.Models
         public string fileIconId { get; set; }
 
         public string cosFileId { get; set; }
+
+        public string fileChildKey { get; set; }
+
+        public int storageType { get; set; }
+
+        public string bucketName { get; set; }
+
+        public long fileSizeForBit { get; set; }
+
+        public string appLabel { get; set; }
+
+        public string appPackageName { get; set; }
+
+        public string appVersion { get; set; }
     }
 }

@@ -27,9 +27,9 @@ namespace ZalveLix.Models
 
         public string father_href { get; set; }
 
-        public string nodeid { get; set; }
+        public int nodeid { get; set; }
 
-        public string parentid { get; set; }
+        public int parentid { get; set; }
 
         public long quota_available_bytes { get; set; }
 

@@ -3,17 +3,17 @@ namespace ZalveLix.Models
     /// <summary>Unseen-file counts of the cloud disk.</summary>
     public class DiskRedDotModel
     {
-        public int all { get; set; }
+        public int image { get; set; }
 
-        public int picture { get; set; }
+        public int audio { get; set; }
 
         public int video { get; set; }
 
-        public int document { get; set; }
-
-        public int music { get; set; }
+        public int text { get; set; }
 
         public int apk { get; set; }
+
+        public int package { get; set; }
 
         public int other { get; set; }
     }

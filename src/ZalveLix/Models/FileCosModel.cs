@@ -3,7 +3,7 @@ namespace ZalveLix.Models
     /// <summary>A file known to cloud storage (by MD5).</summary>
     public class FileCosModel
     {
-        public string bucket { get; set; }
+        public long id { get; set; }
 
         public string fileKey { get; set; }
 
@@ -17,8 +17,8 @@ namespace ZalveLix.Models
 
         public string appPackageName { get; set; }
 
-        public string appVersionName { get; set; }
+        public string appVersion { get; set; }
 
-        public string iconKey { get; set; }
+        public string fileChildKey { get; set; }
     }
 }

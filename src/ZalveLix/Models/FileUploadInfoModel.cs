@@ -36,5 +36,9 @@ namespace ZalveLix.Models
         public string version { get; set; }
 
         public string ctime { get; set; }
+
+        public string buyVipType { get; set; }
+
+        public string androidVersion { get; set; }
     }
 }

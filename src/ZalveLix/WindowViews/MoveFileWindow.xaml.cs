@@ -97,11 +97,11 @@ namespace ZalveLix.WindowViews
 
                 if (vitem == null)
                 {
-                    data = getDepts(null).AddRange();
+                    data = getDepts(null).ToObservableCollection();
                 }
                 else
                 {
-                    vitem.Children = getDepts(vitem).AddRange();
+                    vitem.Children = getDepts(vitem).ToObservableCollection();
                 }
 
                 treeView.ItemsSource = data;

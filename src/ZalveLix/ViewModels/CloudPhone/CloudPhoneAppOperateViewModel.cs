@@ -135,7 +135,7 @@ public partial class CloudPhoneAppOperateViewModel : ViewModelBase
             return;
         }
 
-        VLoding.Loading(Window);
+        VLoding.Loading(Window, true);
 
         if (Suffix == "卸载")
         {

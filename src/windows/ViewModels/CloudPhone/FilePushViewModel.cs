@@ -118,7 +118,7 @@ public partial class FilePushViewModel : ViewModelBase
         var list = ret.As()?.diskInfo;
         if (list == null || list.Count == 0) return;
         PhoneList = list.Select(x => new PhoneItemViewModel(x)).ToList();
-        Phones = PhoneList.AddRange();
+        Phones = PhoneList.ToObservableCollection();
     }
 
     private async void Loop()

@@ -4,6 +4,7 @@ using ZalveLix.Foundation;
 
 namespace ZalveLix.Tests;
 
+[Collection("AppDataDir")]
 public class FoundationTests
 {
     [Fact]

@@ -18,10 +18,18 @@ namespace ZalveLix
         public static Frame MainFrame => MainWindow?.xMainFrame;
 
         /// <summary>The open stream windows, by phone id.</summary>
-        public static ConcurrentDictionary<long, VMediaChannelView> OpenedWindows { get; } = new();
+        public static ConcurrentDictionary<long, VMediaChannelView> OpenedWindows => Opened.Windows;
 
         /// <summary>The view models of the open stream windows, by phone id.</summary>
-        public static ConcurrentDictionary<long, VMediaChannelViewModel> OpenedVM { get; } = new();
+        public static ConcurrentDictionary<long, VMediaChannelViewModel> OpenedVM => Opened.ViewModels;
+
+        /// <summary>Holds the stream windows apart, so that V itself loads where WPF does not.</summary>
+        static class Opened
+        {
+            public static readonly ConcurrentDictionary<long, VMediaChannelView> Windows = new();
+
+            public static readonly ConcurrentDictionary<long, VMediaChannelViewModel> ViewModels = new();
+        }
 
         public static bool IsWindowOpenedZero { get; set; } = true;
 

@@ -135,6 +135,9 @@ public partial class VMediaChannelViewModel : ViewModelBase
             mediaClient?.GetStreamStatus();
             mediaClient?.SubscribeVirtualMicrophoneCamera(false, true, V.DeviceId ?? "");
             ShowApplicationAsync();
+
+            ConnectSuccess();
+            statusTimer.Start();
         }
         else
         {

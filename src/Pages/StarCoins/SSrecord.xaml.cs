@@ -466,9 +466,9 @@ namespace ZalveLix.Pages.StarCoins
     /// <param name="e"></param>
     private async void btnDel_Click(object sender, RoutedEventArgs e)
     {
-      btnDel.IsEnabled = false;
       if (VDialogBox.Show(V.MainWindow, "确定删除选择的订单信息？", "", MessageBoxButton.OKCancel, new[] { "确定" }))
       {
+        btnDel.IsEnabled = false;
         var ids = new List<long>();
         FakeSource.ForEach(x => { if (x.m_isSelected) ids.Add(x.id); });
         ApiResult res = (await Http.DeleteAsync(ApiUri.DelOrder,
@@ -483,8 +483,8 @@ namespace ZalveLix.Pages.StarCoins
         {
           VToastBox.Show(V.MainWindow, res?.msg ?? "操作失败", 60, 170, 2000, VToastState.Warning);
         }
+        fullckbox.IsChecked = false;
       }
-      fullckbox.IsChecked = false;
     }
 
     private void singleckbox_Checked(object sender, RoutedEventArgs e)

@@ -1,8 +1,12 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
 namespace ZalveLix.Models
 {
-    /// <summary>A use of a value-added service.</summary>
-    public class AddedValueServiceRecordModel
+    /// <summary>A use of a value-added service, selectable in the records list.</summary>
+    public class AddedValueServiceRecordModel : ObservableObject
     {
+        bool isChecked;
+
         public long id { get; set; }
 
         public string diskName { get; set; }
@@ -11,6 +15,10 @@ namespace ZalveLix.Models
 
         public string ctime { get; set; }
 
-        public bool IsChecked { get; set; }
+        public bool IsChecked
+        {
+            get => isChecked;
+            set => SetProperty(ref isChecked, value);
+        }
     }
 }

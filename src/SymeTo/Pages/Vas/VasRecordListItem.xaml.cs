@@ -18,12 +18,14 @@ namespace ZalveLix.Pages.Vas
         public Action<bool> IsCheckedAction { set; get; }
         private void CheckBox_Checked(object sender, System.Windows.RoutedEventArgs e)
         {
+            model.IsChecked = true;
             IsCheckedAction?.Invoke(true);
 
         }
 
         private void CheckBox_Unchecked(object sender, System.Windows.RoutedEventArgs e)
         {
+            model.IsChecked = false;
             IsCheckedAction?.Invoke(false);
         }
     }

@@ -282,7 +282,7 @@ namespace ZalveLix.ViewModels.Main
                 {
                     models.Add(item.Phone.id, item);
                 }
-                else if (models.ContainsKey(item.Phone.id))
+                else if (!item.IsSelected && models.ContainsKey(item.Phone.id))
                 {
                     models.Remove(item.Phone.id);
                 }

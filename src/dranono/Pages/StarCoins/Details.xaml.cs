@@ -45,7 +45,7 @@ namespace ZalveLix.Pages.StarCoins
             je.Content = record.totalAmount.Trim('￥') + "元";
             po.Content = record.myOrderNum ?? "";
             ctime.Content = record.ctime ?? "";
-            status.Content = record.finishPay ?? "";
+            status.Content = record.stringPayType ?? "";
             fs.Content = record.payType ?? "";
             time.Content = record.buyTime ?? "";
             if (record.finishPayStatus.ToString() == "1")
@@ -103,7 +103,8 @@ namespace ZalveLix.Pages.StarCoins
                     {
                         Owner = V.MainWindow,
                         price = Price.ToDouble().ToString("0.00"),
-                        myOrderNum = myOrderNum
+                        myOrderNum = myOrderNum,
+                        BuyType = 2
                     };
                     window.ShowDialog();
                 }
@@ -196,7 +197,7 @@ namespace ZalveLix.Pages.StarCoins
                     Dispatcher.Invoke(() =>
                     {
                         NavList.Add(UINav.RunText("支付结果"));
-                        UINav.Navigate(new Pages.Main.PayResult { Order = new OrderModel { myOrderNum = myOrderNum } }, NavList);
+                        UINav.Navigate(new Pages.Main.PayResult { BuyType = 2, Order = new OrderModel { myOrderNum = myOrderNum } }, NavList);
                     });
                 }
 

@@ -44,7 +44,7 @@ namespace ZalveLix.Pages.Vas
 
         private async void VasRecords_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
-            if (pageNum > pages || !V.IsBootomScrollView(sender as ScrollViewer))
+            if (pageNum >= pages || !V.IsBootomScrollView(sender as ScrollViewer))
             {
                 return;
             }

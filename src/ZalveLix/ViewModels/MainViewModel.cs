@@ -87,7 +87,7 @@ namespace ZalveLix.ViewModels
         [RelayCommand]
         public void ToDeviceAuth() => UINav.Navigate(new AuthView(new AuthViewModel()), "云手机授权");
 
-        public void ToAuthDetails(long id, int authType) => UINav.Navigate(new AuthDetails { AuthDetailID = id, AuthType = authType },
+        public void ToAuthDetails(long id, int authType) => UINav.Navigate(new AuthDetails { AuthDetailID = id, AuthType = authType, CodeOrAccount = 1 },
             new List<Run> { UINav.RunText("云手机授权", () => ToDeviceAuth()), UINav.RunText("授权详情") });
 
         [RelayCommand]

@@ -195,6 +195,7 @@ namespace ZalveLix.Pages.User
                     {
                         VDialogBox.Show(pwindow, $"账号已注销\n您的账号{V.User.phoneNumber.GetStarPhone()}的注销申请已提交，我们将会在15个自然日内进行审核，审核通过后，账号完成注销。" +
                             $"LPCloud感谢您的使用和支持，欢迎再次使用LPCloud。", $"系统提示", MessageBoxButton.OK, new[] { "知道了" });
+                        pwindow?.Close();
                         V.MainWindow.VM.ForceLogout();
                     }
                     else

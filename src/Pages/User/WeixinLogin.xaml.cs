@@ -195,6 +195,7 @@ namespace ZalveLix.Pages.User
                             {
                                 while (jiantingQQ)
                                 {
+                                    await Task.Delay(500);
                                     if (V.IsLogin)
                                     {
                                         jiantingQQ = false;
@@ -248,8 +249,8 @@ namespace ZalveLix.Pages.User
                                                         catch
                                                         {
                                                         }
-                                                        Close();
                                                     }
+                                                    Close();
                                                 }
                                                 else if (WxRes.status == 0 || WxRes.status == 2)
                                                 {

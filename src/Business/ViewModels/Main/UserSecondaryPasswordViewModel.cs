@@ -92,6 +92,7 @@ public partial class UserSecondaryPasswordViewModel : ViewModelBase
         catch (Exception exception)
         {
             this.ms = 0;
+            txt.IsEnabled = true;
             VToastBox.Show(VWindow.Get<VDialogPageView>(), "网络异常,请检查你的网络是否正常!", state: VToastState.Error);
             Log.Error(exception, "UserSecondaryPasswordViewModel->GetCode {0}");
         }

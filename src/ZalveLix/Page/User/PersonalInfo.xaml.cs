@@ -58,7 +58,7 @@ namespace ZalveLix.Pages.User
             ParentWindow = (Window)UI.GetTag(this);
             btnEdit.IsEnabled = false;
             var r = await Http.GetAsync<ApiResult<PersonalInfoModel>>(ApiUri.UserInfo, V.AuthorizationHeader);
-            if (!r.IsSuccess) { VToastBox.Show(r.msg); }
+            if (!r.IsSuccess) { VToastBox.Show(r.msg); return; }
             else
             {
                 var pm = r.As();
@@ -255,7 +255,7 @@ namespace ZalveLix.Pages.User
         }
         private async void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            var name = System.Text.RegularExpressions.Regex.Replace(Personal.surfaceName, "(\\d{3})\\d{4}(\\d{4})", "$1****$2");
+            var name = Personal.surfaceName.IsEmail() ? Personal.surfaceName.GetStarEmail() : Personal.surfaceName;
             var surfaceName = name == txtNickname.Text ? Personal.surfaceName : txtNickname.Text;
             var education = txtEducation.SelectedValue == null ? "" : txtEducation.SelectedValue.ToString();
             var job = txtOccupation.SelectedValue == null ? "" : txtOccupation.SelectedValue.ToString();
@@ -370,6 +370,7 @@ namespace ZalveLix.Pages.User
 
         private void Button_Click_4(object sender, RoutedEventArgs e)
         {
+            UpdateVisibility(false);
             ParentWindow?.Close();
         }
 

@@ -38,11 +38,7 @@ namespace ZalveLix.Pages.User
             });
             txtPhone.AddHandler(TextBox.PreviewTextInputEvent, new TextCompositionEventHandler((s, e) =>
             {
-                if (string.IsNullOrWhiteSpace(txtPhone.SelectedText) && txtPhone.Text.Length == 11)
-                {
-                    e.Handled = true;
-                }
-                if (!e.Text.IsNumber())
+                if (!Regex.IsMatch(e.Text, @"^[a-zA-Z0-9@._%+\-]$"))
                 {
                     e.Handled = true;
                 }

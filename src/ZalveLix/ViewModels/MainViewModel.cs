@@ -135,6 +135,9 @@ namespace ZalveLix.ViewModels
         public void ToChangePassword() => VDialogPage.ShowDialog(new ResetPasswordPage(), "修改密码");
 
         [RelayCommand]
+        public void ToResetPassword() => VDialogPage.ShowDialog(new UpdatePhone3(), "重置密码");
+
+        [RelayCommand]
         public void ToBindPhone() => VDialogPage.ShowDialog(new MessagePage(V.User?.phoneNumber, "更换", 0));
 
         [RelayCommand]

@@ -5,7 +5,7 @@ using System.Windows.Media;
 
 namespace ZalveLix
 {
-    /// <summary>Keyed layers laid over the main window or over its content frame (pop-ups, floating widgets).</summary>
+    /// <summary>Keyed layers laid over the main window or over its content frame (pop-ups, floating widgets); a Page is hosted in a Frame.</summary>
     public static class VAdornerLayer
     {
         private static readonly Dictionary<string, HostAdorner> windowLayers = new();
@@ -62,7 +62,9 @@ namespace ZalveLix
             {
                 if (background != null)
                     host.Background = background;
-                host.Children.Add(element);
+                host.Children.Add(element is System.Windows.Controls.Page
+                    ? new System.Windows.Controls.Frame { Content = element, NavigationUIVisibility = System.Windows.Navigation.NavigationUIVisibility.Hidden, HorizontalAlignment = element.HorizontalAlignment, VerticalAlignment = element.VerticalAlignment }
+                    : element);
                 AddVisualChild(host);
             }
 

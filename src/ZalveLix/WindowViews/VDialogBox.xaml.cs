@@ -57,7 +57,7 @@ namespace ZalveLix.WindowViews
                 case MessageBoxButton.OK:
                     vdialogBox.btnCancel.Visibility = Visibility.Collapsed;
                     break;
-                case MessageBoxButton.YesNo:
+                case MessageBoxButton.YesNo when btnTexts == null:
                     vdialogBox.btnCancel.Content = (object)"否";
                     vdialogBox.btnOK.Content = (object)"是";
                     break;
@@ -103,7 +103,7 @@ namespace ZalveLix.WindowViews
                     case MessageBoxButton.OK:
                         vdialogBox.btnCancel.Visibility = Visibility.Collapsed;
                         break;
-                    case MessageBoxButton.YesNo:
+                    case MessageBoxButton.YesNo when btnTexts == null:
                         vdialogBox.btnCancel.Content = (object)"否";
                         vdialogBox.btnOK.Content = (object)"是";
                         break;

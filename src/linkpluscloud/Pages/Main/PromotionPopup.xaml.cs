@@ -179,7 +179,8 @@ namespace ZalveLix.Pages.Main
                     xvideo.Play();
                 });
 
-                Button_Click(null, null);
+                if (actionType != "6")
+                    Button_Click(null, null);
             }
         }
 

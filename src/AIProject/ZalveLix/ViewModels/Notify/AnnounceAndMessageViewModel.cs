@@ -41,6 +41,7 @@ public partial class AnnounceAndMessageViewModel : ViewModelBase
 
     private int pageSize = 50;
     private int pageIndex = 1;
+    private bool isMessageLoading;
 
     public static AnnounceAndMessageViewModel Self { get; private set; }
 
@@ -65,7 +66,7 @@ public partial class AnnounceAndMessageViewModel : ViewModelBase
 
     public void ScrollViewerScrollChanged(object scrollViewer)
     {
-        if (IsMessage && V.IsBootomScrollView((ScrollViewer)scrollViewer))
+        if (IsMessage && !isMessageLoading && V.IsBootomScrollView((ScrollViewer)scrollViewer))
         {
             LoadMessage(pageIndex);
         }
@@ -105,9 +106,11 @@ public partial class AnnounceAndMessageViewModel : ViewModelBase
 
     private async void LoadMessage(int page)
     {
+        isMessageLoading = true;
         var json =
             await Http.GetAsync($"{ApiUri.NoticeMessageAll}?pageIndex={page}&pageSize={pageSize}",
                 V.AuthorizationHeader);
+        isMessageLoading = false;
         var list = (json.Json<ApiResult<DataEx<NoticeInfoModel>>>())?.As()?.records;
         if (list?.Count is null or 0) return;
 

@@ -62,8 +62,8 @@ namespace ZalveLix.ViewModels.Main
             {
                 if (_userControl is null) return;
                 // 获取调整后的浮窗宽度和高度
-                var width = V.MainWindow.Width - 20 - _userControl.Width;
-                var height = V.MainWindow.Height - 20 - _userControl.Height;
+                var width = V.MainWindow.ActualWidth - 20 - _userControl.Width;
+                var height = V.MainWindow.ActualHeight - 20 - _userControl.Height;
                 if (X > width)
                 {
                     X = width;
@@ -86,11 +86,11 @@ namespace ZalveLix.ViewModels.Main
             X = 0;
             if (!VAdornerLayer.MainWindowContainsLayer(nameof(MemberLuckDrawInfoView)))
             {
-                Y = V.MainWindow.Height - 20 - _userControl.Height;
+                Y = V.MainWindow.ActualHeight - 20 - _userControl.Height;
             }
             else
             {
-                Y = V.MainWindow.Height - 20 - _userControl.Height - _userControl.Height;
+                Y = V.MainWindow.ActualHeight - 20 - _userControl.Height - _userControl.Height;
             }
         }
 
@@ -144,13 +144,13 @@ namespace ZalveLix.ViewModels.Main
                 {
                     pos.Y = 0;
                 }
-                if (pos.X + _userControl.Width > V.MainWindow.Width - 20)
+                if (pos.X + _userControl.Width > V.MainWindow.ActualWidth - 20)
                 {
-                    pos.X = V.MainWindow.Width - 20 - _userControl.Width;
+                    pos.X = V.MainWindow.ActualWidth - 20 - _userControl.Width;
                 }
-                if (pos.Y + _userControl.Height > V.MainWindow.Height - 20)
+                if (pos.Y + _userControl.Height > V.MainWindow.ActualHeight - 20)
                 {
-                    pos.Y = V.MainWindow.Height - 20 - _userControl.Height;
+                    pos.Y = V.MainWindow.ActualHeight - 20 - _userControl.Height;
                 };
 
                 X = pos.X;

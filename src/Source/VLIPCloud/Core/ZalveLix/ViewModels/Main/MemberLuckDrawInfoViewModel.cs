@@ -65,7 +65,7 @@ namespace ZalveLix.ViewModels.Main
         {
             _userControl = e.Source as UserControl;
             X = 0;
-            Y = V.MainWindow.Height - 20 - _userControl.Height;
+            Y = V.MainWindow.ActualHeight - 20 - _userControl.Height;
             var floatImg = info.Api?.As<string>("[0].floatImg");
             if (!string.IsNullOrWhiteSpace(floatImg))
             {
@@ -169,13 +169,13 @@ namespace ZalveLix.ViewModels.Main
                 {
                     pos.Y = 0;
                 }
-                if (pos.X + _userControl.Width > V.MainWindow.Width - 20)
+                if (pos.X + _userControl.Width > V.MainWindow.ActualWidth - 20)
                 {
-                    pos.X = V.MainWindow.Width - 20 - _userControl.Width;
+                    pos.X = V.MainWindow.ActualWidth - 20 - _userControl.Width;
                 }
-                if (pos.Y + _userControl.Height > V.MainWindow.Height - 20)
+                if (pos.Y + _userControl.Height > V.MainWindow.ActualHeight - 20)
                 {
-                    pos.Y = V.MainWindow.Height - 20 - _userControl.Height;
+                    pos.Y = V.MainWindow.ActualHeight - 20 - _userControl.Height;
                 };
 
                 X = pos.X;

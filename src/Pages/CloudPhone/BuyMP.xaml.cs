@@ -473,7 +473,7 @@ namespace ZalveLix.Pages.CloudPhone
                     for (int i = pag.list.Count - 1; i >= 0; i--)
                     {
                         //products: 1, //1翼 10V 20S 30* 40通用
-                        var isSkip = pag.list[i].productsList?.Exists(x => x.products == typ && !string.IsNullOrWhiteSpace(x.mealId) && !x.mealId.Contains($"{mealId}"));
+                        var isSkip = pag.list[i].productsList?.Exists(x => x.products == typ && !string.IsNullOrWhiteSpace(x.mealId) && !x.mealId.Split(',').Contains($"{mealId}"));
                         if (isSkip == true)
                             pag.list.RemoveAt(i);
                     }
@@ -803,9 +803,9 @@ namespace ZalveLix.Pages.CloudPhone
                 txtNumber.Text = "1";
                 return;
             }
-            else if (PhoneQuantity > maxEnd)
+            else if (PhoneQuantity >= maxEnd)
             {
-                txtNumber.Text = $"{maxEnd}";
+                txtNumber.Text = $"{maxEnd - 1}";
                 return;
             }
             else if (txtNumber.Text.StartsWith("0"))

@@ -155,6 +155,10 @@ namespace ZalveLix.Controls
             {
                 this.VisibilityXB = Visibility.Collapsed;
             }
+            else if (starCoins == (int)starCoins)
+            {
+                this.VisibilityXB = Visibility.Visible;
+            }
 
             if (starCoins >= 1 && starCoinCount >= starCoins * 10 && this.VisibilityXB == Visibility.Visible)
             {

@@ -180,10 +180,13 @@ namespace ZalveLix.ViewModels
         /// <summary>The member lottery and the floating promotion on the main window, and the pop-up ad.</summary>
         async Task ShowPromotions()
         {
+            var floatAd = await VADService.GetAdInfoByAdPlace(AdPlacement._23, 1080, 960);
             var luckDraw = (await Http.GetAsync<ApiResult>(ApiUri.MemberLuckDrawInfo, V.AuthorizationHeader))?.As<MemberLuckDrawInfo>("data");
             if (luckDraw?.activityStatus == 1)
+            {
+                luckDraw.Api = floatAd;
                 VAdornerLayer.AddMainWindowLayer(nameof(MemberLuckDrawInfoView), new MemberLuckDrawInfoView(new MemberLuckDrawInfoViewModel(luckDraw)));
-            var floatAd = await VADService.GetAdInfoByAdPlace(AdPlacement._23, 1080, 960);
+            }
             if (floatAd?.IsSuccess == true && floatAd.data.ValueKind == System.Text.Json.JsonValueKind.Array && floatAd.data.GetArrayLength() > 0)
                 VAdornerLayer.AddMainWindowLayer(nameof(FloatPopupView), new FloatPopupView(new FloatPopupViewModel(floatAd)));
             var popupAd = await VADService.GetAdInfoByAdPlace(AdPlacement._2, 1080, 960);

@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using ZalveLix.Foundation.AppMixDependencyProperty;
+using ZalveLix.ViewModels.CloudPhone;
 
 namespace ZalveLix.Views.CloudPhone;
 
@@ -9,5 +9,6 @@ public partial class MultiSelectCountView : UserControl
     public MultiSelectCountView()
     {
         InitializeComponent();
+        ((MultiSelectCountViewModel)DataContext).View = this;
     }
 }

@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using ZalveLix.ViewModels.CloudPhone;
 
 namespace ZalveLix.Views.CloudPhone;
 
@@ -7,5 +8,6 @@ public partial class MultipleSearchView : UserControl
     public MultipleSearchView()
     {
         InitializeComponent();
+        ((MultipleSearchViewModel)DataContext).View = this;
     }
 }

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Media;
 
@@ -8,7 +9,7 @@ namespace ZalveLix.Views
 {
     /// <summary>
     /// 事件调用视图模型的方法：Click="{v:Call Ok}"。从事件源向上找第一个 DataContext 有该方法的元素；
-    /// 参数依次取事件参数、发送者的 DataContext、发送者、事件原始源、发送者的 Tag 或 Arg。
+    /// 参数依次取事件参数、发送者的 DataContext、发送者、事件原始源、发送者的 Tag 或 Arg；同名重载取参数取得最全者。
     /// </summary>
     public class CallExtension : MarkupExtension
     {
@@ -41,23 +42,38 @@ namespace ZalveLix.Views
             {
                 if (d is FrameworkElement fe && fe.DataContext != null)
                 {
-                    var m = fe.DataContext.GetType().GetMethods().FirstOrDefault(x => x.Name == Method);
-                    if (m != null)
+                    var context = (sender as FrameworkElement)?.DataContext;
+                    context = context != fe.DataContext ? context : null;
+                    var best = fe.DataContext.GetType().GetMethods().Where(x => x.Name == Method)
+                        .Select(m => (m, args: m.GetParameters().Select(p => Resolve(p, sender, e, context)).ToArray()))
+                        .OrderByDescending(x => x.args.Sum(a => a.score)).FirstOrDefault();
+                    if (best.m != null)
                     {
-                        var context = (sender as FrameworkElement)?.DataContext;
-                        var args = m.GetParameters().Select(p =>
-                            p.ParameterType.IsInstanceOfType(e) ? e
-                            : p.ParameterType.IsInstanceOfType(context) && context != fe.DataContext ? context
-                            : p.ParameterType.IsInstanceOfType(sender) ? sender
-                            : e is RoutedEventArgs re && p.ParameterType.IsInstanceOfType(re.OriginalSource) ? re.OriginalSource
-                            : p.ParameterType.IsInstanceOfType((sender as FrameworkElement)?.Tag) ? ((FrameworkElement)sender).Tag
-                            : Arg == null ? null : Convert.ChangeType(Arg, p.ParameterType)).ToArray();
-                        m.Invoke(fe.DataContext, args);
+                        best.m.Invoke(fe.DataContext, best.args.Select(a => a.value).ToArray());
                         return;
                     }
                 }
-                d = (d is Visual ? VisualTreeHelper.GetParent(d) : null) ?? LogicalTreeHelper.GetParent(d);
+                d = LogicalTreeHelper.GetParent(d) ?? (d as ContextMenu)?.PlacementTarget ?? (d is Visual ? VisualTreeHelper.GetParent(d) : null);
             }
+        }
+
+        /// <summary>参数取值：取到值 1 分，用默认值 0 分，取不到 -100 分（重载中取分最高者）</summary>
+        private (object value, int score) Resolve(ParameterInfo p, object sender, EventArgs e, object context)
+        {
+            var t = p.ParameterType;
+            var tag = (sender as FrameworkElement)?.Tag;
+            var found = t.IsInstanceOfType(e) ? e
+                : t.IsInstanceOfType(context) ? context
+                : t.IsInstanceOfType(sender) ? sender
+                : e is RoutedEventArgs re && t.IsInstanceOfType(re.OriginalSource) ? re.OriginalSource
+                : t.IsInstanceOfType(tag) ? tag
+                : null;
+            if (found == null && Arg != null)
+            {
+                try { found = Convert.ChangeType(Arg, Nullable.GetUnderlyingType(t) ?? t); }
+                catch (Exception) { }
+            }
+            return found != null ? (found, 1) : p.HasDefaultValue ? (p.DefaultValue, 0) : (null, -100);
         }
     }
 }

@@ -538,7 +538,7 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
     [RelayCommand]
     public void OpenViewModePopup()
     {
-        ViewSizePopup = true;
+        ViewModePopup = true;
     }
     
     /// <summary>

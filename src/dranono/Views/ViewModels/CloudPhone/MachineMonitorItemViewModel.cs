@@ -1171,7 +1171,7 @@ try { MediaStreamClient?.StopPreview(); } catch { }
     {
         try
         {
-            var cloudPhone = await VLogic.GetPhoneObj(PhoneVM.Phone.userCardId);
+            var cloudPhone = await VLogic.GetPhoneObj(PhoneVM.Phone.id);
 
             if (!cloudPhone.IsSuccess)
                 return;

@@ -1,6 +1,11 @@
+using System.Collections.Concurrent;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using Xunit;
 using ZalveLix.Common;
+using ZalveLix.Models;
 
 namespace ZalveLix.Tests;
 
@@ -43,6 +48,102 @@ public class DiskTransferTests : IDisposable
         var down = Assert.IsType<DownloadFileInfo>(list[1]);
         Assert.Equal((HttpFileState.Completed, 10L), (down.State, down.Lenght));
         Assert.False(loaded.IsUpload(HttpFileState.Waiting));
+    }
+
+    private static (HttpListener, string) Serve(Func<HttpListenerContext, byte[], byte[]> handler)
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var host = $"127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}";
+        probe.Stop();
+        var listener = new HttpListener();
+        listener.Prefixes.Add($"http://{host}/");
+        listener.Start();
+        _ = Task.Run(async () =>
+        {
+            while (listener.IsListening)
+            {
+                var ctx = await listener.GetContextAsync();
+                using var body = new MemoryStream();
+                await ctx.Request.InputStream.CopyToAsync(body);
+                var reply = handler(ctx, body.ToArray());
+                await ctx.Response.OutputStream.WriteAsync(reply);
+                ctx.Response.Close();
+            }
+        });
+        V.User = new UserModel { username = "u1", token = "tk", nextCloudIp = host };
+        return (listener, host);
+    }
+
+    private static async Task WaitDone(HttpFileInfo item)
+    {
+        for (var i = 0; i < 200 && item.State is not (HttpFileState.Completed or HttpFileState.Errored); i++) await Task.Delay(50);
+    }
+
+    [Fact]
+    public async Task UploadSendsThreeMegabyteFlowChunksEachAskedFirst()
+    {
+        var data = new byte[3 * 1024 * 1024 + 100];
+        Random.Shared.NextBytes(data);
+        var file = Path.Combine(_home, "big.bin");
+        File.WriteAllBytes(file, data);
+        var asked = new ConcurrentQueue<string>();
+        var bodies = new ConcurrentQueue<string>();
+        var (listener, _) = Serve((ctx, body) =>
+        {
+            if (ctx.Request.HttpMethod == "GET") asked.Enqueue(Uri.UnescapeDataString(ctx.Request.RawUrl));
+            else bodies.Enqueue(Encoding.Latin1.GetString(body));
+            Assert.Equal("Bearer tk", ctx.Request.Headers["Authorization"]);
+            return [];
+        });
+        using var _l = listener;
+        var transfer = new HttpFileTransfer();
+        var item = new LocalFileInfo(new FileInfo(file), HttpFileTransferType.Upload) { DirName = "/我的云盘" };
+        _opened.Add(item);
+        transfer.Add(item);
+
+        transfer.Start();
+        await WaitDone(item);
+
+        Assert.Equal(HttpFileState.Completed, item.State);
+        Assert.Equal(2, asked.Count);
+        Assert.Contains("flowChunkNumber=2", asked.Last());
+        Assert.Contains("flowRelativePath=/我的云盘/big.bin", asked.First());
+        Assert.Contains("flowTotalChunks=2", asked.First());
+        var parts = bodies.Select(b => b[(b.IndexOf("filename=big.bin", StringComparison.Ordinal) + 16)..]).Select(b => b[(b.IndexOf("\r\n\r\n", StringComparison.Ordinal) + 4)..b.LastIndexOf("\r\n--", StringComparison.Ordinal)]);
+        Assert.Equal(data, Encoding.Latin1.GetBytes(string.Concat(parts)));
+    }
+
+    [Fact]
+    public async Task DownloadFetchesRangesIntoARenamedFileBesideAnExistingOne()
+    {
+        var data = new byte[3 * 1024 * 1024 + 5000];
+        Random.Shared.NextBytes(data);
+        var ranges = new ConcurrentQueue<string>();
+        var (listener, host) = Serve((ctx, body) =>
+        {
+            var range = ctx.Request.Headers["Range"]["bytes=".Length..].Split('-').Select(long.Parse).ToArray();
+            ranges.Enqueue(ctx.Request.Headers["Range"]);
+            var to = Math.Min(range[1], data.Length - 1);
+            ctx.Response.StatusCode = 206;
+            ctx.Response.Headers["Content-Range"] = $"bytes {range[0]}-{to}/{data.Length}";
+            return data[(int)range[0]..(int)(to + 1)];
+        });
+        using var _l = listener;
+        var target = Path.Combine(_home, "b.bin");
+        File.WriteAllText(target, "old");
+        var transfer = new HttpFileTransfer();
+        var item = new DownloadFileInfo { Name = "b.bin", Path = target, UriPath = new Uri($"http://{host}/nextcloud/remote.php/dav/files/u1/b.bin") };
+        transfer.Add(item);
+
+        transfer.Start();
+        await WaitDone(item);
+
+        Assert.Equal(HttpFileState.Completed, item.State);
+        Assert.Equal(Path.Combine(_home, "b(0).bin"), item.NewName);
+        Assert.Equal(["bytes=0-1", "bytes=0-3145728", "bytes=3145728-3150728"], ranges);
+        Assert.Equal(data, File.ReadAllBytes(item.NewName));
+        Assert.Equal("old", File.ReadAllText(target));
     }
 
     public void Dispose()

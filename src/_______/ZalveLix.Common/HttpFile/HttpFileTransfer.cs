@@ -569,7 +569,7 @@ namespace ZalveLix.Common
                         }
                     }
                 }
-                if (File.Exists(item.Path))
+                if (File.Exists(item.NewName))
                 {
                     return HttpFileState.Completed;
                 }
@@ -709,7 +709,7 @@ namespace ZalveLix.Common
                             item.Form = form;
                         }
 
-                        if (File.Exists(item.Path))
+                        if (File.Exists(item.NewName))
                         {
                             return HttpFileState.Completed;
                         }

@@ -421,7 +421,7 @@ namespace ZalveLix.Pages.CloudDisk
         private async void DeleteFile(List<DoucmentItem>? list, DoucmentItem? ChooseItem = null)
         {
             int dtype = 0;
-            if (list != null)
+            if (ChooseItem == null)
             {
                 dtype = list[0].type == 1 ? 1 : 0;
             }

@@ -1,3 +1,6 @@
+using ZalveLix.Views;
+using ZalveLix.Views.CloudPhone;
+
 namespace ZalveLix.ViewModels.CloudPhone;
 
 /// <summary>监控台：调用方需要而各部分都没有写的成员</summary>
@@ -9,5 +12,14 @@ public partial class MultiWinMonitorViewModel
     private void GetPhoneStatusCount()
     {
         GetUserCardStatusList();
+    }
+
+    /// <summary>
+    /// 机型参数
+    /// </summary>
+    public void PhoneParameter(PhoneItemViewModel vm)
+    {
+        IsSingleDevicePopup = false;
+        VDialogPageView.ShowDialog(new PhoneParameterView(new PhoneParameterViewModel { userCardId = vm.Phone.id }));
     }
 }

@@ -126,6 +126,7 @@ namespace ZalveLix.ViewModels.Main
                     if (newActivityUrl.Contains("/h5/activity/lottery"))
                     {//不打开浏览器窗口
                         WebBrowserViewModel.Address = newActivityUrl;
+                        ZalveLix.Common.UINav.Navigate(new Views.Main.WebBrowserView(new WebBrowserViewModel()), "活动");
                     }
                     else
                     {//其他活动地址仍然打开浏览器窗口

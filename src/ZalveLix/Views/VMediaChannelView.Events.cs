@@ -39,5 +39,6 @@ public partial class VMediaChannelView
     private void NextPhone_MouseLeftButtonUp(object sender, MouseButtonEventArgs e) => ViewModel.NextPhone(e);
     private void ScreenShot_MouseLeftButtonUp(object sender, MouseButtonEventArgs e) => ViewModel.ScreenShot();
     private void Clipboard_MouseLeftButtonUp(object sender, MouseButtonEventArgs e) => ViewModel.OpenClipboard();
+    private void ButtonConfig_MouseLeftButtonUp(object sender, MouseButtonEventArgs e) => ViewModel.IsButtonConfig = true;
     private void SwitchPopup_MouseLeftButtonUp(object sender, MouseButtonEventArgs e) => ViewModel.SwitchPopupClose();
 }

@@ -549,7 +549,7 @@ namespace ZalveLix.ViewModels
                 IsLoginEnabled = this.VerifyCode.IsVerifyCode();
                 return;
             }
-            IsLoginEnabled = this.Phone.IsEmail() && this.Password.IsPassword8_16();
+            IsLoginEnabled = this.Phone.IsEmail() && (this.IsAccountMode ? this.Password.IsPassword8_16() : this.VerifyCode.IsVerifyCode());
         }
 
         BitmapImage? GetQrCode(string text)
@@ -675,6 +675,11 @@ namespace ZalveLix.ViewModels
         }
 
         partial void OnVerifyCodeChanged(string value)
+        {
+            this.IsLogin();
+        }
+
+        partial void OnIsAccountModeChanged(bool value)
         {
             this.IsLogin();
         }

@@ -53,7 +53,7 @@ namespace ZalveLix.Views
                         return;
                     }
                 }
-                d = LogicalTreeHelper.GetParent(d) ?? (d as ContextMenu)?.PlacementTarget ?? (d is Visual ? VisualTreeHelper.GetParent(d) : null);
+                d = (d as ContextMenu)?.PlacementTarget ?? LogicalTreeHelper.GetParent(d) ?? (d is Visual ? VisualTreeHelper.GetParent(d) : null);
             }
         }
 

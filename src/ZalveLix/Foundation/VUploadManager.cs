@@ -194,6 +194,7 @@ public class VUploadManager : IDisposable
     /// </summary>
     private async Task ProcessUploadTaskAsync(UploadTask task)
     {
+        var cts = task.CancellationTokenSource;
         try
         {
             switch (task.UploadServerType)
@@ -213,7 +214,7 @@ public class VUploadManager : IDisposable
         }
         catch (Exception ex)
         {
-            if (task.Status == UploadStatus.Paused) return;
+            if (task.Status == UploadStatus.Paused || cts.IsCancellationRequested) return;
             task.Status = UploadStatus.Failed;
             task.ErrorMessage = ex.Message;
             task.OnError?.Invoke(new UploadErrorEventArgs
@@ -237,6 +238,7 @@ public class VUploadManager : IDisposable
     /// </summary>
     private async Task UploadFileCenterChunkAsync(UploadTask task)
     {
+        var cts = task.CancellationTokenSource;
         if (task.FileCenterOptions == null)
             throw new InvalidOperationException("Missing FileCenter options");
 
@@ -372,7 +374,7 @@ public class VUploadManager : IDisposable
             }
             catch (Exception ex)
             {
-                if (task.Status == UploadStatus.Paused) return;
+                if (task.Status == UploadStatus.Paused || cts.IsCancellationRequested) return;
                 task.Status = UploadStatus.Failed;
                 task.ErrorMessage = ex.Message;
                 task.OnError?.Invoke(new UploadErrorEventArgs
@@ -395,6 +397,7 @@ public class VUploadManager : IDisposable
     /// </summary>
     private async Task UploadFileInChunksAsync(UploadTask task)
     {
+        var cts = task.CancellationTokenSource;
         var chunkStopwatch = new Stopwatch();
         var lastProgressUpdate = DateTime.UtcNow;
         var startTime = DateTime.UtcNow;
@@ -468,7 +471,7 @@ public class VUploadManager : IDisposable
             }
             catch (Exception ex)
             {
-                if (task.Status == UploadStatus.Paused) return;
+                if (task.Status == UploadStatus.Paused || cts.IsCancellationRequested) return;
                 task.Status = UploadStatus.Failed;
                 task.ErrorMessage = ex.Message;
                 task.OnError?.Invoke(new UploadErrorEventArgs
@@ -484,7 +487,7 @@ public class VUploadManager : IDisposable
             }
         }
 
-        if (task.Status != UploadStatus.Cancelled && task.Status != UploadStatus.Failed && task.Status != UploadStatus.Paused)
+        if (task.Status != UploadStatus.Cancelled && task.Status != UploadStatus.Failed && task.Status != UploadStatus.Paused && !cts.IsCancellationRequested)
         {
             task.Status = UploadStatus.Completed;
             task.CompletedAt = DateTime.UtcNow;
@@ -506,6 +509,7 @@ public class VUploadManager : IDisposable
     /// </summary>
     private async Task UploadTencentCosAsync(UploadTask task)
     {
+        var cts = task.CancellationTokenSource;
         if (task.TencentCosOptions == null)
             throw new InvalidOperationException("Missing COS options");
         var startTime = DateTime.UtcNow;
@@ -547,7 +551,7 @@ public class VUploadManager : IDisposable
         }
         catch (Exception ex)
         {
-            if (task.Status == UploadStatus.Paused) return;
+            if (task.Status == UploadStatus.Paused || cts.IsCancellationRequested) return;
             task.Status = UploadStatus.Failed;
             task.ErrorMessage = ex.Message;
 

@@ -187,11 +187,13 @@ namespace ZalveLix.ViewModels
                 luckDraw.Api = floatAd;
                 VAdornerLayer.AddMainWindowLayer(nameof(MemberLuckDrawInfoView), new MemberLuckDrawInfoView(new MemberLuckDrawInfoViewModel(luckDraw)));
             }
-            if (floatAd?.IsSuccess == true && floatAd.data.ValueKind == System.Text.Json.JsonValueKind.Array && floatAd.data.GetArrayLength() > 0)
+            if (HasAd(floatAd))
                 VAdornerLayer.AddMainWindowLayer(nameof(FloatPopupView), new FloatPopupView(new FloatPopupViewModel(floatAd)));
             var popupAd = await VADService.GetAdInfoByAdPlace(AdPlacement._2, 1080, 960);
-            if (popupAd?.IsSuccess == true && popupAd.data.ValueKind == System.Text.Json.JsonValueKind.Array && popupAd.data.GetArrayLength() > 0)
+            if (HasAd(popupAd))
                 VAdornerLayer.AddMainContentBlankAdorner(nameof(PromotionPopup), new PromotionPopup(popupAd) { adPlacement = AdPlacement._2 }, 0.3);
+
+            static bool HasAd(ApiResult api) => api?.IsSuccess == true && api.data.ValueKind == System.Text.Json.JsonValueKind.Array && api.data.GetArrayLength() > 0;
         }
     }
 }

@@ -164,7 +164,7 @@ namespace ZalveLix.Pages.User
                                 {
                                     V.IsLogin = false;
                                     VDialogBox.Show(VWindow.Get<Views.LoginView>(), "系统繁忙，请稍后再试");
-                                    V.MainWindow.VM.ForceLogout();
+                                    V.MainWindow?.VM.ForceLogout();
                                 });
                                 break;
                             }
@@ -300,7 +300,7 @@ namespace ZalveLix.Pages.User
                                 {
                                     V.IsLogin = false;
                                     VDialogBox.Show(VWindow.Get<Views.LoginView>(), "系统繁忙，请稍后再试");
-                                    V.MainWindow.VM.ForceLogout();
+                                    V.MainWindow?.VM.ForceLogout();
                                 });
                                 break;
                             }
@@ -316,7 +316,7 @@ namespace ZalveLix.Pages.User
                     Log.Error(err, "WxQQLogin");
                     V.IsLogin = false;
                     VDialogBox.Show(VWindow.Get<Views.LoginView>(), "网络异常,请稍后重试!");
-                    V.MainWindow.VM.ForceLogout();
+                    V.MainWindow?.VM.ForceLogout();
                 });
                 return;
             }

@@ -19,10 +19,8 @@ namespace ZalveLix
             {
                 Log.Error(args.Exception, "Unhandled");
                 if (args.Exception is LogoutException logout)
-                {
                     ShowLogoutException(logout);
-                    args.Handled = true;
-                }
+                args.Handled = true;
             };
             ShutdownMode = ShutdownMode.OnExplicitShutdown;
             VMediaLoader.LoadMedia();

@@ -42,8 +42,8 @@ public class RealNameViewModel : ViewModelBase
         var model = result.As();
         if (model == null) return;
         IsEnabled = !model.identityVerification;
-        CardNumber = Regex.Replace(model.IdentityCode, @"(\d{3})\d{4}(\d{4})", "$1****$2");
-        Name = Regex.Replace(model.IdentityName, @"(\d{3})\d{4}(\d{4})", "$1****$2");
+        CardNumber = Regex.Replace(model.IdentityCode ?? "", @"(\d{3})\d{4}(\d{4})", "$1****$2");
+        Name = Regex.Replace(model.IdentityName ?? "", @"(\d{3})\d{4}(\d{4})", "$1****$2");
     }
 
     public async void Verify()

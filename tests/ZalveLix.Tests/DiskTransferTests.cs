@@ -48,6 +48,9 @@ public class DiskTransferTests : IDisposable
         var down = Assert.IsType<DownloadFileInfo>(list[1]);
         Assert.Equal((HttpFileState.Completed, 10L), (down.State, down.Lenght));
         Assert.False(loaded.IsUpload(HttpFileState.Waiting));
+
+        loaded.Load("another user");
+        Assert.Empty(loaded.ToList());
     }
 
     private static (HttpListener, string) Serve(Func<HttpListenerContext, byte[], byte[]> handler)

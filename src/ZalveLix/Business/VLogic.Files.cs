@@ -54,13 +54,13 @@ namespace ZalveLix.Business
         public static Task<ApiResult> CardPushFile(List<long> userFileIds, List<long> userCardIds) => Post(ApiUri.CardPushFileBatch, new { userFileIds, userCardIds });
 
         public static Task<ApiResult<DataEx<FileUploadInfoModel>>> GetFilePushRecord(List<long> userFileIds, int pageNum, int pageSize) =>
-            Get<DataEx<FileUploadInfoModel>>(Query(ApiUri.CPhoneUplaodRecord, ("userFileIds", string.Join(",", userFileIds)), ("pageNum", pageNum), ("pageSize", pageSize)));
+            Get<DataEx<FileUploadInfoModel>>(Query(ApiUri.GetFilePushRecord, ("userFileIds", string.Join(",", userFileIds)), ("pageNum", pageNum), ("pageSize", pageSize)));
 
         public static Task<ApiResult> GetStorageTypeConfigure() => Get(ApiUri.GetStorageTypeConfigure);
 
         public static Task<ApiResult> GetFileSpaceSize() => Get(ApiUri.GetFileSpaceSize);
 
-        public static Task<ApiResult> UploadFileRecords(CloudPhoneUploadFileModel model) => Post(ApiUri.CPhoneUplaodRecord, model);
+        public static Task<ApiResult> UploadFileRecords(CloudPhoneUploadFileModel model) => Post(ApiUri.UploadFileRecords, model);
 
         public static Task<ApiResult<FileCosModel>> FileGetByMd5(string md5, int type) => Get<FileCosModel>(Query(ApiUri.FileGetByMd5, ("md5", md5), ("type", type)));
 

@@ -73,6 +73,10 @@ namespace ZalveLix.Controls
             imgFileType.Source = type == (int)DoucmentType.dir
                 ? V.GetResourceImage("/Resource/Images/wenjianjia_icon.png")
                 : V.GetResourceImage(V.GetImageSource(Path.GetExtension(FileName ?? "")));
+            if (type == (int)DoucmentType.dir)
+            {
+                imgDown.Visibility = Visibility.Collapsed;
+            }
             if (!isShowBtn)
             {
                 imgMove.Visibility = Visibility.Collapsed;

@@ -308,6 +308,7 @@ namespace ZalveLix.Pages.CloudDisk
 
         public async void UpdateList(string path)
         {
+            isSearchFlag = false;
             try
             {
                 IsEnabled = false;

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Threading;
 using ZalveLix.Common;
 using ZalveLix.WindowViews;
 
@@ -16,14 +17,22 @@ namespace ZalveLix.Pages.CloudDisk
         /// </summary>
         public int ChuanShufilter { get; set; }
 
+        /// <summary>
+        /// 传输中每秒刷新进度（传输引擎只在开始、暂停、结束时回调）
+        /// </summary>
+        private readonly DispatcherTimer progressTimer = new() { Interval = TimeSpan.FromSeconds(1) };
+
         public ChuanShuPage()
         {
             InitializeComponent();
+            progressTimer.Tick += (_, _) => xList.Items.Refresh();
+            Unloaded += (_, _) => progressTimer.Stop();
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             RdoChecked(ChuanShufilter == 2 ? rdoDownload : rdoUpload);
+            progressTimer.Start();
         }
 
         /// <summary>
@@ -58,6 +67,11 @@ namespace ZalveLix.Pages.CloudDisk
 
         private void Refresh(HttpFileInfo _ = null)
         {
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(() => Refresh());
+                return;
+            }
             RdoChecked(rdoUpload.IsChecked == true ? rdoUpload : rdoDownload);
             VWindow.GetCurrentUserControl<DiskMain>()?.SetChuanShuImg();
         }

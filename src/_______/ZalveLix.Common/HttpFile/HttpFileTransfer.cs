@@ -229,8 +229,8 @@ namespace ZalveLix.Common
         {
             try
             {
-                if (!File.Exists(V.AppDataDir + "/TransferList_" + name +  ".json")) return;
                 TransferList.Clear();
+                if (!File.Exists(V.AppDataDir + "/TransferList_" + name +  ".json")) return;
                 using (var fs = File.OpenRead(V.AppDataDir + "/TransferList_" + name + ".json"))
                 {
                     File.ReadAllText(V.AppDataDir + "/TransferList_" + name + ".json").Json<List<HttpFileInfoData>>()?.ForEach(x =>
@@ -340,6 +340,7 @@ namespace ZalveLix.Common
                 if (c == ActionCount)
                 {
                     item.State = HttpFileState.Waiting;
+                    Start(onAction);
                     return;
                 }
 

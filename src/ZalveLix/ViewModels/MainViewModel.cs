@@ -50,6 +50,8 @@ namespace ZalveLix.ViewModels
             SetTitleName();
             ToHome();
             HttpFileTransfer.Current.Load(V.User.username);
+            if (V.UserSettings.IsShortcutKey)
+                VWindowsApi.RegisterHotKey(global::Windows.Win32.UI.Input.KeyboardAndMouse.HOT_KEY_MODIFIERS.MOD_CONTROL, Enum.Parse<System.Windows.Input.Key>(V.UserSettings.ShortcutKey));
             if (V.User.couponList?.Count > 0)
                 new winDiscountCoupon { Owner = V.MainWindow }.Show();
             await ShowNotices();
@@ -162,6 +164,7 @@ namespace ZalveLix.ViewModels
             if (!V.IsLogin) return;
             V.IsLogin = false;
             HttpFileTransfer.Current.Save(V.User?.username);
+            VWindowsApi.UnregisterHotKey();
             VWindow.CloseWindows<Views.VMediaChannelView>();
             Main?.Close();
             V.User = null;

@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using ZalveLix.ViewModels.Main;
 
@@ -12,4 +13,6 @@ public partial class OptionsView : UserControl
         DataContext = vm;
         InitializeComponent();
     }
+
+    private void Close_Click(object sender, RoutedEventArgs e) => Window.GetWindow(this)?.Close();
 }

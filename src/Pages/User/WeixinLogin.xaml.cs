@@ -45,8 +45,8 @@ namespace ZalveLix.Pages.User
 
         private bool jianTing = true;
         private bool jiantingQQ = true;
-        string ss = "http://www.phonehost.example/api/user/v1/client/QQ/qqLoginPage";
-        string s1 = "http://www.phonehost.example/api/user/v1/client/QQ/getInfoJson";
+        string ss = ApiUri.QQLoginPage;
+        string s1 = ApiUri.QQjianT;
         async void WxLoad(int g)
         {
             try

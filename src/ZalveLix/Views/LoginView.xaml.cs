@@ -59,6 +59,9 @@ namespace ZalveLix.Views
 
         private void PasswordBox_PasswordChanged(object sender, RoutedEventArgs e) => VM.PasswordBoxChanged(e);
 
+        /// <summary>注册与找回密码只有密码框（登录页的明文切换不影响它们）</summary>
+        private void NewPassword_PasswordChanged(object sender, RoutedEventArgs e) => VM.Password = ((PasswordBox)sender).Password;
+
         private void Password_TextChanged(object sender, TextChangedEventArgs e) => VM.PasswordTextChanged(e);
 
         private void Text_PreviewKeyDown(object sender, KeyEventArgs e) => VM.PreviewKeyDown(e);

@@ -13,10 +13,12 @@ namespace ZalveLix.Pages.User
     public partial class ResetPasswordPage2 : Page
     {
         private readonly string phone;
+        private readonly string code;
 
-        public ResetPasswordPage2(string phone)
+        public ResetPasswordPage2(string phone, string code)
         {
             this.phone = phone;
+            this.code = code;
             InitializeComponent();
             xPhone.Text = phone.GetStarEmail();
         }
@@ -38,7 +40,7 @@ namespace ZalveLix.Pages.User
             try
             {
                 var pwd = await V.GetRsaPassword(txtPassword1.Password);
-                var result = (await Http.PutAsync(ApiUri.UserPasswordBackEncryption, new { phone, password = pwd }.Json(), V.AuthorizationHeader)).Json<ApiResult>();
+                var result = (await Http.PutAsync(ApiUri.UserPasswordBackEncryption, new { phone, password = pwd, code }.Json(), V.AuthorizationHeader)).Json<ApiResult>();
                 if (result?.IsSuccess == true)
                 {
                     (UI.GetTag(this) as Window)?.Close();

@@ -227,7 +227,7 @@ namespace ZalveLix.Pages.User
                 //关闭外层窗口
                 pwindow?.Close();
 
-                VDialogPage.Show(new ResetPasswordPage2(txtPhone.Text), "设置密码", isCloseVisible: Visibility.Visible);
+                VDialogPage.Show(new ResetPasswordPage2(txtPhone.Text, txtCode.Text), "设置密码", isCloseVisible: Visibility.Visible);
             
             }
         }

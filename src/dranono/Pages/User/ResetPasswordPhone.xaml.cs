@@ -349,13 +349,7 @@ namespace ZalveLix.Pages.User
 
         private void txtPhone_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
-            if (string.IsNullOrWhiteSpace(txtPhone.SelectedText) && txtPhone.Text.Length == 11)
-            {
-                e.Handled = true;
-                return;
-            }
-
-            if (!e.Text.IsNumber())
+            if (!Regex.IsMatch(e.Text, @"^[a-zA-Z0-9@._%+\-]$"))
             {
                 e.Handled = true;
             }

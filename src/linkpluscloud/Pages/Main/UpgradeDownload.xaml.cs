@@ -98,7 +98,7 @@ namespace ZalveLix.Pages.Main
 
                     Log.Information("下载成功！");
                     // 直接运行
-                    Process.Start(file);
+                    Process.Start(new ProcessStartInfo(file) { UseShellExecute = true });
                     Environment.Exit(0);
                 };
 

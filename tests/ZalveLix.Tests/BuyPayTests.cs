@@ -59,7 +59,7 @@ namespace ZalveLix.Tests
             await VLogic.CouponOrder("11", OrderBuyType.CouponOrder);
             http.ShouldHaveCalled(ApiUri.CPhoneOrderCreate).WithRequestJson(new { mealId = 5, couponId = 9, buyType = 2, client = 3 });
             http.ShouldHaveCalled(ApiUri.CPhoneOrderCreate).WithRequestJson(new { mealId = 3, buyType = 4, couponId = 0, client = 3 });
-            http.ShouldHaveCalled(ApiUri.CPhoneOrderCreate).WithRequestJson(new { mealId = 7, sn = "sn1", diskNames = "a1,a2", count = 2, buyType = 6, client = 3 });
+            http.ShouldHaveCalled(ApiUri.CPhoneOrderCreate).WithRequestJson(new { mealId = 7, sn = "sn1", diskNames = "a1,a2", count = 2, buyType = 60, client = 3 });
             http.ShouldHaveCalled(ApiUri.CPhoneOrderCreate).WithRequestJson(new { couponId = "11", buyType = 70, client = 3 });
         }
 

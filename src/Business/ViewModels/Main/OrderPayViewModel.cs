@@ -89,7 +89,7 @@ public partial class OrderPayViewModel : ViewModelBase
         await Task.Delay(1500);
         if (Order is not null)
         {
-            var result = await VLogic.PayStarCoin(Order.myOrderNum).ConfigureAwait(false);
+            var result = await VLogic.PayStarCoin(Order.myOrderNum);
             if (result?.status == 2001)
             {
                 Close();

@@ -567,6 +567,7 @@ public partial class DeviceChangeViewModel : ViewModelBase
                     if (list.upgradeChangeMode == 0)
                     {
                         list.IsSelected = true;
+                        selectMeal = list;
                     }
                     else
                     {

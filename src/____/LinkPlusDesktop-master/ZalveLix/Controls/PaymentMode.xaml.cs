@@ -207,6 +207,10 @@ namespace ZalveLix.Controls
                             this.rdowx.IsChecked = true;
                         }
                     }
+                    else if (!this.rdoxb.IsChecked.Value && !this.rdowx.IsChecked.Value && !this.rdozfb.IsChecked.Value)
+                    {
+                        this.rdowx.IsChecked = true;
+                    }
                 }
 
             }

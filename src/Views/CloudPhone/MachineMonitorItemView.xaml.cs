@@ -16,7 +16,7 @@ public partial class MachineMonitorItemView : UserControl
         Loaded += MachineMonitorItemView_Loaded;
         Unloaded += MachineMonitorItemView_Unloaded;
         SizeChanged += MachineMonitorItemView_SizeChanged;
-        this.MouseDown += MachineMonitorItemView_MouseDown;
+        this.MouseLeftButtonDown += MachineMonitorItemView_MouseDown;
 
     }
 

@@ -145,6 +145,7 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
     /// </summary>
     public async void Loaded()
     {
+        Self = this;
         if (V.UserSettings.IsListMoreGroup)
         {
             IsPhoneGroup = true;
@@ -227,10 +228,10 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
     {
         if (SyncOperateSelected)
         {
-            Self?.SyncOperate(1);
+            SyncOperate(1);
         }
         SyncOperateSelected = false;
-        Self = null;
+        if (Self == this) Self = null; // 新监控台已创建时不清掉它
 
         MovePhoneList.Clear();
         PhoneList.Clear();

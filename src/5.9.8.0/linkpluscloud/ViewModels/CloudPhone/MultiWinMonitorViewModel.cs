@@ -30,7 +30,7 @@ namespace ZalveLix.ViewModels.CloudPhone
 
             await Parallel.ForEachAsync(list.Where(x => x.MachineOpenSuccess), async (vm, cancellationToken) =>
             {
-                await vm.MediaStreamClient?.GroupMixedAudio(true);
+                await (vm.MediaStreamClient?.GroupMixedAudio(true) ?? Task.CompletedTask);
             });
 
             foreach (var item in list.Where(x => x.MachineOpenSuccess))
@@ -39,6 +39,8 @@ namespace ZalveLix.ViewModels.CloudPhone
                 {
                     item.MediaStreamClient.ScreenShotStatus = (e, s) =>
                     {
+                        if (e == 0 && !string.IsNullOrWhiteSpace(s))
+                            item.MediaStreamClient?.DownloadFile(s, item.PhoneVM.Phone.diskName ?? "");
                     };
                 }
                 item.MediaStreamClient?.ScreenShot();
@@ -292,8 +294,15 @@ namespace ZalveLix.ViewModels.CloudPhone
                 if (this.MainMonitorSyncVM != null)
                 {
                     this.MainMonitorSyncVM.StartPreviewImage();
-                    
-                    if (V.OpenedWindows.TryGetValue(this.MainMonitorSyncVM.PhoneVM.Phone.id, out var window))
+                    var mainId = this.MainMonitorSyncVM.PhoneVM.Phone.id;
+
+                    // 先清空主控：主控窗口关闭(Closing)时调用到这里，再Close会抛异常
+                    if (this.MainMediaSyncVM?.ClipboardViewModel != null)
+                        this.MainMediaSyncVM.ClipboardViewModel.SyncOpDeviceCount = 1;
+                    this.MainMediaSyncVM = null;
+                    this.MainMonitorSyncVM = null;
+
+                    if (V.OpenedWindows.TryGetValue(mainId, out var window))
                     {
                         var win = (VMediaChannelView)window;
                         win.Dispatcher.Invoke(() =>
@@ -301,11 +310,6 @@ namespace ZalveLix.ViewModels.CloudPhone
                             win.Close();
                         });
                     }
-
-                    if (this.MainMediaSyncVM?.ClipboardViewModel != null)
-                        this.MainMediaSyncVM.ClipboardViewModel.SyncOpDeviceCount = 1;
-                    this.MainMediaSyncVM = null;
-                    this.MainMonitorSyncVM = null;
                 }
             }
         }

@@ -76,5 +76,5 @@ namespace ZalveLix.Models
         public double Y { get; set; }
     }
 
-    public record ResolutionRatio(int x, int width, int heigh, int y);
+    public record struct ResolutionRatio(int x, int width, int heigh, int y);
 }

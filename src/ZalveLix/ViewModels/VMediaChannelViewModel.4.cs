@@ -76,6 +76,7 @@ public partial class VMediaChannelViewModel
         Definitions.ForEach(UnselectOtherDefinition);
         renderQuality = item.Value;
         BitRate(item.Value);
+        WsDefinition(item.Value);
         SaveSizeAndLocation();
     }
 
@@ -168,7 +169,7 @@ public partial class VMediaChannelViewModel
     }
 
     /// <summary>
-    /// 打开按键映射时按保存的映射建立 KeyMapping（PaaS 多点触控）
+    /// 打开按键映射时按保存的映射建立 KeyMapping（PaaS 多点触控；WebRTC/直连经业务通道）
     /// </summary>
     partial void OnIsVirtualKeyMappingChanged(bool value)
     {
@@ -185,9 +186,26 @@ public partial class VMediaChannelViewModel
 
         keyMapping = new KeyMapping((action, x, y, width, height, id) =>
         {
-            if (mediaClient == null)
-                return false;
-            mediaClient.SendMultiTouchGroupControl(action, x, y, width, height, id);
+            if (mediaClient != null)
+            {
+                mediaClient.SendMultiTouchGroupControl(action, x, y, width, height, id);
+                return true;
+            }
+
+            // WebRTC / 直连：同鼠标触控，换算成手机坐标经业务通道发送
+            var point = Phone.isWebrtc
+                ? GetWebRtcToAndroidPoint(x, y, width, height)
+                : RbgToAndroidPoint(new Point(x, y), resolution.width, resolution.heigh, width, height, currentVideoDirection, currentWindowDirection);
+            if (action == KeyTouch.ACTION_DOWN)
+                Interlocked.Increment(ref touchCount);
+            SendWsCommand(action switch
+            {
+                KeyTouch.ACTION_DOWN => VVideoCommand.MouseDown(point, id, touchCount),
+                KeyTouch.ACTION_UP => VVideoCommand.MouseUp(point, id, touchCount),
+                _ => VVideoCommand.MouseMove(point, id, touchCount)
+            });
+            if (action == KeyTouch.ACTION_UP)
+                Interlocked.Decrement(ref touchCount);
             return true;
         });
         keyMapping.LoadFromModelsWithKeyInfo(models);

@@ -137,6 +137,9 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
             ShowStopwatch.Start();
 
+            statusTimer.Tick -= OnStatsTimerTick;
+            statusTimer.Tick -= OnTimeout;
+
             //WebRTC模式切换后的变量重置
             if (Phone.isWebrtc)
 			{
@@ -403,6 +406,8 @@ public partial class VMediaChannelViewModel : ViewModelBase
         }
         Title = p.diskName;
         V.OpenedWindows.TryAdd(Phone.id, View);
+        isTime_js = false;
+        JsVisibility = Visibility.Collapsed;
         await WebRtcReConnect(true);
     }
 

@@ -70,8 +70,7 @@ public class DiskTransferTests : IDisposable
                 using var body = new MemoryStream();
                 await ctx.Request.InputStream.CopyToAsync(body);
                 var reply = handler(ctx, body.ToArray());
-                await ctx.Response.OutputStream.WriteAsync(reply);
-                ctx.Response.Close();
+                ctx.Response.Close(reply, true);
             }
         });
         V.User = new UserModel { username = "u1", token = "tk", nextCloudIp = host };

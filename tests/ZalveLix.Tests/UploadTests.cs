@@ -40,8 +40,7 @@ public class UploadTests : IDisposable
                     using var body = new MemoryStream();
                     await ctx.Request.InputStream.CopyToAsync(body);
                     var reply = Encoding.UTF8.GetBytes(await _handler(ctx, body.ToArray()));
-                    await ctx.Response.OutputStream.WriteAsync(reply);
-                    ctx.Response.Close();
+                    ctx.Response.Close(reply, true);
                 }
                 catch (Exception)
                 {

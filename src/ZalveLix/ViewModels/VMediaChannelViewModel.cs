@@ -147,6 +147,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
                 _hwndSource = (HwndSource)PresentationSource.FromVisual(View);
 
             _hwndSource.AddHook(WndProc);
+            global::Windows.Win32.PInvoke.AddClipboardFormatListener((global::Windows.Win32.Foundation.HWND)_hwndSource.Handle);
         }
     }
 

@@ -175,7 +175,7 @@ namespace ZalveLix.ViewModels
 
         public static void Set(Views.VMediaChannelView window, long id, bool sync = false)
         {
-            if (sync)
+            if (sync || V.UserSettings.IsPosWindow)
             {
                 ApplyCachedSizeAndPosition(window, id);
                 return;

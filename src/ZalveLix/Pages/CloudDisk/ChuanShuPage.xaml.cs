@@ -2,6 +2,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using CommunityToolkit.Mvvm.ComponentModel;
 using ZalveLix.Common;
 using ZalveLix.WindowViews;
 
@@ -25,7 +26,7 @@ namespace ZalveLix.Pages.CloudDisk
         public ChuanShuPage()
         {
             InitializeComponent();
-            progressTimer.Tick += (_, _) => xList.Items.Refresh();
+            progressTimer.Tick += (_, _) => xList.Items.OfType<Row>().ToList().ForEach(x => x.Update());
             Unloaded += (_, _) => progressTimer.Stop();
         }
 
@@ -127,12 +128,17 @@ namespace ZalveLix.Pages.CloudDisk
         /// <summary>
         /// 列表中的一行
         /// </summary>
-        private class Row
+        private class Row : ObservableObject
         {
             public Row(HttpFileInfo info)
             {
                 Info = info;
             }
+
+            /// <summary>
+            /// 进度与状态随传输变化，通知界面重读
+            /// </summary>
+            public void Update() => OnPropertyChanged(string.Empty);
 
             public HttpFileInfo Info { get; }
 

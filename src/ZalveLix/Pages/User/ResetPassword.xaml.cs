@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Controls;
 using Serilog;
 using ZalveLix.Business;
 using ZalveLix.Foundation;
@@ -24,37 +25,44 @@ namespace ZalveLix.Pages.User
 
         private async void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            if (!txtPassword1.Password.IsPassword8_16())
+            if (await PutNewPassword(txtPassword1, txtPassword2, xError, btnOk, Phone, Code, null, nameof(ResetPassword)))
             {
-                xError.Text = "密码支持8-16个字符，大小写字母、数字的任意组合";
-                return;
+                IsOK = true;
+                VToastBox.Show(Owner ?? this, "修改成功！", 60, 170, 2000, VToastState.Success);
+                Close();
             }
-            if (txtPassword1.Password != txtPassword2.Password)
+        }
+
+        /// <summary>Checks the two boxes, then puts the new password with the checked code; the refusal shows in error.</summary>
+        internal static async Task<bool> PutNewPassword(PasswordBox password1, PasswordBox password2, TextBlock error, Button ok, string phone, string code, Dictionary<string, string> headers, string source)
+        {
+            if (!password1.Password.IsPassword8_16())
             {
-                xError.Text = "两次输入的密码不一致";
-                return;
+                error.Text = "密码支持8-16个字符，大小写字母、数字的任意组合";
+                return false;
             }
-            xError.Text = "";
-            btnOk.IsEnabled = false;
+            if (password1.Password != password2.Password)
+            {
+                error.Text = "两次输入的密码不一致";
+                return false;
+            }
+            error.Text = "";
+            ok.IsEnabled = false;
             try
             {
-                var pwd = await V.GetRsaPassword(txtPassword1.Password);
-                var result = (await Http.PutAsync(ApiUri.UserPasswordBackEncryption, new { phone = Phone, password = pwd, code = Code }.Json())).Json<ApiResult>();
+                var pwd = await V.GetRsaPassword(password1.Password);
+                var result = (await Http.PutAsync(ApiUri.UserPasswordBackEncryption, new { phone, password = pwd, code }.Json(), headers)).Json<ApiResult>();
                 if (result?.IsSuccess == true)
-                {
-                    IsOK = true;
-                    VToastBox.Show(Owner ?? this, "修改成功！", 60, 170, 2000, VToastState.Success);
-                    Close();
-                    return;
-                }
-                xError.Text = result?.msg ?? "修改失败";
+                    return true;
+                error.Text = result?.msg ?? "修改失败";
             }
             catch (Exception ex)
             {
-                Log.Error(ex, nameof(ResetPassword));
-                xError.Text = "网络异常,请检查你的网络是否正常!";
+                Log.Error(ex, source);
+                error.Text = "网络异常,请检查你的网络是否正常!";
             }
-            btnOk.IsEnabled = true;
+            ok.IsEnabled = true;
+            return false;
         }
     }
 }

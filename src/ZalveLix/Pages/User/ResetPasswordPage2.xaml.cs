@@ -1,8 +1,5 @@
-using System;
 using System.Windows;
 using System.Windows.Controls;
-using Serilog;
-using ZalveLix.Business;
 using ZalveLix.Foundation;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.WindowViews;
@@ -25,37 +22,12 @@ namespace ZalveLix.Pages.User
 
         private async void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            if (!txtPassword1.Password.IsPassword8_16())
+            if (await ResetPassword.PutNewPassword(txtPassword1, txtPassword2, xError, btnOk, phone, code, V.AuthorizationHeader, nameof(ResetPasswordPage2)))
             {
-                xError.Text = "密码支持8-16个字符，大小写字母、数字的任意组合";
-                return;
+                (UI.GetTag(this) as Window)?.Close();
+                VToastBox.Show(V.MainWindow, "修改成功！", 60, 170, 2000, VToastState.Success);
+                V.MainWindow.VM.ForceLogout();
             }
-            if (txtPassword1.Password != txtPassword2.Password)
-            {
-                xError.Text = "两次输入的密码不一致";
-                return;
-            }
-            xError.Text = "";
-            btnOk.IsEnabled = false;
-            try
-            {
-                var pwd = await V.GetRsaPassword(txtPassword1.Password);
-                var result = (await Http.PutAsync(ApiUri.UserPasswordBackEncryption, new { phone, password = pwd, code }.Json(), V.AuthorizationHeader)).Json<ApiResult>();
-                if (result?.IsSuccess == true)
-                {
-                    (UI.GetTag(this) as Window)?.Close();
-                    VToastBox.Show(V.MainWindow, "修改成功！", 60, 170, 2000, VToastState.Success);
-                    V.MainWindow.VM.ForceLogout();
-                    return;
-                }
-                xError.Text = result?.msg ?? "修改失败";
-            }
-            catch (Exception ex)
-            {
-                Log.Error(ex, nameof(ResetPasswordPage2));
-                xError.Text = "网络异常,请检查你的网络是否正常!";
-            }
-            btnOk.IsEnabled = true;
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)

@@ -26,7 +26,7 @@ public partial class MainView : Window
 
         this.SizeChanged += MainView_SizeChanged;
         this.Loaded += MainView_Loaded;
-        this.KeyDown += MainView_KeyDown;
+        this.PreviewKeyDown += MainView_KeyDown;
         this.KeyUp += MainView_KeyUp;
     }
 

@@ -76,6 +76,7 @@ namespace ZalveLix.ViewModels.CloudPhone
                 }
 
                 vm.IsSynchronize = true;
+                vm.IsEnabled = true;
                 vm.Selected = true;
                 PhoneSelectedList.TryAdd(vm.Id, vm);
                 SelectedItemCount = PhoneSelectedList.Count;

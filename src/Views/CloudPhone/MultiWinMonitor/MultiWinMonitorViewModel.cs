@@ -296,6 +296,7 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
         else if (e.Key == Key.LeftShift)
         {
             isShift = true;
+            IsShiftState();
             e.Handled = true;
         }
     }

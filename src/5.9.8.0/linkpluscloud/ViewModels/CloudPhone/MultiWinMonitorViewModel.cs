@@ -287,7 +287,7 @@ namespace ZalveLix.ViewModels.CloudPhone
 
                 VStatic.ForEach(this.PhoneItemList, x =>
                 {
-                    x.IsSynchronize = x.Selected;
+                    x.IsSynchronize = false;
                     x.IsEnabled = true;
                 });
 

@@ -22,6 +22,7 @@ using ZalveLix.Business;
 using System.IO;
 using Serilog;
 using ZalveLix.Common;
+using ZalveLix.Pages.StarCoins;
 
 namespace ZalveLix.Pages.CloudPhone
 {
@@ -328,6 +329,8 @@ namespace ZalveLix.Pages.CloudPhone
             #region 优惠券滚动条
             xCouponsList.SetIsOpenScrollViewer(xsvContent);
             #endregion
+
+            xSellCoupons.ItemsSource = (await VLogic.QrySellCoupon())?.As();
 
             #region  机型加载
             var arg = await VLogic.GetMealList(false);
@@ -1043,6 +1046,11 @@ namespace ZalveLix.Pages.CloudPhone
 
         private void Run_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            UINav.Navigate(new Buy2(), new List<Run> { UINav.RunText("星币", new SSrecord()), UINav.RunText("星币购买") });
+        }
+        private void SellCoupon_Click(object sender, RoutedEventArgs e)
+        {
+            UINav.Navigate(new BuyCouponOrder((sender as Button).DataContext as CouponModel), new List<Run> { UINav.RunText("购买云手机", new BuyMP()), UINav.RunText("优惠券购买") });
         }
         private void CheckBox_Checked_1(object sender, RoutedEventArgs e)
         {

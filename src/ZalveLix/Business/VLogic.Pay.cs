@@ -12,6 +12,8 @@ namespace ZalveLix.Business
 
         public static Task<ApiResult> CloudDiskOrder(int mealId, int buyType, int couponId) => Post(ApiUri.CPhoneOrderCreate, new { mealId, buyType, couponId, client = 3 });
 
+        public static Task<ApiResult<List<CouponModel>>> QrySellCoupon() => Get<List<CouponModel>>(ApiUri.QrySellCoupon);
+
         public static Task<ApiResult> CouponOrder(string couponId, OrderBuyType buyType) => Post(ApiUri.CPhoneOrderCreate, new { couponId, buyType = (int)buyType, client = 3 });
 
         public static Task<ApiResult> AddedVulaeServiceOrder(int mealId, string sn, string diskNames, int count, OrderBuyType buyType) =>

@@ -7,6 +7,7 @@ using System.Windows.Documents;
 using ZalveLix.Business;
 using ZalveLix.Common;
 using ZalveLix.Controls;
+using ZalveLix.Foundation.Extensions;
 using ZalveLix.Models;
 using ZalveLix.Models.VCodes;
 using ZalveLix.WindowViews;
@@ -55,6 +56,7 @@ namespace ZalveLix.Pages.CloudPhone
 
         private void BuyCouponOrder_Loaded(object sender, RoutedEventArgs e)
         {
+            xPaymentMode.SetStarCoins(0);
 
         }
 
@@ -79,6 +81,7 @@ namespace ZalveLix.Pages.CloudPhone
                 }
                 //跳转到支付界面
 
+                xPaymentMode.SetStarCoins((order.totalAmount ?? order.amountPrice).ToDecimal());
                 if (xPaymentMode.IsQRCode)
                 {
 

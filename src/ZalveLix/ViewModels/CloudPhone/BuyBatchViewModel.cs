@@ -227,6 +227,7 @@ public partial class BuyBatchViewModel : ViewModelBase
 			{
 				MenuAddedService = new List<MealAddedService>();
 			}
+			mealInfoList.ForEach(x => x.BatchActualPrice = x.actualPrice);
 			mealInfoList[0].IsSelected = true;
 			MealList = resultModel?.list ?? new List<MealInfo>();
 			ItemMealMouseDown(mealInfoList[0]);

@@ -552,6 +552,7 @@ public partial class OrderRecord : UserControl
         s.finishPay = GetPayType(order.finishPay.ToString());
         s.payType = GetPayAway(order.payType.ToString());
         s.bSize = order.bSize + "GB";
+        s.closeTime = order.closeTime;
         s.SystemTime = order.systemTime ?? 0;
         s.id = order.id.ToString();
 

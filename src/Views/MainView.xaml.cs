@@ -1,3 +1,4 @@
+using Hardcodet.Wpf.TaskbarNotification;
 using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Windows;
@@ -42,11 +43,34 @@ public partial class MainView : Window
     {
         var h = xMainFrame.ActualHeight;
         VM.Loaded();
+        xTaskbarIcon.Icon = System.Drawing.Icon.ExtractAssociatedIcon(Environment.ProcessPath);
     }
 
     private void MainView_SizeChanged(object sender, SizeChangedEventArgs e)
     {
     }
+
+    private void MainView_Closing(object sender, CancelEventArgs e)
+    {
+        //最小化到托盘
+        if (V.IsLogin && !V.UserSettings.WhetherToExitDirectly)
+        {
+            e.Cancel = true;
+            Hide();
+        }
+    }
+
+    private void MainView_Closed(object sender, EventArgs e) => xTaskbarIcon.Dispose();
+
+    private void TaskbarIcon_TrayMouseDoubleClick(object sender, RoutedEventArgs e)
+    {
+        Show();
+        if (WindowState == WindowState.Minimized)
+            WindowState = WindowState.Normal;
+        Activate();
+    }
+
+    private void Exit_Click(object sender, RoutedEventArgs e) => Application.Current.Shutdown();
 
     private void MainView_KeyUp(object sender, KeyEventArgs e)
     {

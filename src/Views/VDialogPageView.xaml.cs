@@ -111,7 +111,10 @@ public partial class VDialogPageView : Window
     {
         var dialog = new VDialogPageView
         {
-            Owner = owner
+            Owner = owner,
+            //对话框不透明：WebView2 在透明窗口里不显示
+            AllowsTransparency = false,
+            Background = System.Windows.Media.Brushes.White
         };
         dialog.xContent.Content = page;
         dialog.Closed += (sender, e) =>

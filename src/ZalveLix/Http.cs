@@ -26,10 +26,16 @@ namespace ZalveLix
 
         public static Task<string> PostFormAsync(string url, HttpContent form, Dictionary<string, string> headers = null) => SendAsync(HttpMethod.Post, url, form, headers);
 
-        public static async Task<Stream> DownloadAsStreamAsync(string url, HttpMethod method = null, string body = null, Dictionary<string, string> headers = null)
+        /// <summary>下载到临时文件，返回从头读的文件流（关闭时删除）</summary>
+        public static async Task<FileStream> DownloadAsStreamAsync(string url, HttpMethod method = null, string body = null, Dictionary<string, string> headers = null)
         {
-            var response = await ResponseAsync(method ?? HttpMethod.Get, url, Json(body), headers, null, null);
-            return response is { ResponseMessage.IsSuccessStatusCode: true } ? await response.GetStreamAsync() : null;
+            using var response = await ResponseAsync(method ?? HttpMethod.Get, url, Json(body), headers, null, null);
+            if (response is not { ResponseMessage.IsSuccessStatusCode: true }) return null;
+            var file = new FileStream(Path.GetTempFileName(), FileMode.Create, FileAccess.ReadWrite, FileShare.Read, 4096, FileOptions.DeleteOnClose);
+            await using (var stream = await response.GetStreamAsync())
+                await stream.CopyToAsync(file);
+            file.Position = 0;
+            return file;
         }
 
         /// <summary>The Content-Range of bytes from..to (its Length is the whole size).</summary>

@@ -163,6 +163,7 @@ namespace ZalveLix.ViewModels
         {
             this.IsOpenPopup = false;
             this.Phone = user.phoneNumber ?? "";
+            this.Password = user.password2 ?? "";
             this.LoginPasswordBox.Password = user.password2 ?? "";
         }
 
@@ -246,6 +247,7 @@ namespace ZalveLix.ViewModels
         }
         public void ToSMSSecurityVerify()
         {
+            this.password2 = this.Password;
             this.Password = "";
             this.VerifyCode = "";
             this.IsSMSSecurityVerify = true;
@@ -366,6 +368,7 @@ namespace ZalveLix.ViewModels
                             new Dictionary<string, string> { { "registerSign", this.registerSign } }
                         );
                         var json = deviceResult.Json<ApiResult<UserModel>>();
+                        this.Password = this.password2;
                         await HandleLoginResult(login, this.Phone, LoginMethod.Account, json);
                         break;
                     default: //default login
@@ -686,5 +689,6 @@ namespace ZalveLix.ViewModels
 
         private string registerSign;
         private LoginData loginData;
+        private string password2;
     }
 }

@@ -62,7 +62,12 @@ namespace ZalveLix.Views
         /// <summary>注册与找回密码只有密码框（登录页的明文切换不影响它们）</summary>
         private void NewPassword_PasswordChanged(object sender, RoutedEventArgs e) => VM.Password = ((PasswordBox)sender).Password;
 
-        private void Password_TextChanged(object sender, TextChangedEventArgs e) => VM.PasswordTextChanged(e);
+        /// <summary>明文框收起时（如在注册页）不回写密码框</summary>
+        private void Password_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (((TextBox)sender).IsVisible)
+                VM.PasswordTextChanged(e);
+        }
 
         private void Text_PreviewKeyDown(object sender, KeyEventArgs e) => VM.PreviewKeyDown(e);
 

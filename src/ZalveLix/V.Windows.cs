@@ -76,8 +76,7 @@ namespace ZalveLix
         {
             var model = (await Http.GetAsync(ApiUri.Maintenance))?.Json<ApiResult>()?.As<MaintenanceModel>("data");
             if (model?.maintenance != true) return;
-            Window owner = fromMainWindow ? MainWindow : VWindow.Get<LoginView>();
-            MaintenanceViewModel.ShowDialog(owner, model);
+            MaintenanceViewModel.ShowDialog(VWindow.Get<LoginView>(), model);
         }
     }
 }

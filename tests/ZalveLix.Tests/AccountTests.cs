@@ -2,7 +2,7 @@ using System.IO;
 using Xunit;
 using ZalveLix.Models;
 
-// the tests that point XDG_CONFIG_HOME at a temporary folder must not overlap
+// 改 XDG_CONFIG_HOME 的测试不能并行
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ZalveLix.Tests;
@@ -31,7 +31,7 @@ public class AccountTests
             Assert.Equal("new", NativeConfig.GetUser().password2);
             Assert.Null(NativeConfig.Get("c@x.com"));
 
-            // a file left as NULs by a crash reads as no saved accounts
+            // 崩溃留下的全 NUL 文件读作没有保存的账号
             File.WriteAllText(Path.Combine(V.AppDataDir, "users.json"), "\0\0");
             NativeConfig.Load();
             Assert.Empty(NativeConfig.Enumerables());

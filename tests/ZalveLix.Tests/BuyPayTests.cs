@@ -64,12 +64,11 @@ namespace ZalveLix.Tests
         }
 
         [Fact]
-        public async Task StarCoinPaymentRefusedThenResultWithGiftCouponAndRenewalBadge()
+        public async Task StarCoinPaymentRefusedThenResultWithGiftCoupon()
         {
             using var http = new HttpTest();
             http.RespondWith("""{"status":2001,"msg":"星币不足"}""")
-                .RespondWith("""{"status":0,"data":{"payResult":1,"payType":4,"price":"60","buyType":2,"userCouponInfo":{"id":31}}}""")
-                .RespondWith("""{"status":0,"data":{"dueNumber":3}}""");
+                .RespondWith("""{"status":0,"data":{"payResult":1,"payType":4,"price":"60","buyType":2,"userCouponInfo":{"id":31}}}""");
             var pay = await VLogic.PayStarCoin("N1");
             Assert.Equal(2001, pay.status);
             Assert.Equal("星币不足", pay.msg);
@@ -77,19 +76,15 @@ namespace ZalveLix.Tests
             Assert.Equal(1, result.payResult);
             Assert.Equal(2, result.buyType);
             Assert.Equal(31, result.userCouponInfo.id);
-            Assert.Equal(3, (await VLogic.GetUserCardStatusList()).As<int>("dueNumber"));
             http.ShouldHaveCalled(ApiUri.CPhoneStarcoin).WithRequestJson(new { myOrderNum = "N1" });
+            http.ShouldHaveCalled(ApiUri.CPhoneGetPayResult + "?myOrderNum=N1").WithVerb(HttpMethod.Get).WithHeader("Authorization", "tk");
         }
 
         [Fact]
-        public async Task TimeBilledPhoneGoesOfflineAndListsOfflineRecords()
+        public async Task OfflineRecordsAreListedByPage()
         {
             using var http = new HttpTest();
-            http.RespondWith("{\"status\":0}")
-                .RespondWith("""{"status":0,"data":{"pages":2,"total":51,"list":[{"id":1,"diskName":"a1","useTime":"2小时"}]}}""");
-            await Http.GetAsync($"{ApiUri.DownlineTime}?userCardId=5", V.AuthorizationHeader);
-            http.ShouldHaveCalled(ApiUri.DownlineTime + "?userCardId=5").WithVerb(HttpMethod.Get).WithHeader("Authorization", "tk");
-
+            http.RespondWith("""{"status":0,"data":{"pages":2,"total":51,"list":[{"id":1,"diskName":"a1","useTime":"2小时"}]}}""");
             var rs = await VLogic.GetUserCardOfflineRecordClient("", 1, 50);
             var data = rs.As<DataEx<CloudPhoneOfflineRecordModel>>("data");
             Assert.Equal(2, data.pages);

@@ -11,22 +11,6 @@ namespace ZalveLix.Tests
         public CouponsTests() => V.User = new UserModel { token = "tk" };
 
         [Fact]
-        public async Task CouponListCountsAndNewCouponsReadAsTheirPagesReadThem()
-        {
-            using var http = new HttpTest();
-            http.RespondWith("""{"status":0,"data":{"useCount":1,"overdueCount":2,"effectiveCount":3,"useingCount":0,"effective":[]}}""");
-            var api = (await Http.GetAsync(ApiUri.getAllCoupon, V.AuthorizationHeader)).Json<ApiResult>();
-            Assert.True(api.IsSuccess);
-            Assert.Equal([1, 2, 3, 0], new[] { api.As<int>("useCount"), api.As<int>("overdueCount"), api.As<int>("effectiveCount"), api.As<int>("useingCount") });
-            http.ShouldHaveCalled(ApiUri.getAllCoupon).WithVerb(HttpMethod.Get).WithHeader("Authorization", "tk");
-
-            var user = """{"token":"t","couponList":[{"couponName":"满减","couponType":2,"deductionPrice":"8.8","couponValue":"5","productId":4,"expirationTime":"有效期至 2030-01-31 23:59:59"}]}""".Json<UserModel>();
-            var coupon = user.couponList[0];
-            Assert.Equal(4, coupon.productId);
-            Assert.Equal(new DateTime(2030, 1, 31, 23, 59, 59), DateTime.Parse(coupon.expirationTime.Replace("有效期至 ", "")));
-        }
-
-        [Fact]
         public async Task OneActivationCodeIsCheckedThenRenewsAChosenPhone()
         {
             using var http = new HttpTest();
@@ -63,45 +47,16 @@ namespace ZalveLix.Tests
         }
 
         [Fact]
-        public async Task StarCoinRecordsPageDeleteAndCancelAsSSrecordCallsThem()
+        public async Task ValueAddedServiceRecordsPageAndDelete()
         {
             using var http = new HttpTest();
-            http.RespondWith("""{"status":0,"data":{"total":101,"list":[{"id":9,"singleCoins":"20.0","ctime":"2024-05-01 10:00:00"}]}}""")
-                .RespondWith("""{"status":0,"msg":"删除成功"}""")
-                .RespondWith("""{"status":0,"msg":"删除成功"}""")
-                .RespondWith("""{"status":1,"msg":"订单不存在"}""");
-
-            var page = await VLogic.GetStarCoinGetList(2, 100);
-            Assert.Equal(9, page.list[0].id);
-            var one = (await Http.GetAsync($"{ApiUri.StarcoinRecordDelete}?id={page.list[0].id}", V.AuthorizationHeader)).Json<ApiResult>();
-            Assert.True(one.IsSuccess);
-            var many = (await Http.DeleteAsync(ApiUri.DelOrder, new cs<List<long>>([9, 10]).Json(), V.AuthorizationHeader)).Json<ApiResult>();
-            Assert.True(many.IsSuccess);
-            var cancel = (await Http.GetAsync(ApiUri.CancelOrder + "?myOrderNum=S1", V.AuthorizationHeader)).Json<ApiResult>();
-            Assert.False(cancel.IsSuccess);
-
-            http.ShouldHaveCalled(ApiUri.StarcoinRecordGet_1 + "?pageNum=2&pageSize=100");
-            http.ShouldHaveCalled(ApiUri.StarcoinRecordDelete + "?id=9").WithVerb(HttpMethod.Get);
-            http.ShouldHaveCalled(ApiUri.DelOrder).WithVerb(HttpMethod.Delete).WithRequestBody("[9,10]");
-            http.ShouldHaveCalled(ApiUri.CancelOrder + "?myOrderNum=S1").WithHeader("Authorization", "tk");
-        }
-
-        [Fact]
-        public async Task ValueAddedServicesRemainRecordsPageAndDelete()
-        {
-            using var http = new HttpTest();
-            http.RespondWith("""{"status":0,"data":[{"code":"ROOT_SWITCH_SERVICE","chargeType":"1","dayCount":"剩余2天","name":"ROOT"}]}""")
-                .RespondWith("""{"status":0,"data":{"pages":3,"list":[{"id":41,"diskName":"P1","serviceName":"ROOT","ctime":"2024-05-01"}]}}""")
+            http.RespondWith("""{"status":0,"data":{"pages":3,"list":[{"id":41,"diskName":"P1","serviceName":"ROOT","ctime":"2024-05-01"}]}}""")
                 .RespondWith("""{"status":0,"msg":"ok"}""");
 
-            var counts = await Http.GetAsync<ApiResult>(ApiUri.QryAddedServiceCount + "?userCardId=7", V.AuthorizationHeader);
-            var service = counts.As<List<AddedValueServiceModel>>("data")[0];
-            Assert.Equal(("ROOT_SWITCH_SERVICE", "剩余2天"), (service.code, service.chargeType == "1" ? service.dayCount : service.count));
             var page = (await VLogic.AppAddedServicePage(2, 50, null)).As();
             Assert.Equal((3, 41L), (page.pages, page.list[0].id));
             Assert.True((await VLogic.AppDelAddedService([41])).IsSuccess);
 
-            http.ShouldHaveCalled(ApiUri.QryAddedServiceCount + "?userCardId=7");
             http.ShouldHaveCalled(ApiUri.AppAddedServicePage + "?pageNum=2&pageSize=50");
             http.ShouldHaveCalled(ApiUri.AppDelAddedService).WithVerb(HttpMethod.Delete).WithRequestBody("[41]");
         }

@@ -19,14 +19,7 @@ public class EngineTests
     {
         var frame = VVideoCommand.ExecuteFrame("SN1", [0x04, 0x41, 0x42], 0, 6);
 
-        Assert.Equal(new byte[] { 0x68, 0, 0, 0, 3, 0, (byte)'S', (byte)'N', (byte)'1', 6, 0x04, 0x41, 0x42 }, frame[..^2]);
-        byte bcc = 0;
-        foreach (var b in frame[1..^2])
-        {
-            bcc ^= b;
-        }
-        Assert.Equal(bcc, frame[^2]);
-        Assert.Equal(0x16, frame[^1]);
+        Assert.Equal(new byte[] { 0x68, 0, 0, 0, 3, 0, (byte)'S', (byte)'N', (byte)'1', 6, 0x04, 0x41, 0x42, 0x2e, 0x16 }, frame);
     }
 
     [Fact]

@@ -24,7 +24,7 @@ public class FoundationTests
             Assert.True(read.Is320Window);
             Assert.StartsWith(home, V.UserDataDir);
 
-            // a file left as NULs by a crash reads as the defaults
+            // 崩溃留下的全 NUL 文件读作默认设置
             File.WriteAllText(Path.Combine(V.UserDataDir, "user_settings.json"), "\0\0\0");
             Assert.Null(VUserSettings.Get().WindowSize);
 

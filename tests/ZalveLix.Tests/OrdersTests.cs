@@ -27,7 +27,7 @@ namespace ZalveLix.Tests
             var phone = IApiResultEx.As<OrderModel>(phoneRow, "cloudPhoneVO");
             Assert.Equal("2", phone.payType);
             Assert.Equal(2, phone.finishPay);
-            Assert.Equal(900, phone.closeTime - (phone.systemTime ?? 0));
+            Assert.Equal((1700000900L, 1700000000L), (phone.closeTime, phone.systemTime));
             Assert.Equal("8", phone.couponValue);
 
             var disk = IApiResultEx.As<OrderModel>((object)page.list[1], "cloudDiskVO");
@@ -45,7 +45,7 @@ namespace ZalveLix.Tests
             var record = (await VLogic.GetStarCoinBuyList(1, 10)).list[0];
             Assert.Equal("2", record.payType);
             Assert.Equal("2", record.finishPayStatus);
-            Assert.Equal(900, record.closeTime - record.SystemTime);
+            Assert.Equal((1700000900L, 1700000000L), (record.closeTime, record.SystemTime));
         }
     }
 }

@@ -9,8 +9,7 @@ namespace ZalveLix.Tests;
 
 public class StreamTests
 {
-    // KeyTouch, VirtualJoystick, KeyMapping and KeyMappingModel hold System.Windows.Input.Key (WindowsBase), which does
-    // not resolve here (no WindowsDesktop runtime): their touch sequences cannot be tested on Linux.
+    // KeyTouch、VirtualJoystick、KeyMapping、KeyMappingModel 含 WPF 的 Key，这里加载不了，不测
 
     [Fact]
     public async Task Connect_CopiesTheRbdAnswerIntoThePhone_WhichPicksThePath()

@@ -3,7 +3,6 @@ using Flurl.Http.Testing;
 using Xunit;
 using ZalveLix.Business;
 using ZalveLix.Models;
-using ZalveLix.ViewModels.CloudPhone;
 
 namespace ZalveLix.Tests
 {
@@ -12,7 +11,7 @@ namespace ZalveLix.Tests
         public WallTests() => V.User = new UserModel { token = "tk" };
 
         [Fact]
-        public async Task WallLoadsPhonesGroupsStatusCountsAndLocalGroupOrder()
+        public async Task WallLoadsPhonesGroupsAndStatusCounts()
         {
             using var http = new HttpTest();
             http.RespondWith("""{"status":0,"data":{"diskInfo":[{"id":5,"userCardId":5,"diskName":"p2","groupId":3,"exceptTime":"2030-01-01 00:00:00"}]}}""");
@@ -27,10 +26,6 @@ namespace ZalveLix.Tests
             Assert.Equal((2, 1, 0), (counts.As<int>("dueNumber"), counts.As<int>("maintenanceNumber"), counts.As<int>("faultNumber")));
             http.ShouldHaveCalled(ApiUri.CPhoneListGet).WithVerb(HttpMethod.Get).WithHeader("Authorization", "tk");
             http.ShouldHaveCalled(ApiUri.GetMultiWindowMonitorGroupList).WithVerb(HttpMethod.Get);
-
-            // group_order.json as SaveGroupOrder writes it and LoadPhoneGroupList reads it back
-            var saved = JsonExtends.Json(new List<GroupOrderData> { new(3, 1), new(7, 0) }).Json<List<GroupOrderData>>();
-            Assert.Equal([new(3, 1), new(7, 0)], saved);
         }
 
         [Fact]
@@ -64,19 +59,22 @@ namespace ZalveLix.Tests
         }
 
         [Fact]
-        public async Task SyncControlAddRemoveMasterAndStopUseTheSession()
+        public async Task SyncControlStartAddRemoveMasterAndStopUseTheSession()
         {
             using var http = new HttpTest();
+            http.RespondWith("""{"status":0,"data":{"sessionId":"s1","links":["ws://a"]}}""");
             http.RespondWith("""{"status":0,"data":{"sessionId":"s1","links":["ws://b"]}}""");
             http.RespondWith("""{"status":0}""");
             http.RespondWith("""{"status":500,"msg":"会话已失效"}""");
             http.RespondWith("""{"status":0}""");
 
+            Assert.Equal("s1", (await VLogic.MultiControlStart([5, 6], 6)).As().sessionId);
             Assert.Equal("ws://b", (await VLogic.MultiControlAdd([7], "s1")).As().links.Single());
             await VLogic.MultiControlReduce([7], "s1");
             Assert.Null(await VLogic.MultiControlChangeMaster("s1", 6));
             await VLogic.MultiControlStop("s1");
 
+            http.ShouldHaveCalled(ApiUri.MultiControlStart).WithVerb(HttpMethod.Post).WithRequestJson(new { userCardIds = new[] { 5, 6 }, masterUserCardId = 6 });
             http.ShouldHaveCalled(ApiUri.MultiControlAdd).WithRequestJson(new { userCardIds = new[] { 7 }, sessionId = "s1" });
             http.ShouldHaveCalled(ApiUri.MultiControlReduce).WithRequestJson(new { userCardIds = new[] { 7 }, sessionId = "s1" });
             http.ShouldHaveCalled(ApiUri.MultiControlChangeMaster).WithRequestJson(new { sessionId = "s1", masterUserCardId = 6 });

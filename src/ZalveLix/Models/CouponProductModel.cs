@@ -5,8 +5,6 @@ namespace ZalveLix.Models
     {
         public string mealId { get; set; }
 
-        public string productName { get; set; }
-
         public int products { get; set; }
     }
 }

@@ -8,7 +8,5 @@ namespace ZalveLix.Models
         public string microblog { get; set; }
 
         public string cusTel { get; set; }
-
-        public string fileId { get; set; }
     }
 }

@@ -15,8 +15,6 @@ namespace ZalveLix.Models
 
         public string termOfValidity { get; set; }
 
-        public string describe { get; set; }
-
         public int cloudSize { get; set; }
 
         public string cloudCompany { get; set; }

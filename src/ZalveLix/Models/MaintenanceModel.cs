@@ -6,9 +6,5 @@ namespace ZalveLix.Models
         public bool maintenance { get; set; }
 
         public string content { get; set; }
-
-        public string startTime { get; set; }
-
-        public string endTime { get; set; }
     }
 }

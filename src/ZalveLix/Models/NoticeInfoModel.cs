@@ -5,8 +5,6 @@ namespace ZalveLix.Models
     {
         public long id { get; set; }
 
-        public string title { get; set; }
-
         public string content { get; set; }
 
         public string newContent { get; set; }
@@ -14,7 +12,5 @@ namespace ZalveLix.Models
         public int? aid { get; set; }
 
         public int? status { get; set; }
-
-        public string ctime { get; set; }
     }
 }

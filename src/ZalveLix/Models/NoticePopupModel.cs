@@ -3,8 +3,6 @@ namespace ZalveLix.Models
     /// <summary>A notice shown as a pop-up.</summary>
     public class NoticePopupModel
     {
-        public long id { get; set; }
-
         public string title { get; set; }
 
         public int noticeType { get; set; }

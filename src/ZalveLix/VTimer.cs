@@ -7,7 +7,7 @@ namespace ZalveLix
     {
         public static DispatcherTimer Timer(double ms, Action<DispatcherTimer> action)
         {
-            var timer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(ms) };
+            var timer = new DispatcherTimer(DispatcherPriority.Background, System.Windows.Application.Current.Dispatcher) { Interval = TimeSpan.FromMilliseconds(ms) };
             timer.Tick += (s, e) => action(timer);
             timer.Start();
             return timer;

@@ -565,6 +565,11 @@ namespace BY
                     if (videoFrame != null)
                     {
                         UpdateBitmapData(videoFrame.Value);
+                        if (firstFrame)
+                        {
+                            firstFrame = false;
+                            webSocket.VideoStatusChanged?.Invoke(VVideoCode.FirstFrame, "firstFrame");
+                        }
                     }
                     else
                     {

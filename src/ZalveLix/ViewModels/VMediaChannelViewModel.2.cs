@@ -503,8 +503,8 @@ namespace ZalveLix.ViewModels {
 		{
 			int bitrate = inx switch
 			{
-				5 => 4, 
-				3 => 3, 
+				3 => 4, 
+				2 => 3, 
 				1 => 2, 
 				_ => 4, 
 			};

@@ -88,7 +88,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
     {
         View.Dispatcher.InvokeAsync(() =>
         {
-            if (code == BY.VVideoCode.ScreenStatus)
+            if (code == BY.VVideoCode.ScreenDirChanged)
             {
                 this.ScreenEvent(status.ToInt32(), 0);
             }

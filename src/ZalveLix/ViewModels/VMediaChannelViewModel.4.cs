@@ -175,6 +175,8 @@ public partial class VMediaChannelViewModel
     {
         V.UserSettings.IsVirtualKeyMapping = value;
         V.UserSettings.Save();
+        if (!isMultiControl)
+            video?.SetPauseSendControl(value);
         keyMapping?.Clear();
         keyMapping = null;
         if (!value || !File.Exists(keyFileMapping))
@@ -226,11 +228,17 @@ public partial class VMediaChannelViewModel
         clipboardView = VDialogPageView.ShowWindow(page);
     }
 
+    private void OnPaaSClipboardChanged(string text)
+    {
+        isReProduceText = true;
+        VTimer.Timerout(1500, _ => isReProduceText = false);
+    }
+
     public void ScreenShot()
     {
         if (mediaClient != null)
             mediaClient.ScreenShot();
         else
-            SendWsCommand(VVideoCommand.CaptureScreen(Phone.id), isMulti: false);
+            SendWsCommand(VVideoCommand.CaptureScreen(), isMulti: false);
     }
 }

@@ -686,8 +686,9 @@ public partial class VMediaChannelViewModel : ViewModelBase
         {
             if (wsClient?.IsConnected == true)
             {
-                return VDialogPageView.ShowDialog(View,
-                    new CloudStreamWindowCloseView(new CloudStreamWindowCloseViewModel(Phone)));
+                var vm = new CloudStreamWindowCloseViewModel(Phone);
+                VDialogPageView.ShowDialog(View, new CloudStreamWindowCloseView(vm));
+                return vm.Result;
             }
         }
 

@@ -161,12 +161,12 @@ namespace ZalveLix.Foundation
         }.Json();
 
 
-        public static string CaptureScreen(long deviceId) => new
+        public static string CaptureScreen(string runMode = "213212") => new
         {
-            type = "7",
-            data = new
+            type = "shortCat",
+            args = new
             {
-                deviceId = deviceId
+                runMode
             }
         }.Json();
 

@@ -302,6 +302,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
                 mediaClient.AuthResult = OnMediaStreamAuthResult;
                 mediaClient.KeyboardShowOrHidden = OnKeyboardShowOrHidden;
                 mediaClient.ScreenShotStatus = OnMediaStreamScreenshotStatus;
+                mediaClient.ClipboardChanged = OnPaaSClipboardChanged;
                 mediaClient.MouseChanged = OnMouseChanged;
                 mediaClient.StreamStatus = OnWebRtcParams;
                 mediaClient.SubscribeTopicClipboardTransmission();

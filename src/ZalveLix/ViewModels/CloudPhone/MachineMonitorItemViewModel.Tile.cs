@@ -13,7 +13,7 @@ public partial class MachineMonitorItemViewModel
     /// </summary>
     public MachineMonitorItemViewModel()
     {
-        PhoneVM = new PhoneItemViewModel(new CloudPhoneModel());
+        PhoneVM = new PhoneItemViewModel(new CloudPhoneModel { id = -9999 });
         IsNewAdded = Visibility.Visible;
         IsNotNewAdded = Visibility.Collapsed;
     }

@@ -40,6 +40,7 @@ public class PaaSMediaStream : PaaSClient
     public Action<WebRtcParams> StreamStatus { get; set; }
     public Action<int, int, int, int, int> MouseChanged { get; set; }
     public Action<int, string> ScreenShotStatus { get; set; }
+    public Action<string> ClipboardChanged { get; set; }
     public Action<int, string, string> SubscribeAppMessage { get; set; }
     public Action<bool, int, int, int> CameraNotify { get; set; }
     public Action<string> ServerMsgNotice { get; set; }
@@ -145,6 +146,7 @@ public class PaaSMediaStream : PaaSClient
     {
         if (!string.IsNullOrWhiteSpace(content))
         {
+            ClipboardChanged?.Invoke(content);
             Application.Current.Dispatcher.Invoke(() => { Clipboard.SetDataObject(content); });
         }
     }

@@ -14,6 +14,11 @@ public class CloudStreamWindowCloseViewModel : ViewModelBase
 
     #region 属性
     System.Windows.Window Window => Views.VDialogPageView.Get(View);
+
+    /// <summary>
+    /// 选择结果：仅关闭窗口 false，下机 true，取消 null
+    /// </summary>
+    public bool? Result { get; private set; }
     #endregion
 
     public CloudStreamWindowCloseViewModel(CloudPhoneModel phoneObj)
@@ -22,11 +27,11 @@ public class CloudStreamWindowCloseViewModel : ViewModelBase
         {
             if (x == 0)
             {
-                Window.DialogResult = false;
+                Window.DialogResult = Result = false;
             }
             else if (x == 1)
             {
-                Window.DialogResult = true;
+                Window.DialogResult = Result = true;
                 await Http.GetAsync($"{ApiUri.DownlineTime}?userCardId={phoneObj.id}", V.AuthorizationHeader);
             }
             else

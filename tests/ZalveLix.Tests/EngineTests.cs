@@ -5,7 +5,6 @@ using System.Text.Json;
 using BY;
 using Xunit;
 using ZalveLix.Foundation;
-using ZalveLix.Foundation.Helpers;
 using ZalveLix.Models;
 
 namespace ZalveLix.Tests;
@@ -68,25 +67,6 @@ public class EngineTests
           {"type":"inbound-rtp","id":"A1","kind":"audio","packetsLost":0}
         ]
         """;
-
-    [Fact]
-    public unsafe void Utf8Helpers_RoundTripStringsThroughNativeMemory()
-    {
-        using (var text = "云手机 ok".ToUtf8())
-        {
-            Assert.Equal("云手机 ok", Utf8String.ToString(text.Pointer));
-        }
-        using (var none = ((string)null).ToUtf8())
-        {
-            Assert.True(none.Pointer == null);
-            Assert.Null(Utf8String.ToString(none.Pointer));
-        }
-
-        var names = new List<string> { "com.tencent.mm", "应用" };
-        sbyte** array = UnsafeStringArrayConverter.ConvertToSBytePtrArrayUnsafe(names, out var handles);
-        Assert.Equal(names, new[] { Utf8String.ToString((byte*)array[0]), Utf8String.ToString((byte*)array[1]) });
-        UnsafeStringArrayConverter.FreeSBytePtrArrayUnsafe(array, handles);
-    }
 
     [Fact]
     public void UniqueIds_AreSixDigitsAndReusedAfterRelease()

@@ -4,7 +4,7 @@ using System.Windows.Media;
 
 namespace ZalveLix.Controls
 {
-    /// <summary>A white card of a given height whose content keeps a given space from its edges.</summary>
+    /// <summary>白色卡片：VHeight 为高度，VSpace 为内容到边缘的间距</summary>
     public class VCard : ContentControl
     {
         public static readonly DependencyProperty VHeightProperty =

@@ -11,7 +11,7 @@ using ZalveLix.Foundation.Extensions;
 
 namespace ZalveLix.Controls
 {
-    /// <summary>The arguments of VComboBox.Selected: the chosen item.</summary>
+    /// <summary>下拉框选中项</summary>
     public class VComboBoxSelectedArgs : EventArgs
     {
         public VComboBoxSelectedArgs(int index, object value)
@@ -24,7 +24,7 @@ namespace ZalveLix.Controls
         public object Value { get; }
     }
 
-    /// <summary>A drop-down list: items from DataSource shown by the DisplayName property, valued by DisplayValue; items can be hidden by a filter.</summary>
+    /// <summary>下拉框：DataSource 的项按 DisplayName 显示、按 DisplayValue 取值，可隐藏部分项</summary>
     public class VComboBox : UserControl
     {
         private readonly TextBlock header = new() { VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(8, 0, 24, 0) };
@@ -119,7 +119,7 @@ namespace ZalveLix.Controls
             }
         }
 
-        /// <summary>Hides the items for which hide is true, shows the others.</summary>
+        /// <summary>隐藏 hide 为 true 的项，其余显示</summary>
         public void ItemVisibility<T>(Func<T, bool> hide)
         {
             foreach (TextBlock row in list.Children)
@@ -131,7 +131,7 @@ namespace ZalveLix.Controls
             return list.Children.Cast<UIElement>().Count(x => x.Visibility == Visibility.Visible);
         }
 
-        /// <summary>Selects the n-th visible item.</summary>
+        /// <summary>选中第 n 个可见项</summary>
         public void SelectVisibility(int n)
         {
             var row = list.Children.Cast<UIElement>().Where(x => x.Visibility == Visibility.Visible).ElementAtOrDefault(n);

@@ -2,7 +2,7 @@ using System.Windows.Controls;
 
 namespace ZalveLix.Controls
 {
-    /// <summary>An icon whose drawing comes from its style (tick marks of the pickers).</summary>
+    /// <summary>图形由样式给出的图标（选择框的勾选标记）</summary>
     public class VIconXaml : ContentControl
     {
     }

@@ -5,7 +5,7 @@ using System.Windows.Data;
 
 namespace ZalveLix.Converters
 {
-    /// <summary>true → Visible, false → Collapsed.</summary>
+    /// <summary>true 显示，false 隐藏</summary>
     public class Boolean2VisibleConverter : IValueConverter
     {
         public static Boolean2VisibleConverter Instance { get; } = new();
@@ -21,7 +21,7 @@ namespace ZalveLix.Converters
         }
     }
 
-    /// <summary>true → Collapsed, false → Visible.</summary>
+    /// <summary>true 隐藏，false 显示</summary>
     public class InvertBoolToCollapsedConverter : IValueConverter
     {
         public static InvertBoolToCollapsedConverter Instance { get; } = new();

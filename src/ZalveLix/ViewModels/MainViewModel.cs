@@ -24,7 +24,7 @@ using ZalveLix.WindowViews;
 
 namespace ZalveLix.ViewModels
 {
-    /// <summary>The main window: its menu, the page in its frame, the renewal badge and logout.</summary>
+    /// <summary>主窗口：菜单、页面导航、续费角标与退出登录</summary>
     public partial class MainViewModel : ViewModelBase
     {
         [ObservableProperty]
@@ -41,7 +41,7 @@ namespace ZalveLix.ViewModels
 
         Views.MainView Main => View as Views.MainView;
 
-        /// <summary>What the main frame shows now (the phone wall after login).</summary>
+        /// <summary>主框架当前显示的页面</summary>
         public object ContentView => Main?.xMainFrame.Content;
 
         public async void Loaded()
@@ -61,7 +61,7 @@ namespace ZalveLix.ViewModels
         [RelayCommand]
         public void ToHome() => UINav.Navigate(new MultiWinMonitorView(), "云手机");
 
-        /// <summary>The purchase hub; BuyViewModel.ToPage picks its tab (0 buy, 1 renew, 6 batch, else orders).</summary>
+        /// <summary>购买页（BuyViewModel.ToPage 选页：0 购买，1 续费，6 批量，其他为订单）</summary>
         [RelayCommand]
         public void ToBuy() => UINav.Navigate(new BuyView(new BuyViewModel()), "购买");
 
@@ -158,7 +158,7 @@ namespace ZalveLix.ViewModels
                 ForceLogout();
         }
 
-        /// <summary>Ends the session: closes the stream windows and the main window, and brings back the login window.</summary>
+        /// <summary>退出登录：关闭云机窗口和主窗口，回到登录窗口</summary>
         public void ForceLogout()
         {
             if (!V.IsLogin) return;
@@ -171,7 +171,7 @@ namespace ZalveLix.ViewModels
             Application.Current.Dispatcher.BeginInvoke(App.ShowLogin);
         }
 
-        /// <summary>The notice pop-up after login, unless the user asked not to see it again.</summary>
+        /// <summary>登录后弹出公告（设置了不再提示则不弹）</summary>
         async Task ShowNotices()
         {
             if (VSettings.Get().NoticePopupNotTips) return;
@@ -180,7 +180,7 @@ namespace ZalveLix.ViewModels
                 VDialogPageView.ShowDialog(new NoticePopupView(new NoticePopupViewModel(notices)));
         }
 
-        /// <summary>The member lottery and the floating promotion on the main window, and the pop-up ad.</summary>
+        /// <summary>会员抽奖、主窗口悬浮广告和弹窗广告</summary>
         async Task ShowPromotions()
         {
             var floatAd = await VADService.GetAdInfoByAdPlace(AdPlacement._23, 1080, 960);

@@ -8,7 +8,7 @@ using ZalveLix.Views;
 
 namespace ZalveLix.ViewModels
 {
-    /// <summary>The image-captcha dialog shown when the daily activation-code limit is reached: true when the typed code matches.</summary>
+    /// <summary>激活码当日次数用完时的图形验证码，输入一致返回 true</summary>
     public partial class VCaptchaDialogViewModel : ViewModelBase
     {
         private string code;

@@ -14,9 +14,6 @@ using ZalveLix.Views.CloudPhone;
 
 namespace ZalveLix.ViewModels;
 
-/// <summary>
-/// 流窗口：各片段调用而没有片段写出的成员
-/// </summary>
 public partial class VMediaChannelViewModel
 {
     public VMediaChannelViewModel(CloudPhoneModel phone)

@@ -3,12 +3,12 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace ZalveLix.ViewModels
 {
-    /// <summary>The base of the view models: observable, and knows the view that shows it.</summary>
+    /// <summary>视图模型基类</summary>
     public abstract class ViewModelBase : ObservableObject
     {
         public FrameworkElement View { get; set; }
 
-        /// <summary>Tells the bindings that every property may have changed (after a model was changed in place).</summary>
+        /// <summary>通知界面重读所有属性</summary>
         public void OnPropertyChanged() => OnPropertyChanged(string.Empty);
     }
 }

@@ -6,7 +6,7 @@ using ZalveLix.ViewModels;
 
 namespace ZalveLix.Views
 {
-    /// <summary>The login window: account/e-mail-code login, QR, WeChat/QQ, registration, password reset, reactivation and new-device check.</summary>
+    /// <summary>登录窗口：账号/验证码登录、扫码、微信/QQ、注册、找回密码、重新激活与新设备验证</summary>
     public partial class LoginView : Window
     {
         public LoginViewModel VM { get; }

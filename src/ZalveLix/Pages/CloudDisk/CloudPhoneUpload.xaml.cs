@@ -5,7 +5,7 @@ using WatsonWebsocket;
 namespace ZalveLix.Pages.CloudDisk
 {
     /// <summary>
-    /// 云手机上传到云盘：连上云手机业务通道后显示的窗口（首个提交没有这个通道上的文件指令）
+    /// 云手机上传到云盘：连上云手机业务通道后显示的窗口
     /// </summary>
     public partial class CloudPhoneUpload : Window
     {

@@ -9,7 +9,7 @@ using ZalveLix.WindowViews;
 
 namespace ZalveLix.Pages.User
 {
-    /// <summary>Sets a new password for an account whose e-mail code was checked ("passwd_back"); IsOK tells success.</summary>
+    /// <summary>找回密码：邮箱验证码校验后设置新密码（passwd_back），IsOK 为是否成功</summary>
     public partial class ResetPassword : Window
     {
         public string Phone { get; set; }
@@ -33,7 +33,7 @@ namespace ZalveLix.Pages.User
             }
         }
 
-        /// <summary>Checks the two boxes, then puts the new password with the checked code; the refusal shows in error.</summary>
+        /// <summary>校验两次输入后用验证码提交新密码，失败信息显示在 error</summary>
         internal static async Task<bool> PutNewPassword(PasswordBox password1, PasswordBox password2, TextBlock error, Button ok, string phone, string code, Dictionary<string, string> headers, string source)
         {
             if (!password1.Password.IsPassword8_16())

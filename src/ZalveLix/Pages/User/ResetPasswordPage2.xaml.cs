@@ -6,7 +6,7 @@ using ZalveLix.WindowViews;
 
 namespace ZalveLix.Pages.User
 {
-    /// <summary>Sets a new password once the bound e-mail was verified (UpdatePhone3), then logs out.</summary>
+    /// <summary>验证绑定邮箱后（UpdatePhone3）设置新密码，然后退出登录</summary>
     public partial class ResetPasswordPage2 : Page
     {
         private readonly string phone;

@@ -3,7 +3,6 @@ using ZalveLix.Views.CloudPhone;
 
 namespace ZalveLix.ViewModels.CloudPhone;
 
-/// <summary>监控台：调用方需要而各部分都没有写的成员</summary>
 public partial class MultiWinMonitorViewModel
 {
     /// <summary>

@@ -3,7 +3,7 @@ using ZalveLix.ViewModels.Main;
 
 namespace ZalveLix.Views.Main
 {
-    /// <summary>Offers the new client version; a forced upgrade has no cancel.</summary>
+    /// <summary>客户端升级，强制升级时不能取消</summary>
     public partial class AppUpgradeView : Window
     {
         private readonly AppUpgradeViewModel vm;

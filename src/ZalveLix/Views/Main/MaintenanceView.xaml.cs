@@ -4,7 +4,7 @@ using ZalveLix.ViewModels.Main;
 
 namespace ZalveLix.Views.Main
 {
-    /// <summary>The maintenance notice: either way out closes the program.</summary>
+    /// <summary>维护公告：确定或关闭都退出程序</summary>
     public partial class MaintenanceView : Window
     {
         private readonly MaintenanceViewModel vm;

@@ -4,7 +4,7 @@ using ZalveLix.ViewModels.Main;
 
 namespace ZalveLix.Views.Main
 {
-    /// <summary>The notice pop-up after login: the notice's HTML, its target page and "don't show again".</summary>
+    /// <summary>登录后的公告弹窗：公告内容、跳转页面与不再提示</summary>
     public partial class NoticePopupView : UserControl
     {
         private readonly NoticePopupViewModel vm;

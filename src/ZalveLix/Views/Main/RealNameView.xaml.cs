@@ -4,7 +4,7 @@ using ZalveLix.ViewModels.Main;
 
 namespace ZalveLix.Views.Main
 {
-    /// <summary>Real-name verification (name and ID number); locked once verified.</summary>
+    /// <summary>实名认证（姓名与身份证号），认证后不可修改</summary>
     public partial class RealNameView : UserControl
     {
         private readonly RealNameViewModel vm;

@@ -4,7 +4,7 @@ using ZalveLix.ViewModels.Main;
 
 namespace ZalveLix.Views.Main
 {
-    /// <summary>Sets the secondary (transfer/authorisation) password with an e-mail code.</summary>
+    /// <summary>用邮箱验证码设置二级密码（转移/授权）</summary>
     public partial class UserSecondaryPasswordView : UserControl
     {
         private readonly UserSecondaryPasswordViewModel vm = new();

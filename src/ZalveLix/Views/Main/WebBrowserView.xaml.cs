@@ -5,7 +5,7 @@ using ZalveLix.ViewModels.Main;
 
 namespace ZalveLix.Views.Main
 {
-    /// <summary>An activity page (WebBrowserViewModel.Address) shown inside the main window.</summary>
+    /// <summary>主窗口内的活动网页</summary>
     public partial class WebBrowserView : UserControl
     {
         public WebBrowserView(WebBrowserViewModel vm)

@@ -5,8 +5,8 @@ namespace BY
     public partial class VAudioDecoder
     {
         /// <summary>
-        /// Opens the AAC decoder for the ADTS packets of the video socket, prepares the conversion to the
-        /// player's format (16-bit PCM, its rate and channels) and starts playback.
+        /// 打开视频连接 ADTS 包的 AAC 解码器，准备转换为播放器格式
+        /// （16 位 PCM，播放器的采样率与声道）并开始播放
         /// </summary>
         public unsafe void Init()
         {

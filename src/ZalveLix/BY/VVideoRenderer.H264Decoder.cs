@@ -8,8 +8,8 @@ namespace BY
         public unsafe partial class H264Decoder
         {
             /// <summary>
-            /// Decodes one H.264 access unit into BGRA. The frame's data is the decoder's own buffer,
-            /// valid until the next Decode; null when no picture came out of this packet.
+            /// 解码一个 H.264 访问单元为 BGRA，帧数据是解码器自己的缓冲区，
+            /// 下次 Decode 前有效；该包未解出画面时返回 null
             /// </summary>
             public VideoFrame? Decode(ArraySegment<byte> data)
             {

@@ -2,7 +2,7 @@ using FFmpeg.AutoGen;
 
 namespace BY
 {
-    /// <summary>Result and status codes of the direct WebSocket video stream.</summary>
+    /// <summary>WebSocket 直连视频流的结果与状态码</summary>
     public enum VVideoCode
     {
         Success,
@@ -20,7 +20,7 @@ namespace BY
         DisDoorbellHangup = 2003,
     }
 
-    /// <summary>State of the card-token verification on the video socket.</summary>
+    /// <summary>视频连接上云手机令牌校验状态</summary>
     public enum VVideoVerifyStatus
     {
         NotVerify,
@@ -29,7 +29,7 @@ namespace BY
         TimeOut,
     }
 
-    /// <summary>Kind of a message on the video socket: H.264 (00 00 00 01), audio (FF) or a command frame.</summary>
+    /// <summary>视频连接上的消息类型：H.264（00 00 00 01）、音频（FF）或指令帧</summary>
     public enum VVideoMessageType
     {
         VideoID,
@@ -37,7 +37,7 @@ namespace BY
         UnKnowID,
     }
 
-    /// <summary>A scaler and the frame it converts into, kept per frame size.</summary>
+    /// <summary>缩放器及其输出帧，按画面尺寸保留</summary>
     public unsafe struct SwsContextEx
     {
         public SwsContext* Context;

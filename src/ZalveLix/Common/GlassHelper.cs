@@ -5,7 +5,7 @@ using System.Windows.Interop;
 
 namespace ZalveLix.Common
 {
-    /// <summary>Extends the DWM frame (shadow/glass) of a borderless window into its client area.</summary>
+    /// <summary>把无边框窗口的 DWM 边框（阴影/玻璃）延伸到客户区</summary>
     public static class GlassHelper
     {
         [StructLayout(LayoutKind.Sequential)]

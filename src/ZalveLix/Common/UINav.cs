@@ -8,17 +8,17 @@ using System.Windows.Input;
 
 namespace ZalveLix.Common
 {
-    /// <summary>Navigation of the main window's content frame with its breadcrumb title (runs that lead back).</summary>
+    /// <summary>主窗口内容区导航及面包屑标题（可点击返回）</summary>
     public static class UINav
     {
-        /// <summary>The main window's breadcrumb; the main window assigns it.</summary>
+        /// <summary>主窗口的面包屑，由主窗口赋值</summary>
         public static TextBlock TitleHost { get; set; }
 
         private static readonly Stack<(object page, List<Run> titles)> history = new();
         private static object currentPage;
         private static List<Run> currentTitles = new();
 
-        /// <summary>A breadcrumb item: target is a page to go back to, an Action to run, or null (the current item).</summary>
+        /// <summary>面包屑项：target 为返回的页面、要执行的 Action，或 null（当前项）</summary>
         public static Run RunText(string text, object target = null)
         {
             var run = new Run(text) { Tag = target };

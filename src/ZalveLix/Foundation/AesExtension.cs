@@ -3,7 +3,7 @@ using System.Text;
 
 namespace ZalveLix.Foundation
 {
-    /// <summary>AES encryption of a string (PKCS7 padding) to Base64, e.g. the preview-image token.</summary>
+    /// <summary>字符串 AES 加密（PKCS7 填充）为 Base64，如预览图令牌</summary>
     public static class AesExtension
     {
         public static string AesEncrypt(this string text, byte[] key, CipherMode mode = CipherMode.CBC)

@@ -2,7 +2,7 @@ using System.Windows.Input;
 
 namespace ZalveLix.Foundation;
 
-/// <summary>Android key codes sent to the cloud phone.</summary>
+/// <summary>发给云手机的 Android 键码</summary>
 public enum KeyCode
 {
     KEYCODE_HOME = 3,
@@ -13,7 +13,7 @@ public enum KeyCode
     KEYCODE_APP_SWITCH = 187,
 }
 
-/// <summary>Maps PC keys and toolbar button names to Android key codes (0 = KEYCODE_UNKNOWN).</summary>
+/// <summary>PC 按键与工具栏按钮名转 Android 键码（0 即 KEYCODE_UNKNOWN）</summary>
 public static class AndroidKeyMap
 {
     public static int GetKeyCode(string name) => name switch
@@ -24,7 +24,7 @@ public static class AndroidKeyMap
         _ => 0,
     };
 
-    /// <summary>With Alt held WPF reports Key.System and the real key in SystemKey.</summary>
+    /// <summary>按住 Alt 时 WPF 给出 Key.System，实际按键在 SystemKey</summary>
     public static int GetKeyCode(Key key, Key systemKey) => GetKeyCode(key == Key.System ? systemKey : key);
 
     public static int GetKeyCode(Key key) => key switch

@@ -1,6 +1,6 @@
 namespace ZalveLix.Foundation
 {
-    /// <summary>Short names for writing to the program's log (Serilog).</summary>
+    /// <summary>写程序日志（Serilog）</summary>
     public static class Logger
     {
         public static void Info(string message) => Serilog.Log.Information(message);

@@ -2,7 +2,7 @@ using System.Windows;
 
 namespace ZalveLix.Foundation
 {
-    /// <summary>Plain system message boxes.</summary>
+    /// <summary>系统消息框</summary>
     public static class MsgBox
     {
         public static MessageBoxResult ShowInfo(string text, string caption = "提示", MessageBoxButton button = MessageBoxButton.OK)

@@ -3,7 +3,7 @@ using System.Reflection;
 
 namespace ZalveLix.Foundation
 {
-    /// <summary>Small helpers on any object: run an action on it (and return it), set one of its properties by expression.</summary>
+    /// <summary>对象扩展：执行操作（并返回自身）、按表达式设置属性</summary>
     public static class ObjectExtension
     {
         public static T Also<T>(this T it, Action<T> block)

@@ -1,6 +1,6 @@
 namespace ZalveLix.Foundation
 {
-    /// <summary>The single, lazily created instance of T.</summary>
+    /// <summary>T 的单例（延迟创建）</summary>
     public static class SR<T> where T : new()
     {
         private static readonly Lazy<T> instance = new(() => new T());

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 
 namespace ZalveLix.Foundation
 {
-    /// <summary>Shows a text as the element's tooltip at once.</summary>
+    /// <summary>立即显示控件的提示文字</summary>
     public static class ToolTipExtension
     {
         public static void ShowToolTip(this FrameworkElement element, string text)

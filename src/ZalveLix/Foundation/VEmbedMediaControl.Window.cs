@@ -10,7 +10,7 @@ namespace ZalveLix.Foundation
         private const string WindowClassName = "VEmbedMediaControl";
         private static ushort windowClass;
 
-        /// <summary>Creates the child window the native players draw the stream into.</summary>
+        /// <summary>创建原生播放器绘制画面的子窗口</summary>
         private unsafe HWND CreateHandle(nint parent)
         {
             if (windowClass == 0)

@@ -1,11 +1,11 @@
 namespace ZalveLix.Foundation;
 
-/// <summary>A receiver of the callbacks of mediastream.dll, registered with VMediaLoader under its native stream handle.</summary>
+/// <summary>mediastream.dll 回调的接收方，按原生流句柄注册到 VMediaLoader</summary>
 public interface VIWebRtcInvoke
 {
 }
 
-/// <summary>A WebRTC stream channel: the callbacks VMediaLoader routes to it.</summary>
+/// <summary>WebRTC 串流通道：VMediaLoader 转给它的回调</summary>
 public interface VIChannelInvoke : VIWebRtcInvoke
 {
     void OnIceConnected();

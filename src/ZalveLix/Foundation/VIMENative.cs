@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace ZalveLix.Foundation
 {
-    /// <summary>The Text Services Framework thread manager of the calling thread (msctf), to move the IME focus.</summary>
+    /// <summary>当前线程的文本服务框架线程管理器（msctf），用于切换输入法焦点</summary>
     public static class VIMENative
     {
         [DllImport("msctf.dll")]

@@ -1,6 +1,6 @@
 namespace ZalveLix.Foundation.Enums
 {
-    /// <summary>How the user logged in.</summary>
+    /// <summary>登录方式</summary>
     public enum LoginMethod
     {
         Account,

@@ -5,14 +5,14 @@ using System.Net.Sockets;
 
 namespace ZalveLix.Foundation.External;
 
-/// <summary>Measures several servers at once and picks the one that answers fastest.</summary>
+/// <summary>同时测速多个服务器，取应答最快的一个</summary>
 public static class NetworkSpeed
 {
     public sealed record Result(string Endpoint, long RoundtripTime);
 
     /// <summary>
-    /// "ip:port" is timed by a TCP connect, a bare host by a ping; servers that do not answer within timeout ms drop out.
-    /// Returns null when none answers.
+    /// "ip:port" 以 TCP 连接计时，只有主机名的用 ping；timeout 毫秒内未应答的不计
+    /// 全部未应答时返回 null
     /// </summary>
     public static async Task<Result> GetFastestConnectionAsync(List<string> endpoints, int timeout)
     {

@@ -1,6 +1,6 @@
 namespace ZalveLix.Foundation.External;
 
-/// <summary>State of a PaaS stream, as reported to the stream window.</summary>
+/// <summary>PaaS 串流状态，通知给串流窗口</summary>
 public enum PaaSMediaStreamState
 {
     Connecting,

@@ -4,7 +4,7 @@ public unsafe partial class PaaSSdk
 {
     public partial class PaaSClient
     {
-        /// <summary>Opens or closes the stream's audio (the SDK's audioOpen / audioClose), e.g. for a group of phones.</summary>
+        /// <summary>打开或关闭串流声音（SDK 的 audioOpen / audioClose），如群组混音</summary>
         public Task<bool> GroupMixedAudio(bool open)
         {
             ThrowIfDisposed();

@@ -7,7 +7,7 @@ public unsafe partial class PaaSSdk
     public static unsafe partial class ClientManager
     {
         /// <summary>
-        /// Builds the SDK's callback table once, in native memory that lives as long as the process, and hands it to the SDK.
+        /// 在随进程常驻的非托管内存中建一次 SDK 回调表，并交给 SDK
         /// </summary>
         static ClientManager()
         {

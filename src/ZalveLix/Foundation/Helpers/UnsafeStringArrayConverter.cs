@@ -3,7 +3,7 @@ using System.Text;
 
 namespace ZalveLix.Foundation.Helpers;
 
-/// <summary>Builds a native array of zero-terminated UTF-8 strings (const char**) from a list of strings.</summary>
+/// <summary>字符串列表转为原生 \0 结尾 UTF-8 字符串数组（const char**）</summary>
 public static unsafe class UnsafeStringArrayConverter
 {
     public static sbyte** ConvertToSBytePtrArrayUnsafe(List<string> strings, out GCHandle[] handles)

@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 namespace ZalveLix.Foundation.Helpers;
 
-/// <summary>Reads the zero-terminated UTF-8 strings that native code hands over.</summary>
+/// <summary>读取原生代码传来的 \0 结尾 UTF-8 字符串</summary>
 public static unsafe class Utf8String
 {
     public static string ToString(byte* value)
@@ -11,7 +11,7 @@ public static unsafe class Utf8String
     }
 }
 
-/// <summary>A zero-terminated UTF-8 copy of a string in native memory, freed on Dispose.</summary>
+/// <summary>字符串在非托管内存中的 \0 结尾 UTF-8 副本，Dispose 时释放</summary>
 public readonly unsafe struct Utf8Buffer : IDisposable
 {
     public byte* Pointer { get; }

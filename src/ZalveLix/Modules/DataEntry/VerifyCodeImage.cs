@@ -6,7 +6,7 @@ using System.Windows.Media.Imaging;
 
 namespace ZalveLix.Modules.DataEntry
 {
-    /// <summary>Draws a random four-character image captcha.</summary>
+    /// <summary>生成随机四位图形验证码</summary>
     public static class VerifyCodeImage
     {
         private const string Chars = "23456789ABCDEFGHJKLMNPQRSTUVWXYZ";

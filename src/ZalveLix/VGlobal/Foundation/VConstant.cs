@@ -1,6 +1,6 @@
 namespace VGlobal.Foundation
 {
-    /// <summary>H.264 NAL unit types.</summary>
+    /// <summary>H.264 NAL 单元类型</summary>
     public static class VConstant
     {
         public const int NAL_SPS = 7;

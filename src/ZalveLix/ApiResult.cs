@@ -2,7 +2,7 @@ using System.Text.Json;
 
 namespace ZalveLix
 {
-    /// <summary>The server's answer: status (0 is success), msg and the data, read by path.</summary>
+    /// <summary>服务器应答：status（0 为成功）、msg 和按路径读取的 data</summary>
     public class ApiResult
     {
         public int status { get; set; }
@@ -15,7 +15,7 @@ namespace ZalveLix
 
         bool? successFlag;
 
-        /// <summary>The "success" flag of the file center; other servers only send status.</summary>
+        /// <summary>文件中心的 success 标志，其他服务器只发 status</summary>
         public bool success { get => successFlag ?? IsSuccess; set => successFlag = value; }
 
         public string type { get; set; }
@@ -24,7 +24,7 @@ namespace ZalveLix
 
         public bool IsSuccess => status == 0;
 
-        /// <summary>"data" is the data itself; any other path is read inside the data.</summary>
+        /// <summary>"data" 即数据本身，其他路径在 data 内读取</summary>
         public T As<T>(string path) => path == "data" ? data.Json<T>() : data.As<T>(path);
 
         public bool State(params string[] words) => msg != null && words.Any(msg.Contains);
@@ -41,13 +41,12 @@ namespace ZalveLix
         T As();
     }
 
-    /// <summary>An answer whose data is a T.</summary>
     public class ApiResult<T> : ApiResult, IApiResult<T>
     {
         public T As() => data.Json<T>();
     }
 
-    /// <summary>Reads a value by path from an item of an untyped list (a JsonElement).</summary>
+    /// <summary>从无类型列表的项（JsonElement）中按路径读取值</summary>
     public static class IApiResultEx
     {
         public static T As<T>(object obj, string path) => obj switch

@@ -8,7 +8,7 @@ using ZalveLix.WindowViews;
 
 namespace ZalveLix
 {
-    /// <summary>The program: logging, the stream engine, then the login window and, after a login, the main window.</summary>
+    /// <summary>程序：日志、拉流引擎，然后是登录窗口，登录后是主窗口</summary>
     public partial class App : Application
     {
         protected override void OnStartup(StartupEventArgs e)
@@ -27,7 +27,7 @@ namespace ZalveLix
             ShowLogin();
         }
 
-        /// <summary>Opens the login window; after a login opens the main window, else ends the program.</summary>
+        /// <summary>打开登录窗口；登录后打开主窗口，否则退出程序</summary>
         public static void ShowLogin()
         {
             new LoginView().ShowDialog();
@@ -45,7 +45,7 @@ namespace ZalveLix
             V.MainWindow.Show();
         }
 
-        /// <summary>The session has ended on the server: says so and goes back to the login window.</summary>
+        /// <summary>会话已在服务器端失效：提示后回到登录窗口</summary>
         public void ShowLogoutException(LogoutException ex)
         {
             if (!V.IsLogin) return;

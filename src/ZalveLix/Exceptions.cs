@@ -1,11 +1,11 @@
 namespace ZalveLix
 {
-    /// <summary>The server no longer accepts the session (HTTP 401): the user must log in again.</summary>
+    /// <summary>服务器不再接受会话（HTTP 401），需重新登录</summary>
     public class LogoutException(string message = "登录已失效，请重新登录") : Exception(message);
 
-    /// <summary>The account is frozen.</summary>
+    /// <summary>账号已冻结</summary>
     public class FreezeAccountException(string message) : Exception(message);
 
-    /// <summary>The account has been cancelled.</summary>
+    /// <summary>账号已注销</summary>
     public class AccountCancellationException(string message) : Exception(message);
 }

@@ -7,7 +7,7 @@ using Serilog;
 
 namespace ZalveLix
 {
-    /// <summary>HTTP calls to the servers (Flurl): the body as text or typed, streams and byte ranges. Null when the network fails.</summary>
+    /// <summary>经 Flurl 调用服务器：正文为文本或类型、流和字节范围；网络失败时返回 null</summary>
     public static class Http
     {
         public static Task<string> GetAsync(string url, Dictionary<string, string> headers = null) => SendAsync(HttpMethod.Get, url, null, headers);
@@ -38,7 +38,7 @@ namespace ZalveLix
             return file;
         }
 
-        /// <summary>The Content-Range of bytes from..to (its Length is the whole size).</summary>
+        /// <summary>bytes from..to 的 Content-Range（其 Length 为总大小）</summary>
         public static async Task<ContentRangeHeaderValue> GetRangeAsync(string url, long from, long to, Dictionary<string, string> headers = null)
         {
             using var response = (await ResponseAsync(HttpMethod.Get, url, null, headers, from, to))?.ResponseMessage;

@@ -6,7 +6,7 @@ using Serilog;
 
 namespace ZalveLix
 {
-    /// <summary>JSON (System.Text.Json) to and from strings, and reading values by path ("a.b", "[0].c", "?count").</summary>
+    /// <summary>JSON（System.Text.Json）与字符串互转，按路径读取值（"a.b"、"[0].c"、"?count"）</summary>
     public static class JsonExtends
     {
         public static readonly JsonSerializerOptions Options = new()
@@ -71,7 +71,7 @@ namespace ZalveLix
             }
         }
 
-        /// <summary>Value at the path inside the JSON text.</summary>
+        /// <summary>按路径取 JSON 文本中的值</summary>
         public static T As<T>(this string json, string path)
         {
             if (!json.IsValidJson()) return default;
@@ -113,7 +113,7 @@ namespace ZalveLix
             return element;
         }
 
-        /// <summary>Reads numbers and booleans into string members, as the server sends either.</summary>
+        /// <summary>把数字和布尔值读入 string 成员，服务器两种都会发</summary>
         class LenientStringConverter : JsonConverter<string>
         {
             public override string Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)

@@ -3,7 +3,7 @@ using ZalveLix.Models;
 
 namespace ZalveLix
 {
-    /// <summary>The accounts saved on this machine (AppDataDir/users.json) and the one that logged in last.</summary>
+    /// <summary>本机保存的账号（AppDataDir/users.json）和最后登录的账号</summary>
     public static class NativeConfig
     {
         class Store
@@ -55,13 +55,13 @@ namespace ZalveLix
             return Data.Users.FirstOrDefault(x => x.phoneNumber == phoneNumber);
         }
 
-        /// <summary>The account that logged in last.</summary>
+        /// <summary>最后登录的账号</summary>
         public static UserModel GetUser()
         {
             return Data.User == null ? null : Get(Data.User);
         }
 
-        /// <summary>Adds the account, or replaces the saved one with the same phone number; the newest comes first.</summary>
+        /// <summary>添加账号，或替换同手机号的已存账号；最新的排在最前</summary>
         public static void Add(UserModel user)
         {
             if (user == null) return;

@@ -4,7 +4,7 @@ using System.Windows.Input;
 
 namespace ZalveLix
 {
-    /// <summary>Keeps a drop-down Popup with its owner: closes it when the outer page scrolls, and scrolls its own list with the wheel.</summary>
+    /// <summary>让下拉 Popup 跟随其所有者：外层页面滚动时关闭，滚轮滚动其自身列表</summary>
     public class PopupX
     {
         private readonly Popup popup;

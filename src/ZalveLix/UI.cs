@@ -6,7 +6,7 @@ using System.Windows.Media;
 
 namespace ZalveLix
 {
-    /// <summary>Attached properties: a second tag, a url, a watermark text and bindable inlines.</summary>
+    /// <summary>附加属性：第二个 Tag、url、水印文字和可绑定的 Inlines</summary>
     public static class UI
     {
         public static readonly DependencyProperty TagProperty =

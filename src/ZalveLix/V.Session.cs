@@ -10,7 +10,7 @@ using ZalveLix.ViewModels.CloudPhone;
 
 namespace ZalveLix
 {
-    /// <summary>The session part of V: the logged-in user, the headers that carry it, server time and the data loaded after login.</summary>
+    /// <summary>V 的会话部分：登录用户及携带它的请求头、服务器时间、登录后加载的数据</summary>
     public static partial class V
     {
         static TimeSpan serverTimeOffset;
@@ -51,10 +51,10 @@ namespace ZalveLix
 
         public static Dictionary<(string, string), MealIconInfoModel> MealIcon => MealIconList.DistinctBy(x => (x.phoneType, x.androidVersion)).ToDictionary(x => (x.phoneType, x.androidVersion));
 
-        /// <summary>Cloud storage key for a file the user uploads.</summary>
+        /// <summary>用户上传文件的云存储路径</summary>
         public static string TencentCosPath(string fileName) => $"{User?.username}/{DateTime.Now:yyyyMMdd}/{Guid.NewGuid():N}{Path.GetExtension(fileName)}";
 
-        /// <summary>The password encrypted with the server's RSA public key (PKCS#1), in base64.</summary>
+        /// <summary>用服务器 RSA 公钥（PKCS#1）加密的密码，base64</summary>
         public static async Task<string> GetRsaPassword(this string password)
         {
             var key = (await Http.GetAsync<ApiResult>(ApiUri.RSAPublic))?.As<string>("data");
@@ -64,7 +64,7 @@ namespace ZalveLix
             return Convert.ToBase64String(rsa.Encrypt(Encoding.UTF8.GetBytes(password ?? ""), RSAEncryptionPadding.Pkcs1));
         }
 
-        /// <summary>Loads what the session needs after login: server time, storage keys, link-log switch, meal icons.</summary>
+        /// <summary>登录后加载会话所需：服务器时间、存储密钥、连接日志开关、套餐图标</summary>
         public static async Task LoadConfigInfo()
         {
             ServerTime = await VLogic.GetServerSystemTime2();
@@ -73,7 +73,7 @@ namespace ZalveLix
             await LoadMealIcon();
         }
 
-        /// <summary>Loads the meal (phone type) list and saves each icon under AppDataDir.</summary>
+        /// <summary>加载套餐（机型）列表，图标存到 AppDataDir</summary>
         public static async Task LoadMealIcon()
         {
             var list = (await Http.GetAsync<ApiResult<List<MealIconInfoModel>>>(ApiUri.GetMealIconInfo, AuthorizationHeader))?.As();

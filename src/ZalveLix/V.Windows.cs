@@ -10,20 +10,20 @@ using ZalveLix.Views;
 
 namespace ZalveLix
 {
-    /// <summary>The window part of the program's context: the main window, the open stream windows, placing and resources.</summary>
+    /// <summary>V 的窗口部分：主窗口、已打开的流窗口、窗口定位和资源</summary>
     public static partial class V
     {
         public static MainView MainWindow { get; set; }
 
         public static Frame MainFrame => MainWindow?.xMainFrame;
 
-        /// <summary>The open stream windows, by phone id.</summary>
+        /// <summary>已打开的流窗口，按手机ID</summary>
         public static ConcurrentDictionary<long, VMediaChannelView> OpenedWindows => Opened.Windows;
 
-        /// <summary>The view models of the open stream windows, by phone id.</summary>
+        /// <summary>已打开流窗口的视图模型，按手机ID</summary>
         public static ConcurrentDictionary<long, VMediaChannelViewModel> OpenedVM => Opened.ViewModels;
 
-        /// <summary>Holds the stream windows apart, so that V itself loads where WPF does not.</summary>
+        /// <summary>流窗口单独存放，使 V 在没有 WPF 处也能加载</summary>
         static class Opened
         {
             public static readonly ConcurrentDictionary<long, VMediaChannelView> Windows = new();
@@ -33,7 +33,7 @@ namespace ZalveLix
 
         public static bool IsWindowOpenedZero { get; set; } = true;
 
-        /// <summary>Centres a window on its owner (on the screen when there is none).</summary>
+        /// <summary>窗口居中于所有者（没有所有者时居中于屏幕）</summary>
         public static void CenterOwner(Window owner, Window window)
         {
             if (owner == null || !owner.IsVisible || owner.WindowState == WindowState.Minimized)
@@ -47,7 +47,7 @@ namespace ZalveLix
             window.Top = top + (owner.ActualHeight - window.ActualHeight) / 2;
         }
 
-        /// <summary>Places a toast in the upper part of its owner, centred across.</summary>
+        /// <summary>提示框置于所有者上部，水平居中</summary>
         public static void CenterOwner2(Window owner, Window toast)
         {
             CenterOwner(owner, toast);
@@ -59,7 +59,7 @@ namespace ZalveLix
 
         public static ImageSource GetResourceImage(string path) => new BitmapImage(GetResource(path));
 
-        /// <summary>The icon of a file by its suffix.</summary>
+        /// <summary>按后缀取文件图标</summary>
         public static string GetImageSource(string suffix)
         {
             return suffix.TrimStart('.').ToLower() switch
@@ -71,7 +71,7 @@ namespace ZalveLix
             };
         }
 
-        /// <summary>Asks the maintenance server; while the service is down shows the notice, which closes the program.</summary>
+        /// <summary>查询维护状态；维护中显示维护公告（公告会关闭程序）</summary>
         public static async void Maintenance(bool fromMainWindow)
         {
             var model = (await Http.GetAsync(ApiUri.Maintenance))?.Json<ApiResult>()?.As<MaintenanceModel>("data");

@@ -5,7 +5,7 @@ using System.Windows.Media;
 
 namespace ZalveLix
 {
-    /// <summary>Keyed layers laid over the main window or over its content frame (pop-ups, floating widgets); a Page is hosted in a Frame.</summary>
+    /// <summary>按 key 加在主窗口或其内容 Frame 上的层（弹窗、浮动控件）；Page 放在 Frame 中显示</summary>
     public static class VAdornerLayer
     {
         private static readonly Dictionary<string, HostAdorner> windowLayers = new();
@@ -15,7 +15,7 @@ namespace ZalveLix
 
         public static bool MainContentContainsLayer(string key) => contentLayers.ContainsKey(key);
 
-        /// <summary>Lays the element over the whole main window, at its own position (floating widgets).</summary>
+        /// <summary>把元素按其自身位置加在整个主窗口上（浮动控件）</summary>
         public static void AddMainWindowLayer(string key, FrameworkElement element)
         {
             if (V.MainWindow?.Content is not UIElement content) return;
@@ -27,7 +27,7 @@ namespace ZalveLix
 
         public static void RemoveMainWindowLayer(string key) => Remove(windowLayers, key);
 
-        /// <summary>Lays the element centred over the main content, on a dark blank of the given opacity.</summary>
+        /// <summary>把元素居中加在主内容上，底下是给定透明度的暗色遮罩</summary>
         public static void AddMainContentBlankAdorner(string key, FrameworkElement element, double opacity)
         {
             if (V.MainFrame is not UIElement frame) return;
@@ -86,7 +86,7 @@ namespace ZalveLix
         }
     }
 
-    /// <summary>Closes a keyed mask layer laid over the main window or its content.</summary>
+    /// <summary>关闭加在主窗口或其内容上的按 key 遮罩层</summary>
     public static class VMaskLayer
     {
         public static void Close(string key)

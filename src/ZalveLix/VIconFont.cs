@@ -4,7 +4,7 @@ using System.Windows.Media;
 
 namespace ZalveLix
 {
-    /// <summary>An icon drawn from the icon font (Icon: a glyph string or a resource of one).</summary>
+    /// <summary>图标字体绘制的图标（Icon：字形字符串或其资源）</summary>
     public class VIconFont : TextBlock
     {
         public static readonly DependencyProperty IconProperty =

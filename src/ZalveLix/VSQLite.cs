@@ -7,7 +7,7 @@ using ZalveLix.Models;
 
 namespace ZalveLix
 {
-    /// <summary>The user's local SQLite database (UserDataDir/data.db): rows map to the public properties of a model, [Key] is the primary key.</summary>
+    /// <summary>用户的本地 SQLite 数据库（UserDataDir/data.db）：行对应模型的公共属性，[Key] 为主键</summary>
     public static class VSQLite
     {
         static string Path => System.IO.Path.Combine(V.UserDataDir, "data.db");
@@ -56,10 +56,10 @@ namespace ZalveLix
 
         public static Task<int> ExecuteNonQueryAsync(string sql) => Task.Run(() => ExecuteNonQuery(sql));
 
-        /// <summary>Writes the row, replacing the one with the same key.</summary>
+        /// <summary>写入一行，替换同键的行</summary>
         public static void Insert<T>(T model) => Write(model, "replace");
 
-        /// <summary>Writes the row only if its key is new.</summary>
+        /// <summary>仅当键不存在时写入</summary>
         public static void InsertNew<T>(T model) => Write(model, "insert or ignore");
 
         public static Task InsertAsync<T>(T model) => Task.Run(() => Insert(model));

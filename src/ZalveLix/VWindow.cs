@@ -3,7 +3,7 @@ using System.Windows;
 
 namespace ZalveLix
 {
-    /// <summary>Finds the program's open windows and the page shown in the main window.</summary>
+    /// <summary>查找程序已打开的窗口和主窗口中显示的页面</summary>
     public static class VWindow
     {
         public static T Get<T>() where T : Window

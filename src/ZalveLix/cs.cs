@@ -1,6 +1,6 @@
 namespace ZalveLix
 {
-    /// <summary>A request body: the wrapped value, written as JSON.</summary>
+    /// <summary>请求体：包装的值，写成 JSON</summary>
     public class cs<T>
     {
         public T Value { get; }

@@ -1,5 +1,5 @@
-// Replaces the Tencent.QCloud.Cos.Sdk package (not served here): the COS client configuration,
-// the credential provider and the request signing (COS XML signature, HMAC-SHA1) used by ZalveLix's uploads.
+// 替代 Tencent.QCloud.Cos.Sdk 包（包源不提供）：COS 客户端配置、
+// 凭据提供者和 ZalveLix 上传所用的请求签名（COS XML 签名，HMAC-SHA1）
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
@@ -58,7 +58,7 @@ namespace COSXML
         internal Uri ObjectUri(string bucket, string key) =>
             new($"https://{bucket}.cos.{Config.Region}.myqcloud.com/{Uri.EscapeDataString(key.TrimStart('/')).Replace("%2F", "/")}");
 
-        /// <summary>Signs a request with the COS XML scheme over the Host header.</summary>
+        /// <summary>按 COS XML 方式对请求签名（签 Host 头）</summary>
         internal void Sign(HttpRequestMessage request, string key)
         {
             var start = DateTimeOffset.UtcNow.ToUnixTimeSeconds();

@@ -1,5 +1,5 @@
-// Replaces the Tencent.QCloud.Cos.Sdk package (not served here): the upload task and transfer manager,
-// sending the file with one signed PUT Object request and reporting progress slice by slice.
+// 替代 Tencent.QCloud.Cos.Sdk 包（包源不提供）：上传任务和传输管理器，
+// 用一次签名的 PUT Object 请求发送文件，按分片报告进度
 using System.IO;
 using System.Net;
 using System.Net.Http;

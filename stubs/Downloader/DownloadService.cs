@@ -1,4 +1,4 @@
-// Replaces the NuGet package "Downloader" (bezzad): DownloadService over HttpClient, downloading ranged chunks in parallel.
+// 替代 NuGet 包 "Downloader"（bezzad）：基于 HttpClient 的 DownloadService，并行下载分段
 using System.ComponentModel;
 using System.IO;
 using System.Net.Http;

@@ -1,5 +1,5 @@
-// Replaces the gong-wpf-dragdrop package (GongSolutions.Wpf.DragDrop, not served): drag items inside an ItemsControl
-// over WPF's own DragDrop events; IsDragSource/IsDropTarget/DropHandler and the default move-in-list drop.
+// 替代 gong-wpf-dragdrop 包（GongSolutions.Wpf.DragDrop，包源不提供）：基于 WPF 自身的 DragDrop 事件在 ItemsControl 内拖动项，
+// 提供 IsDragSource/IsDropTarget/DropHandler 和默认的列表内移动放置
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
@@ -41,7 +41,7 @@ internal sealed class DropInfo : IDropInfo
     public DragDropEffects Effects { get; set; }
 }
 
-/// <summary>Moves the dragged item to the insert position of the target list.</summary>
+/// <summary>把拖动的项移到目标列表的插入位置</summary>
 public class DefaultDropHandler : IDropTarget
 {
     public void DragOver(IDropInfo dropInfo)

@@ -1,9 +1,9 @@
-// Replaces the WatsonWebsocket package (WatsonWsClient), not served here: a WebSocket client over ClientWebSocket.
+// 替代 WatsonWebsocket 包（WatsonWsClient，包源不提供）：基于 ClientWebSocket 的 WebSocket 客户端
 using System.Net.WebSockets;
 
 namespace WatsonWebsocket
 {
-    /// <summary>WebSocket client that raises events for connect, disconnect and each whole message.</summary>
+    /// <summary>连接、断开和收到每条完整消息时触发事件的 WebSocket 客户端</summary>
     public class WatsonWsClient : IDisposable
     {
         private readonly Uri serverUri;
@@ -122,7 +122,7 @@ namespace WatsonWebsocket
         }
     }
 
-    /// <summary>One whole message received from the server.</summary>
+    /// <summary>从服务器收到的一条完整消息</summary>
     public class MessageReceivedEventArgs : EventArgs
     {
         public MessageReceivedEventArgs(ArraySegment<byte> data, WebSocketMessageType messageType)

@@ -1,7 +1,7 @@
-// Replaces the Windows.Win32.Foundation types that Microsoft.Windows.CsWin32 generates beside its PInvoke class.
+// 替代 Microsoft.Windows.CsWin32 在 PInvoke 类旁生成的 Windows.Win32.Foundation 类型
 namespace Windows.Win32.Foundation
 {
-    /// <summary>Window handle.</summary>
+    /// <summary>窗口句柄</summary>
     public readonly struct HWND : IEquatable<HWND>
     {
         public readonly IntPtr Value;
@@ -17,7 +17,7 @@ namespace Windows.Win32.Foundation
         public override int GetHashCode() => Value.GetHashCode();
     }
 
-    /// <summary>Generic kernel object handle.</summary>
+    /// <summary>内核对象句柄</summary>
     public readonly struct HANDLE
     {
         public readonly IntPtr Value;
@@ -26,7 +26,7 @@ namespace Windows.Win32.Foundation
         public static explicit operator HANDLE(IntPtr value) => new(value);
     }
 
-    /// <summary>Module handle.</summary>
+    /// <summary>模块句柄</summary>
     public readonly struct HMODULE
     {
         public readonly IntPtr Value;
@@ -35,7 +35,7 @@ namespace Windows.Win32.Foundation
         public static explicit operator HMODULE(IntPtr value) => new(value);
     }
 
-    /// <summary>Instance handle.</summary>
+    /// <summary>实例句柄</summary>
     public readonly struct HINSTANCE
     {
         public readonly IntPtr Value;
@@ -44,7 +44,7 @@ namespace Windows.Win32.Foundation
         public static explicit operator HINSTANCE(IntPtr value) => new(value);
     }
 
-    /// <summary>Win32 BOOL (a 32-bit int).</summary>
+    /// <summary>Win32 BOOL（32位整数）</summary>
     public readonly struct BOOL
     {
         public readonly int Value;
@@ -53,7 +53,7 @@ namespace Windows.Win32.Foundation
         public static implicit operator BOOL(bool value) => new(value);
     }
 
-    /// <summary>Result of a window procedure.</summary>
+    /// <summary>窗口过程返回值</summary>
     public readonly struct LRESULT
     {
         public readonly nint Value;
@@ -62,7 +62,7 @@ namespace Windows.Win32.Foundation
         public static explicit operator LRESULT(nint value) => new(value);
     }
 
-    /// <summary>Message parameter (unsigned).</summary>
+    /// <summary>消息参数（无符号）</summary>
     public readonly struct WPARAM
     {
         public readonly nuint Value;
@@ -71,7 +71,7 @@ namespace Windows.Win32.Foundation
         public static implicit operator WPARAM(nuint value) => new(value);
     }
 
-    /// <summary>Message parameter (signed).</summary>
+    /// <summary>消息参数（有符号）</summary>
     public readonly struct LPARAM
     {
         public readonly nint Value;
@@ -80,7 +80,7 @@ namespace Windows.Win32.Foundation
         public static implicit operator LPARAM(nint value) => new(value);
     }
 
-    /// <summary>COM/Win32 result code.</summary>
+    /// <summary>COM/Win32 结果码</summary>
     public readonly struct HRESULT
     {
         public readonly int Value;
@@ -89,7 +89,7 @@ namespace Windows.Win32.Foundation
         public static implicit operator int(HRESULT value) => value.Value;
     }
 
-    /// <summary>Pointer to a constant zero-terminated UTF-16 string.</summary>
+    /// <summary>以零结尾的 UTF-16 常量字符串指针</summary>
     public readonly unsafe struct PCWSTR
     {
         public readonly char* Value;
@@ -97,14 +97,14 @@ namespace Windows.Win32.Foundation
         public static implicit operator PCWSTR(char* value) => new(value);
     }
 
-    /// <summary>RGB colour value (0x00BBGGRR).</summary>
+    /// <summary>RGB 颜色值（0x00BBGGRR）</summary>
     public readonly struct COLORREF
     {
         public readonly uint Value;
         public COLORREF(uint value) => Value = value;
     }
 
-    /// <summary>Rectangle by its edges.</summary>
+    /// <summary>以四边表示的矩形</summary>
     public struct RECT
     {
         public int left;

@@ -1,7 +1,7 @@
-// Replaces the Windows.Win32.Graphics.Gdi types that Microsoft.Windows.CsWin32 generates beside its PInvoke class.
+// 替代 Microsoft.Windows.CsWin32 在 PInvoke 类旁生成的 Windows.Win32.Graphics.Gdi 类型
 namespace Windows.Win32.Graphics.Gdi
 {
-    /// <summary>GDI object handle.</summary>
+    /// <summary>GDI 对象句柄</summary>
     public readonly struct HGDIOBJ
     {
         public readonly IntPtr Value;
@@ -10,7 +10,7 @@ namespace Windows.Win32.Graphics.Gdi
         public static explicit operator HGDIOBJ(IntPtr value) => new(value);
     }
 
-    /// <summary>Bitmap handle.</summary>
+    /// <summary>位图句柄</summary>
     public readonly struct HBITMAP
     {
         public readonly IntPtr Value;
@@ -20,7 +20,7 @@ namespace Windows.Win32.Graphics.Gdi
         public static implicit operator HGDIOBJ(HBITMAP value) => new(value.Value);
     }
 
-    /// <summary>Brush handle.</summary>
+    /// <summary>画刷句柄</summary>
     public readonly struct HBRUSH
     {
         public readonly IntPtr Value;
@@ -30,7 +30,7 @@ namespace Windows.Win32.Graphics.Gdi
         public static implicit operator HGDIOBJ(HBRUSH value) => new(value.Value);
     }
 
-    /// <summary>Region handle.</summary>
+    /// <summary>区域句柄</summary>
     public readonly struct HRGN
     {
         public readonly IntPtr Value;

@@ -1,9 +1,9 @@
-// Replaces the safe handles that Microsoft.Windows.CsWin32 generates for the PInvoke overloads that return owned handles.
+// 替代 Microsoft.Windows.CsWin32 为返回自有句柄的 PInvoke 重载生成的安全句柄
 using System.Runtime.InteropServices;
 
 namespace Microsoft.Win32.SafeHandles
 {
-    /// <summary>GDI object released with DeleteObject.</summary>
+    /// <summary>用 DeleteObject 释放的 GDI 对象</summary>
     public class DeleteObjectSafeHandle : SafeHandle
     {
         public DeleteObjectSafeHandle() : base(IntPtr.Zero, true)
@@ -23,7 +23,7 @@ namespace Microsoft.Win32.SafeHandles
         private static extern int DeleteObject(IntPtr ho);
     }
 
-    /// <summary>Module released with FreeLibrary.</summary>
+    /// <summary>用 FreeLibrary 释放的模块</summary>
     public class FreeLibrarySafeHandle : SafeHandle
     {
         public FreeLibrarySafeHandle() : base(IntPtr.Zero, true)
@@ -43,7 +43,7 @@ namespace Microsoft.Win32.SafeHandles
         private static extern int FreeLibrary(IntPtr hLibModule);
     }
 
-    /// <summary>Input context released with ImmDestroyContext.</summary>
+    /// <summary>用 ImmDestroyContext 释放的输入上下文</summary>
     public class ImmDestroyContextSafeHandle : SafeHandle
     {
         public ImmDestroyContextSafeHandle() : base(IntPtr.Zero, true)

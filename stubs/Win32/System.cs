@@ -1,4 +1,4 @@
-// Replaces the Windows.Win32 system, security, COM and WinINet types that Microsoft.Windows.CsWin32 generates beside its PInvoke class.
+// 替代 Microsoft.Windows.CsWin32 在 PInvoke 类旁生成的 Windows.Win32 系统、安全、COM 和 WinINet 类型
 namespace Windows.Win32.System.Memory
 {
     [global::System.Flags]
@@ -11,7 +11,7 @@ namespace Windows.Win32.System.Memory
     {
     }
 
-    /// <summary>Base address of a mapped view of a file.</summary>
+    /// <summary>文件映射视图的基址</summary>
     public unsafe struct MEMORY_MAPPED_VIEW_ADDRESS
     {
         public void* Value;
@@ -27,7 +27,7 @@ namespace Windows.Win32.System.SystemInformation
 
 namespace Windows.Win32.System.Com
 {
-    /// <summary>Bind context (COM), only passed through.</summary>
+    /// <summary>绑定上下文（COM），只作传递</summary>
     [global::System.Runtime.InteropServices.ComImport]
     [global::System.Runtime.InteropServices.Guid("0000000e-0000-0000-C000-000000000046")]
     [global::System.Runtime.InteropServices.InterfaceType(global::System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
@@ -38,7 +38,7 @@ namespace Windows.Win32.System.Com
 
 namespace Windows.Win32.Security
 {
-    /// <summary>Security descriptor and handle inheritance of a new object.</summary>
+    /// <summary>新对象的安全描述符和句柄继承</summary>
     public unsafe struct SECURITY_ATTRIBUTES
     {
         public uint nLength;

@@ -1,15 +1,15 @@
-// Replaces the Windows.Win32.UI types (windows and messages, IME, hot keys) that Microsoft.Windows.CsWin32 generates beside its PInvoke class.
+// 替代 Microsoft.Windows.CsWin32 在 PInvoke 类旁生成的 Windows.Win32.UI 类型（窗口与消息、输入法、热键）
 using System.Runtime.InteropServices;
 using Windows.Win32.Foundation;
 using Windows.Win32.Graphics.Gdi;
 
 namespace Windows.Win32.UI.WindowsAndMessaging
 {
-    /// <summary>Window procedure.</summary>
+    /// <summary>窗口过程</summary>
     [UnmanagedFunctionPointer(CallingConvention.Winapi)]
     public delegate LRESULT WNDPROC(HWND param0, uint param1, WPARAM param2, LPARAM param3);
 
-    /// <summary>Menu handle.</summary>
+    /// <summary>菜单句柄</summary>
     public readonly struct HMENU
     {
         public readonly IntPtr Value;
@@ -18,7 +18,7 @@ namespace Windows.Win32.UI.WindowsAndMessaging
         public static explicit operator HMENU(IntPtr value) => new(value);
     }
 
-    /// <summary>Icon handle.</summary>
+    /// <summary>图标句柄</summary>
     public readonly struct HICON
     {
         public readonly IntPtr Value;
@@ -27,7 +27,7 @@ namespace Windows.Win32.UI.WindowsAndMessaging
         public static explicit operator HICON(IntPtr value) => new(value);
     }
 
-    /// <summary>Cursor handle.</summary>
+    /// <summary>光标句柄</summary>
     public readonly struct HCURSOR
     {
         public readonly IntPtr Value;
@@ -71,7 +71,7 @@ namespace Windows.Win32.UI.WindowsAndMessaging
     {
     }
 
-    /// <summary>Show state and positions of a window.</summary>
+    /// <summary>窗口的显示状态和位置</summary>
     public struct WINDOWPLACEMENT
     {
         public uint length;
@@ -82,7 +82,7 @@ namespace Windows.Win32.UI.WindowsAndMessaging
         public RECT rcNormalPosition;
     }
 
-    /// <summary>Window class registered by RegisterClassEx.</summary>
+    /// <summary>RegisterClassEx 注册的窗口类</summary>
     public unsafe struct WNDCLASSEXW
     {
         public uint cbSize;
@@ -102,7 +102,7 @@ namespace Windows.Win32.UI.WindowsAndMessaging
 
 namespace Windows.Win32.UI.Input.Ime
 {
-    /// <summary>Input context handle.</summary>
+    /// <summary>输入上下文句柄</summary>
     public readonly struct HIMC : IEquatable<HIMC>
     {
         public readonly IntPtr Value;
@@ -117,7 +117,7 @@ namespace Windows.Win32.UI.Input.Ime
         public override int GetHashCode() => Value.GetHashCode();
     }
 
-    /// <summary>Position of the IME composition window.</summary>
+    /// <summary>输入法组合窗口的位置</summary>
     public struct COMPOSITIONFORM
     {
         public uint dwStyle;
@@ -155,7 +155,7 @@ namespace Windows.Win32.UI.Input.KeyboardAndMouse
 
 namespace Windows.Win32.UI.Shell.Common
 {
-    /// <summary>Item identifier list (shell namespace path), used through pointers.</summary>
+    /// <summary>项标识符列表（Shell 命名空间路径），只经指针使用</summary>
     public struct ITEMIDLIST
     {
         public ushort cb;

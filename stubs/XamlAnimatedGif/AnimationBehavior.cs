@@ -1,4 +1,4 @@
-// Replaces the NuGet package "XamlAnimatedGif": AnimationBehavior.SetSourceUri plays a GIF in an Image from the frames of WPF's GifBitmapDecoder.
+// 替代 NuGet 包 "XamlAnimatedGif"：AnimationBehavior.SetSourceUri 用 WPF 的 GifBitmapDecoder 解出的帧在 Image 中播放 GIF
 using System.IO;
 using System.Net.Http;
 using System.Windows;

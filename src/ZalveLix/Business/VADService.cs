@@ -5,7 +5,7 @@ using ZalveLix.Foundation.Extensions;
 
 namespace ZalveLix.Business
 {
-    /// <summary>Ad placements (the adPlace of getAdInfoByAdPlace).</summary>
+    /// <summary>广告位（getAdInfoByAdPlace 的 adPlace）</summary>
     public enum AdPlacement
     {
         _2 = 2,
@@ -13,20 +13,20 @@ namespace ZalveLix.Business
         _25 = 25,
     }
 
-    /// <summary>Ad tracking events: 1001 shown, 1002 clicked.</summary>
+    /// <summary>广告上报事件：1001 展示，1002 点击</summary>
     public enum AdTrackType
     {
         _1001 = 1001,
         _1002 = 1002,
     }
 
-    /// <summary>The activity state of an ad; its value is the index of the ad in the answer.</summary>
+    /// <summary>广告的活动状态，值为广告在应答中的序号</summary>
     public enum AdActivityStatus
     {
         state０ = 0,
     }
 
-    /// <summary>Fetches ads by placement, reports their impressions and clicks, and carries out their click action.</summary>
+    /// <summary>按广告位获取广告，上报展示和点击，执行点击动作</summary>
     public static class VADService
     {
         public static async Task<ApiResult> GetAdInfoByAdPlace(AdPlacement adPlace, int width, int height)
@@ -70,7 +70,7 @@ namespace ZalveLix.Business
             ADOperating(api, (int)status, playVideo);
         }
 
-        /// <summary>actionType 6 plays the clickUrl video in place; other actions open clickUrl (with the user's token) in the browser.</summary>
+        /// <summary>actionType 6 就地播放 clickUrl 视频；其他动作在浏览器打开 clickUrl（带用户 token）</summary>
         public static void ADOperating(ApiResult api, int index, Action<string> playVideo)
         {
             if (api == null || api.IsSuccess != true) return;

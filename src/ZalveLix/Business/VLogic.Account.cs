@@ -13,7 +13,7 @@ namespace ZalveLix.Business
         public static Task<ApiResult<LoginQrCodeResultModel>> GetScanTheCodeLoginParameter() =>
             Http.GetAsync<ApiResult<LoginQrCodeResultModel>>(Query(ApiUri.GetScanTheCodeLoginParameter, ("uuid", V.DeviceId)));
 
-        /// <summary>Polls the QR login; status 0 carries the user.</summary>
+        /// <summary>轮询扫码登录结果，status 0 时带回用户</summary>
         public static Task<ApiResult<UserModel>> GetScanTheCodeLoginResult(LoginQrCodeResultModel model) =>
             Http.PostAsync<ApiResult<UserModel>>(ApiUri.GetScanTheCodeLoginResult, model.Json());
 

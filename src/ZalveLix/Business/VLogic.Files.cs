@@ -32,7 +32,7 @@ namespace ZalveLix.Business
         public static Task<ApiResult<DataEx<CloundDiskFileModel>>> GetDiskActivityList(int page, int limit, string tag) =>
             Http.GetAsync<ApiResult<DataEx<CloundDiskFileModel>>>(Query(ApiUri.DiskActivity, ("page", page), ("limit", limit), ("tag", tag)), CloudAuth);
 
-        /// <summary>Downloads a disk file to savePath; false if nothing came.</summary>
+        /// <summary>下载云盘文件到 savePath，没有收到内容时返回 false</summary>
         public static async Task<bool> DownLoadClondFile(string location, string savePath)
         {
             await using var stream = await Http.DownloadAsStreamAsync($"{ApiUri.DownCloundFile}/{V.User?.username}{location}", HttpMethod.Get, null, CloudAuth);
@@ -74,7 +74,7 @@ namespace ZalveLix.Business
             return (await Http.PostFormAsync(ApiUri.FileCenterUpload, form, Auth)).Json<ApiResult>();
         }
 
-        /// <summary>Uploads in 6 MB parts, each carrying the fileKey/uploadId the server gave the previous one; progress returning true stops it.</summary>
+        /// <summary>按 6 MB 分片上传，每片带上服务器对上一片返回的 fileKey/uploadId；progress 返回 true 时停止</summary>
         public static async Task<ApiResult> FileCenterBreakpointUpload(Stream stream, string md5, string fileName, bool isApk, string fileKey, string uploadId,
             Func<Stopwatch, long, int, int, bool> progress, CancellationToken token)
         {

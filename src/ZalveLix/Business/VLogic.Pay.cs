@@ -5,7 +5,7 @@ namespace ZalveLix.Business
 {
     public static partial class VLogic
     {
-        /// <summary>Creates a phone order (buy, renew, batch, device change).</summary>
+        /// <summary>创建云手机订单（购买、续费、批量、更换设备）</summary>
         public static Task<ApiResult> CloudPhoneOrder(long mealId, int createType, string mealType, int count, string diskNames, int payType, int couponId, long phoneId,
             string userCardIds, string sourcePage, string androidVersion, int? batchPurchaseId = null, int reasonForReplacement = 0) =>
             Post(ApiUri.CPhoneOrderCreate, new { mealId, createType, mealType, count, diskNames, payType, couponId, phoneId, userCardIds, sourcePage, androidVersion, batchPurchaseId, reasonForReplacement, client = 3 });
@@ -21,7 +21,7 @@ namespace ZalveLix.Business
 
         public static Task<ApiResult<OrderModel>> StarCoinsPayOrder(int mealId, int couponId) => Post<OrderModel>(ApiUri.CPhoneOrderCreate, new { mealId, couponId, buyType = 2, client = 3 });
 
-        /// <summary>The payment result of an order; status 5002 while it is still pending.</summary>
+        /// <summary>订单支付结果，支付中时 status 为 5002</summary>
         public static Task<ApiResult<PayResultModel>> GetOrderResult(string myOrderNum) => Get<PayResultModel>(Query(ApiUri.CPhoneGetPayResult, ("myOrderNum", myOrderNum)));
 
         public static Task<ApiResult> PayStarCoin(string myOrderNum) => Post(ApiUri.CPhoneStarcoin, new { myOrderNum });
@@ -48,7 +48,7 @@ namespace ZalveLix.Business
         public static async Task<List<ChangePackageModel>> GetChangePackageList(List<long> userCardIds) =>
             (await Post<List<ChangePackageModel>>(ApiUri.GetChangePackageListClient, new { userCardIds }))?.As();
 
-        /// <summary>Replaces or upgrades phones: 2300 means an order must be paid first, 0 that it is done.</summary>
+        /// <summary>更换或升级云手机：2300 表示需先支付订单，0 表示已完成</summary>
         public static Task<ApiResult<DeviceChangeOrderModel>> SelectReplaceCloud(List<long> userCardIds, int mealId, int isSyncData, int reasonForReplacement) =>
             Post<DeviceChangeOrderModel>(ApiUri.SelectReplaceCloud, new { userCardIds, mealId, isSyncData, reasonForReplacement });
 
@@ -74,7 +74,7 @@ namespace ZalveLix.Business
 
         public static Task<ApiResult<List<CloudPhoneModel>>> GetActivationCodeUserCardIdList(string code) => Get<List<CloudPhoneModel>>(Query(ApiUri.GetActivationCodeUserCardIdList, ("code", code)));
 
-        /// <summary>Redeems many codes (type 1 new phones, 2 renewal of the ids); 2400 returns the failed codes in data.</summary>
+        /// <summary>批量兑换激活码（type 1 新机，2 续费 userCardIds）；2400 时 data 返回兑换失败的码</summary>
         public static Task<ApiResult> BatchExchangeActivationCode(int type, List<string> codes, List<long> userCardIds) =>
             Post(ApiUri.BatchExchangeActivationCode, new { type, codes, userCardIds });
 

@@ -2,7 +2,7 @@ using ZalveLix.ViewModels.CloudPhone;
 
 namespace ZalveLix.Business
 {
-    /// <summary>The calls that take view models: they build with those view models.</summary>
+    /// <summary>以视图模型为参数的接口</summary>
     public static partial class VLogic
     {
         public static Task<ApiResult> UpdateDiskNameList(List<PhoneItemViewModel> phones) =>

@@ -13,7 +13,7 @@ namespace ZalveLix.Business
 
         public static Task<ApiResult<RbdModel>> GetRbd2(long userCardId) => Get<RbdModel>(Query(ApiUri.CPhoneGetRbd2, ("userCardId", userCardId)));
 
-        /// <summary>Fills the phone's connection token and addresses; false when the server refuses.</summary>
+        /// <summary>填入手机的连接 token 和地址，服务器拒绝时返回 false</summary>
         public static async Task<bool> GetCloudPhoneTokenAndIp(CloudPhoneModel phone)
         {
             var rbd = (await Get<RbdModel>(Query(ApiUri.GetCloudPhoneToken, ("userCardId", phone.id))))?.As();
@@ -58,7 +58,7 @@ namespace ZalveLix.Business
         public static Task<ApiResult> GetUserCardOfflineRecordClient(string diskName, int pageNum, int pageSize) =>
             Get(Query(ApiUri.GetUserCardOfflineRecordClient, ("diskName", diskName), ("pageNum", pageNum), ("pageSize", pageSize)));
 
-        /// <summary>Relay addresses and signal hosts from the phone's own network-analysis address.</summary>
+        /// <summary>从手机自身的网络分析地址获取中转地址和信令主机</summary>
         public static async Task<ApiResult<WebRtcNetAnalysisModel>> WebRtcNetworkAnalysisNew(CloudPhoneModel phone) =>
             await Http.GetAsync<ApiResult<WebRtcNetAnalysisModel>>(phone.webrtcNetworkAnalysis ?? "", Auth) ?? new ApiResult<WebRtcNetAnalysisModel> { status = -1 };
 

@@ -2,7 +2,7 @@ using System.Text.Json;
 
 namespace ZalveLix.Business
 {
-    /// <summary>The calls every job makes to the cloud-phone server, one per endpoint.</summary>
+    /// <summary>各功能调用云手机服务器的接口，每个端点一个</summary>
     public static partial class VLogic
     {
         static Dictionary<string, string> Auth => V.AuthorizationHeader;
@@ -30,7 +30,7 @@ namespace ZalveLix.Business
 
         public static Task<DateTime> GetServerSystemTime2() => SystemTime(ApiUri.GetSystemTime);
 
-        /// <summary>The server's clock (a date text or milliseconds since 1970), or the local clock if it does not answer.</summary>
+        /// <summary>服务器时间（日期文本或 1970 年起的毫秒数），无应答时用本地时间</summary>
         static async Task<DateTime> SystemTime(string url)
         {
             var api = await Get(url);

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>What an activation code gives: its type and value, and the phones it may renew.</summary>
+    /// <summary>激活码的内容：类型、面值及可续费的手机</summary>
     public class ActivationCodeModel<T>
     {
         public int status { get; set; }

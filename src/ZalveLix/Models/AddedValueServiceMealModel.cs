@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A value-added service meal.</summary>
+    /// <summary>增值服务套餐</summary>
     public class AddedValueServiceMealModel
     {
         public string id { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A value-added service's remaining use.</summary>
+    /// <summary>增值服务剩余次数</summary>
     public class AddedValueServiceModel
     {
         public string code { get; set; }

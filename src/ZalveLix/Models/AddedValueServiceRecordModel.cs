@@ -2,7 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace ZalveLix.Models
 {
-    /// <summary>A use of a value-added service, selectable in the records list.</summary>
+    /// <summary>增值服务的使用记录，记录列表中可选</summary>
     public class AddedValueServiceRecordModel : ObservableObject
     {
         bool isChecked;

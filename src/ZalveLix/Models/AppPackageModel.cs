@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>An app installed on a phone.</summary>
+    /// <summary>手机上安装的应用</summary>
     public class AppPackageModel
     {
         [System.ComponentModel.DataAnnotations.Key]

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>The details of one authorisation.</summary>
+    /// <summary>一条授权的详情</summary>
     public class AuthRecordDetailsModel
     {
         public string phoneName { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A phone authorisation given or received.</summary>
+    /// <summary>授予或收到的手机授权</summary>
     public class AuthRecordModel
     {
         public long id { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>The cloud disk's capacity.</summary>
+    /// <summary>云盘容量</summary>
     public class CapacityModel
     {
         public string inTotal { get; set; }

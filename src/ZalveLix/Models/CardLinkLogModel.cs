@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A report of one stream connection.</summary>
+    /// <summary>一次拉流连接的上报</summary>
     public class CardLinkLogModel
     {
         public string imageQuality { get; set; }

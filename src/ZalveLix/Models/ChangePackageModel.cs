@@ -2,7 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace ZalveLix.Models
 {
-    /// <summary>The meals a phone can change to.</summary>
+    /// <summary>云手机可更换的套餐</summary>
     public partial class ChangePackageModel
     {
         public long userCardId { get; set; }
@@ -13,7 +13,7 @@ namespace ZalveLix.Models
 
         public List<MealUpgradeProductVO> mealUpgradeProductVOList { get; set; }
 
-        /// <summary>A target meal of a change.</summary>
+        /// <summary>可更换的目标套餐</summary>
         public partial class MealUpgradeProductVO : ObservableObject
         {
             public int id { get; set; }
@@ -38,13 +38,13 @@ namespace ZalveLix.Models
         }
     }
 
-    /// <summary>Orders the change lists by their sort value.</summary>
+    /// <summary>按 sort 排序更换列表</summary>
     public class ChangePackageModelComparer : IComparer<ChangePackageModel>
     {
         public int Compare(ChangePackageModel x, ChangePackageModel y) => (x?.sort ?? 0).CompareTo(y?.sort ?? 0);
     }
 
-    /// <summary>Orders target meals by their sort value.</summary>
+    /// <summary>按 sort 排序目标套餐</summary>
     public class MealUpgradeProductVOComparer : IComparer<ChangePackageModel.MealUpgradeProductVO>
     {
         public int Compare(ChangePackageModel.MealUpgradeProductVO x, ChangePackageModel.MealUpgradeProductVO y) => (x?.sort ?? 0).CompareTo(y?.sort ?? 0);

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A cloud phone of the user: identity, state, time left (validTime in minutes) and how to connect to it.</summary>
+    /// <summary>用户的云手机：标识、状态、剩余时间（validTime，分钟）和连接方式</summary>
     public class CloudPhoneModel
     {
         public long id { get; set; }
@@ -105,10 +105,10 @@ namespace ZalveLix.Models
 
         public int CreateTimeOrderDesc { get; set; }
 
-        /// <summary>Served by the PaaS platform (its factory), streamed through the PaaS SDK.</summary>
+        /// <summary>由 PaaS 平台提供（看 factory），经 PaaS SDK 拉流</summary>
         public bool IsPaaS => factory?.Contains("paas", StringComparison.OrdinalIgnoreCase) == true;
 
-        /// <summary>Billed by the time used (card type 1) rather than by days.</summary>
+        /// <summary>按使用时长计费（卡类型 1），而非按天</summary>
         public bool IsTimePhone => userCardType == 1;
 
         public bool ExpiredLessThan1Day => ExpiredLessThan(1);

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A cached mount (connection info) of a phone.</summary>
+    /// <summary>缓存的手机挂载（连接）信息</summary>
     [System.ComponentModel.DataAnnotations.Schema.Table("cloud_phone_mount2")]
     public class CloudPhoneMountModel2
     {

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A time-billed phone's offline record.</summary>
+    /// <summary>计时手机的离线记录</summary>
     public class CloudPhoneOfflineRecordModel
     {
         public long id { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A file record for the phone file library.</summary>
+    /// <summary>手机文件库的文件记录</summary>
     public class CloudPhoneUploadFileModel
     {
         public string fileKey { get; set; }

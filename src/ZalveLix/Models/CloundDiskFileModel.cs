@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A file or folder of the cloud disk.</summary>
+    /// <summary>云盘中的文件或文件夹</summary>
     public class CloundDiskFileModel
     {
         public string name { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A user's coupon.</summary>
+    /// <summary>用户的一张优惠券</summary>
     public class CouponModel
     {
         public int id { get; set; }

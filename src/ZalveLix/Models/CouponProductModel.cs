@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A product a coupon applies to.</summary>
+    /// <summary>优惠券适用的商品</summary>
     public class CouponProductModel
     {
         public string mealId { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>The user's coupons.</summary>
+    /// <summary>用户的优惠券</summary>
     public class Coupons
     {
         public List<CouponModel> list { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>Customer-service contacts.</summary>
+    /// <summary>客服联系方式</summary>
     public class CustomerInfoModel
     {
         public string email { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A page of a list as the server returns it (the list under the name each service uses).</summary>
+    /// <summary>服务器返回的分页列表（列表字段名因服务而异）</summary>
     public class DataEx<T>
     {
         public List<T> list { get; set; } = [];

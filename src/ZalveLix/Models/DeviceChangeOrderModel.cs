@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>The payment options of a device change.</summary>
+    /// <summary>更换设备的支付选项</summary>
     public class DeviceChangeOrderModel
     {
         public List<string> paySupportType { get; set; }

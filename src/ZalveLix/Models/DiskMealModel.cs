@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A cloud-disk meal.</summary>
+    /// <summary>云盘套餐</summary>
     public class DiskMealModel
     {
         public int id { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>Unseen-file counts of the cloud disk.</summary>
+    /// <summary>云盘未查看的文件数</summary>
     public class DiskRedDotModel
     {
         public int image { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>The form fields of one block of a file-center upload.</summary>
+    /// <summary>文件中心上传一个分块的表单字段</summary>
     public class FileCenterModel
     {
         public string fileKey { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A file known to cloud storage (by MD5).</summary>
+    /// <summary>云存储中已有的文件（按 MD5）</summary>
     public class FileCosModel
     {
         public long id { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A file of the phone file library, or a push of it to a phone.</summary>
+    /// <summary>手机文件库中的文件，或其推送到手机的记录</summary>
     public class FileUploadInfoModel
     {
         public long id { get; set; }

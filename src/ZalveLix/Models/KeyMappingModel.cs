@@ -2,7 +2,7 @@ using System.Windows.Input;
 
 namespace ZalveLix.Models
 {
-    /// <summary>One virtual key of a game key mapping: a key (Type 1) or a joystick (Type 2) at positions of a render area of Width x Height.</summary>
+    /// <summary>游戏按键映射的一个虚拟键：按键（Type 1）或摇杆（Type 2），位置基于 Width x Height 的渲染区域</summary>
     public class KeyMappingModel
     {
         public int Type { get; set; }
@@ -33,7 +33,7 @@ namespace ZalveLix.Models
 
         public JoystickKeyConfig JoystickKeys { get; set; }
 
-        /// <summary>Moves every position to the same place of a render area of the new size.</summary>
+        /// <summary>把所有位置按比例移到新尺寸渲染区域的相同位置</summary>
         public void ScaleToNewSize(double newWidth, double newHeight)
         {
             if (Width <= 0 || Height <= 0) return;
@@ -49,7 +49,7 @@ namespace ZalveLix.Models
         }
     }
 
-    /// <summary>The keys that move a joystick.</summary>
+    /// <summary>控制摇杆移动的按键</summary>
     public class JoystickKeyConfig
     {
         public Key UpKey { get; set; } = Key.W;

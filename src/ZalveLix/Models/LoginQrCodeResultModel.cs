@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>The QR login ticket.</summary>
+    /// <summary>扫码登录票据</summary>
     public class LoginQrCodeResultModel
     {
         public string scanAddress { get; set; }

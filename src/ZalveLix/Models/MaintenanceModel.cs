@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>The server's maintenance notice.</summary>
+    /// <summary>服务器维护公告</summary>
     public class MaintenanceModel
     {
         public bool maintenance { get; set; }

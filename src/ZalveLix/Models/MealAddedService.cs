@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A service shown with a meal.</summary>
+    /// <summary>随套餐显示的服务</summary>
     public class MealAddedService
     {
         public string fileId { get; set; }

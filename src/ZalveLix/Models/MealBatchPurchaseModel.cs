@@ -2,7 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace ZalveLix.Models
 {
-    /// <summary>A quantity tier of a batch purchase.</summary>
+    /// <summary>批量购买的数量档位</summary>
     public partial class MealBatchPurchaseModel : ObservableObject
     {
         public int id { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A phone type (meal) with its Android version and icon.</summary>
+    /// <summary>机型（套餐）及其安卓版本和图标</summary>
     public class MealIconInfoModel
     {
         public string phoneType { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>The meal configuration.</summary>
+    /// <summary>套餐配置</summary>
     public class MealListModel
     {
         public PhoneMealConfigure[] phoneMealConfigureList { get; set; }

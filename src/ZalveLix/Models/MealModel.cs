@@ -3,7 +3,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace ZalveLix.Models
 {
-    /// <summary>The meals of a phone type, with the services shown beside them.</summary>
+    /// <summary>某机型的套餐，及一旁显示的服务</summary>
     public partial class MealModel
     {
         public List<MealInfo> list { get; set; }
@@ -12,7 +12,7 @@ namespace ZalveLix.Models
 
         public List<MealAddedService> menuAddedService { get; set; }
 
-        /// <summary>One meal: prices, stock and quantity tiers.</summary>
+        /// <summary>单个套餐：价格、库存和数量档位</summary>
         public partial class MealInfo : ObservableObject
         {
             public int id { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A synchronous group-control session.</summary>
+    /// <summary>同步群控会话</summary>
     public class MultiControlModel
     {
         public string sessionId { get; set; }

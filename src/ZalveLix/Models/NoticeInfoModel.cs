@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>An announcement or a message.</summary>
+    /// <summary>公告或消息</summary>
     public class NoticeInfoModel
     {
         public long id { get; set; }

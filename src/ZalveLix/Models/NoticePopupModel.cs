@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A notice shown as a pop-up.</summary>
+    /// <summary>以弹窗显示的公告</summary>
     public class NoticePopupModel
     {
         public string title { get; set; }

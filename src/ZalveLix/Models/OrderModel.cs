@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>An order as created by the server, or one row of the order history (its per-kind VO).</summary>
+    /// <summary>服务器创建的订单，或订单记录中的一行（各类记录的 VO）</summary>
     public class OrderModel
     {
         public long id { get; set; }
@@ -11,13 +11,13 @@ namespace ZalveLix.Models
 
         public string myOrderNum { get; set; }
 
-        /// <summary>0 余额, 1 支付宝, 2 微信, 3 银联, 4 星币, 5 激活码 (some rows send the name)</summary>
+        /// <summary>0 余额, 1 支付宝, 2 微信, 3 银联, 4 星币, 5 激活码（有的记录发名称）</summary>
         public string payType { get; set; }
 
         /// <summary>1 跳转支付宝, 2 扫码支付</summary>
         public int aliClientPayType { get; set; }
 
-        /// <summary>0 充值, 1 购买, 2 续费, 80 套餐升级 (disk rows send the name)</summary>
+        /// <summary>0 充值, 1 购买, 2 续费, 80 套餐升级（云盘记录发名称）</summary>
         public string buyType { get; set; }
 
         /// <summary>0 未完成, 1 成功, 2 支付中, 3 失败, 4 已失效</summary>
@@ -41,7 +41,7 @@ namespace ZalveLix.Models
 
         public string quantity { get; set; }
 
-        /// <summary>Seconds since 1970, as systemTime.</summary>
+        /// <summary>1970 年起的秒数，同 systemTime</summary>
         public long closeTime { get; set; }
 
         public long? systemTime { get; set; }
@@ -74,7 +74,7 @@ namespace ZalveLix.Models
 
         public string preferentialContent { get; set; }
 
-        /// <summary>2 折扣券 on phone rows, 4 折扣券 on the others</summary>
+        /// <summary>手机记录为 2 折扣券，其他为 4 折扣券</summary>
         public int couponType { get; set; }
 
         public string couponValue { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>How to reach a PaaS phone: stream and control tokens and the forward servers.</summary>
+    /// <summary>连接 PaaS 手机所需：拉流和控制 token 以及转发服务器</summary>
     public class PaasConnectInfo
     {
         public PaasToken vclustersPaasStreamToken { get; set; }
@@ -36,7 +36,7 @@ namespace ZalveLix.Models
         }
     }
 
-    /// <summary>The signal servers of a WebRTC relay.</summary>
+    /// <summary>WebRTC 中转的信令服务器</summary>
     public class SignalInfoModel
     {
         public List<string> MasterAddress { get; set; }

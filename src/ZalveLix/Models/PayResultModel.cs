@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>The result of paying an order.</summary>
+    /// <summary>订单支付结果</summary>
     public class PayResultModel
     {
         public int payResult { get; set; }

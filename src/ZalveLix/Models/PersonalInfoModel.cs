@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>The user's profile.</summary>
+    /// <summary>用户资料</summary>
     public class PersonalInfoModel
     {
         public string surfaceName { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A group of phones on the wall.</summary>
+    /// <summary>云手机墙上的分组</summary>
     public class PhoneGroupModel
     {
         public int id { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A phone type offered for sale.</summary>
+    /// <summary>在售的机型</summary>
     public class PhoneMealConfigure
     {
         public string cloudSetMealType { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>Where a phone's stream window was last placed.</summary>
+    /// <summary>手机流窗口上次的位置</summary>
     public class PhoneWindowDataModel
     {
         [System.ComponentModel.DataAnnotations.Key]

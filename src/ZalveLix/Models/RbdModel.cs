@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A phone's connection (mount) info.</summary>
+    /// <summary>手机的连接（挂载）信息</summary>
     public class RbdModel
     {
         public string sn { get; set; }

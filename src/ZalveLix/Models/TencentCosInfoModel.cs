@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>Tencent COS bucket and keys for uploads.</summary>
+    /// <summary>上传用的腾讯云 COS 存储桶和密钥</summary>
     public class TencentCosInfoModel
     {
         public string bucket { get; set; }

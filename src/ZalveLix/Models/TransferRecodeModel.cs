@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A record of phones transferred to another account.</summary>
+    /// <summary>转给其他账号的手机记录</summary>
     public class TransferRecodeModel
     {
         public long id { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>The latest client version.</summary>
+    /// <summary>客户端最新版本</summary>
     public class UpgradeVersionInfoModel
     {
         public string newVersion { get; set; }

@@ -2,7 +2,7 @@ using ZalveLix.Foundation.Enums;
 
 namespace ZalveLix.Models
 {
-    /// <summary>The logged-in user as the login calls return it, plus what the client keeps with it.</summary>
+    /// <summary>登录接口返回的登录用户，及客户端随之保存的信息</summary>
     public class UserModel
     {
         public string token { get; set; }

@@ -2,7 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace ZalveLix.Models
 {
-    /// <summary>A star-coin record (got, used or bought), selectable in the list.</summary>
+    /// <summary>星币记录（获得、使用或购买），列表中可选</summary>
     public class VRecord : ObservableObject
     {
         bool isSelected;

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>A message of the phone's business websocket: its type and its data.</summary>
+    /// <summary>手机业务 websocket 的消息：类型和数据</summary>
     public class VVideoResponse<T>
     {
         public string type { get; set; }

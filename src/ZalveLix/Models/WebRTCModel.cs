@@ -2,7 +2,7 @@ using static ZalveLix.Media.VMediaStream;
 
 namespace ZalveLix.Models;
 
-/// <summary>What mediastream.dll needs to pull a WebRTC stream: signalling server, room, video settings, token and ICE servers.</summary>
+/// <summary>mediastream.dll 拉取 WebRTC 流所需：信令服务器、房间、视频设置、token 和 ICE 服务器</summary>
 public class WebRTCModel
 {
     public bool IsPreLink { get; set; }

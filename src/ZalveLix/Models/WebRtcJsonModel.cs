@@ -1,6 +1,6 @@
 namespace ZalveLix.Models;
 
-/// <summary>One entry of the WebRTC statistics report (transport, candidate pair, candidates, inbound RTP).</summary>
+/// <summary>WebRTC 统计报告中的一项（transport、候选对、候选、入站 RTP）</summary>
 public class WebRtcJsonModel
 {
     public string id { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>WebRTC relay addresses and the signal servers.</summary>
+    /// <summary>WebRTC 中转地址和信令服务器</summary>
     public class WebRtcNetAnalysisModel
     {
         public string OutIpPort { get; set; }

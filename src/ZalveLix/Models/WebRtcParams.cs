@@ -1,6 +1,6 @@
 namespace ZalveLix.Models;
 
-/// <summary>Stream statistics shown in the stream window: latency (ms), frame rate and size, loss (%), bytes/s and the ICE pair.</summary>
+/// <summary>流窗口显示的拉流统计：延迟（ms）、帧率和尺寸、丢包（%）、字节/秒和 ICE 候选对</summary>
 public struct WebRtcParams
 {
     public int CurrentRoundTripTime { get; set; }

@@ -1,6 +1,6 @@
 namespace ZalveLix.Models
 {
-    /// <summary>The WeChat/QQ identity returned by the login page.</summary>
+    /// <summary>登录页返回的微信/QQ 身份</summary>
     public class WxLoginModel
     {
         public string uid { get; set; }

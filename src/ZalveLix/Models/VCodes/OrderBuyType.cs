@@ -1,6 +1,6 @@
 namespace ZalveLix.Models.VCodes
 {
-    /// <summary>The buyType of orders that are not phone meals.</summary>
+    /// <summary>非云手机套餐订单的 buyType</summary>
     public enum OrderBuyType
     {
         AddedValueService = 60,

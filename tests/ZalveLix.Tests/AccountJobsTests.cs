@@ -1,3 +1,6 @@
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Net.Http;
 using Flurl.Http.Testing;
 using Xunit;
@@ -62,5 +65,38 @@ public class AccountJobsTests
         Assert.True(secondary.IsSuccess);
         http.ShouldHaveCalled(ApiUri.IdentityVerification).WithHeader("Authorization", "tk").WithRequestJson(new { identityCode = "aWQ=", identityName = "bmFtZQ==" });
         http.ShouldHaveCalled(ApiUri.UpdateUserSecondaryPassword).WithRequestJson(new { code = "123456", password = "p1", confirmPassword = "p1" });
+    }
+
+    // WeixinLogin.UpdateInfo：从网络下载的头像按 Length 读、转成 FileStream 后上传
+    [Fact]
+    public async Task WeixinAvatarDownloadHandsAFileStreamThatIsUploaded()
+    {
+        var avatar = new byte[20_000];
+        new Random(17).NextBytes(avatar);
+        var tcp = new TcpListener(IPAddress.Loopback, 0);
+        tcp.Start();
+        var prefix = $"http://127.0.0.1:{((IPEndPoint)tcp.LocalEndpoint).Port}/";
+        tcp.Stop();
+        using var listener = new HttpListener();
+        listener.Prefixes.Add(prefix);
+        listener.Start();
+        _ = Task.Run(async () =>
+        {
+            var ctx = await listener.GetContextAsync();
+            ctx.Response.ContentLength64 = avatar.Length;
+            await ctx.Response.OutputStream.WriteAsync(avatar);
+            ctx.Response.Close();
+        });
+        using var http = new HttpTest();
+        http.ForCallsTo(prefix + "*").AllowRealHttp();
+        http.RespondWith("""{"success":true,"data":{"fileKey":"fk"}}""");
+
+        await using var s = await Http.DownloadAsStreamAsync(prefix + "head/132", HttpMethod.Get);
+        Assert.Equal(avatar.Length, s.Length);
+        var res = await VLogic.FileCenterUpload((FileStream)s);
+
+        Assert.Equal("fk", res.As<string>("fileKey"));
+        http.ShouldHaveCalled(ApiUri.FileCenterUpload).WithVerb(HttpMethod.Post).WithContentType("multipart/form-data");
+        listener.Stop();
     }
 }

@@ -101,5 +101,21 @@ namespace ZalveLix.Tests
             Assert.Equal([6L], result.data.As<List<long>>("fail"));
             http.ShouldHaveCalled(ApiUri.CancelDataMigrateByClient).WithRequestJson(new { userCardId = 5, isBatch = 1 });
         }
+
+        [Fact]
+        public async Task CouponsOnSaleAreListedAndOneIsOrdered()
+        {
+            using var http = new HttpTest();
+            http.RespondWith("""{"status":0,"data":[{"id":41,"couponName":"VIP满50减10","couponType":1,"maxValue":50,"couponValue":"10","validatyType":"1","validDays":30}]}""")
+                .RespondWith("""{"status":0,"data":{"myOrderNum":"C41","totalAmount":"5.00"}}""");
+            var coupon = Assert.Single((await VLogic.QrySellCoupon()).As());
+            Assert.Equal("VIP满50减10", coupon.couponName);
+            Assert.Equal(30, coupon.validDays);
+            var order = (await VLogic.CouponOrder(coupon.id.ToString(), OrderBuyType.CouponOrder)).As<OrderModel>("data");
+            Assert.Equal("C41", order.myOrderNum);
+            Assert.Equal("5.00", order.totalAmount);
+            http.ShouldHaveCalled(ApiUri.QrySellCoupon).WithVerb(HttpMethod.Get).WithHeader("Authorization");
+            http.ShouldHaveCalled(ApiUri.CPhoneOrderCreate).WithVerb(HttpMethod.Post).WithRequestJson(new { couponId = "41", buyType = 70, client = 3 });
+        }
     }
 }

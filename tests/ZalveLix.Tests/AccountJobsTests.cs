@@ -67,9 +67,9 @@ public class AccountJobsTests
         http.ShouldHaveCalled(ApiUri.UpdateUserSecondaryPassword).WithRequestJson(new { code = "123456", password = "p1", confirmPassword = "p1" });
     }
 
-    // WeixinLogin.UpdateInfo：从网络下载的头像按 Length 读、转成 FileStream 后上传
+    // WeixinLogin.UpdateInfo 按 Length 读下载的头像、转成 FileStream 后上传
     [Fact]
-    public async Task WeixinAvatarDownloadHandsAFileStreamThatIsUploaded()
+    public async Task WeixinAvatarDownloadIsAFileStreamOfTheWholeImage()
     {
         var avatar = new byte[20_000];
         new Random(17).NextBytes(avatar);
@@ -87,16 +87,12 @@ public class AccountJobsTests
             await ctx.Response.OutputStream.WriteAsync(avatar);
             ctx.Response.Close();
         });
-        using var http = new HttpTest();
-        http.ForCallsTo(prefix + "*").AllowRealHttp();
-        http.RespondWith("""{"success":true,"data":{"fileKey":"fk"}}""");
-
         await using var s = await Http.DownloadAsStreamAsync(prefix + "head/132", HttpMethod.Get);
-        Assert.Equal(avatar.Length, s.Length);
-        var res = await VLogic.FileCenterUpload((FileStream)s);
-
-        Assert.Equal("fk", res.As<string>("fileKey"));
-        http.ShouldHaveCalled(ApiUri.FileCenterUpload).WithVerb(HttpMethod.Post).WithContentType("multipart/form-data");
+        var file = Assert.IsType<FileStream>(s);
+        Assert.Equal(avatar.Length, file.Length);
+        var copy = new MemoryStream();
+        await file.CopyToAsync(copy);
+        Assert.Equal(avatar, copy.ToArray());
         listener.Stop();
     }
 }

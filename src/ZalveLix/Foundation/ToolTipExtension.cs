@@ -3,10 +3,10 @@ using System.Windows.Controls;
 
 namespace ZalveLix.Foundation
 {
-    /// <summary>立即显示控件的提示文字</summary>
+    /// <summary>在控件的界面线程上显示提示文字（可从其他线程调用）</summary>
     public static class ToolTipExtension
     {
-        public static void ShowToolTip(this FrameworkElement element, string text)
+        public static void ShowToolTip(this FrameworkElement element, string text) => element.Dispatcher.InvokeAsync(() =>
         {
             if (element.ToolTip is not ToolTip tip)
             {
@@ -14,6 +14,6 @@ namespace ZalveLix.Foundation
             }
             tip.Content = text;
             tip.IsOpen = true;
-        }
+        });
     }
 }

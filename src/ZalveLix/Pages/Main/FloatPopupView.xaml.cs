@@ -5,7 +5,7 @@ using ZalveLix.ViewModels.Main;
 
 namespace ZalveLix.Pages.Main
 {
-    /// <summary>The draggable 浮窗 widget over the main window; double-click opens its promotion.</summary>
+    /// <summary>主窗口上可拖动的浮窗，双击打开推广</summary>
     public partial class FloatPopupView : UserControl
     {
         private readonly FloatPopupViewModel vm;

@@ -5,7 +5,7 @@ using ZalveLix.ViewModels.Main;
 
 namespace ZalveLix.Pages.Main
 {
-    /// <summary>The draggable 抽奖 widget over the main window; double-click opens its promotion.</summary>
+    /// <summary>主窗口上可拖动的抽奖浮窗，双击打开推广</summary>
     public partial class MemberLuckDrawInfoView : UserControl
     {
         private readonly MemberLuckDrawInfoViewModel vm;

@@ -312,14 +312,15 @@ public class NumberedTextBox : Control
         else
         {
             // 多行粘贴：替换当前行并创建新行
-            var firstLine = beforeCursor + lines[0] + afterCursor;
+            var firstLine = beforeCursor + lines[0];
             lineControl.SetContent(firstLine);
 
             // 记录第一行中原始内容结束的位置
             var cursorPosInMergedLine = beforeCursor.Length + lines[0].Length;
 
             // 创建新行进行后续行的插入
-            for (var i = 1; i < lines.Length; i++) AddNewLine(lines[i], currentIndex + i);
+            for (var i = 1; i < lines.Length; i++)
+                AddNewLine(i == lines.Length - 1 ? lines[i] + afterCursor : lines[i], currentIndex + i);
 
             // 将焦点返回到当前行，并设置光标位置到原始内容的末尾
             lineControl.FocusTextBox();

@@ -143,12 +143,17 @@ namespace ZalveLix.Controls
                 {
                     timer = VTimer.Timer(oneSeconds.TotalMilliseconds, t =>
                     {
+                        if (time.TotalSeconds <= 0) { timer?.Stop(); return; }
                         time -= oneSeconds;
                         lbTimer.Content = $"{time.Minutes:00}:{time.Seconds:00}";
                         if (time.TotalSeconds == 0)
                             timer?.Stop();
 
                     });
+                }
+                else
+                {
+                    timer.Start();
                 }
             }
         }

@@ -165,6 +165,8 @@ namespace ZalveLix.Controls {
                         string time = $"{minute:00}:{second:00}";
                         lbTimer.Content = time;
                     });
+                } else {
+                    timer.Start();
                 }
             }
         }

@@ -34,7 +34,7 @@ public class AppRecommendViewModel: ViewModelBase
     public ObservableCollection<AppRecommend> appRecommendList;
     public ObservableCollection<AppRecommend> AppRecommendList { get => appRecommendList; set => base.SetProperty(ref appRecommendList, value); }
 
-    static Action<string> DownloadImpl;
+    Action<string> DownloadImpl;
 
     public AppRecommendViewModel(CloudPhoneModel phoneObj, VWebSocket wsClient)
     {

@@ -72,7 +72,7 @@ namespace ZalveLix.Pages.CloudPhone
         private void ADMTKWaiting_Loaded(object sender, RoutedEventArgs e)
         {
             string videoUrl = api.As<string>("[0].adVideoBase.videoUrl") ?? "";
-            xvideo.Source = new Uri(videoUrl);
+            xvideo.Source = string.IsNullOrEmpty(videoUrl) ? null : new Uri(videoUrl);
             xvideo.MediaOpened += (s, b) => { 
                 xvideoop.Visibility = Visibility.Visible; 
                 xSlider.Maximum = xvideo.NaturalDuration.TimeSpan.TotalSeconds; 
@@ -140,7 +140,7 @@ namespace ZalveLix.Pages.CloudPhone
                 var result = slider.Maximum * ratio;
                 (slider.Value) = result;
             }
-            else if(e.LeftButton == MouseButtonState.Released)
+            else if(e.LeftButton == MouseButtonState.Released && isSliderDown)
             {
                 xvideo.Position = TimeSpan.FromSeconds(xSlider.Value);
                 isSliderDown = false;

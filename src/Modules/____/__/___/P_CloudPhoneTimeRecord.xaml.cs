@@ -25,6 +25,7 @@ public class CloudPhoneTimeRecordViewModel : ViewModelBase
     int page = 1;
     Thickness list_margin = new Thickness(0, 10, 0, 0);
     bool isSearch = false;
+    bool isLoadingPage = false;
 
     public bool IsNoneRecord
     {
@@ -170,22 +171,30 @@ public class CloudPhoneTimeRecordViewModel : ViewModelBase
     {
         if (V.IsBootomScrollView(args.Source as ScrollViewer))
         {
-            if (page == pages)
+            if (page == pages || isLoadingPage)
             {
                 return;
             }
-            page++;
-            ApiResult rs = await VLogic.GetUserCardOfflineRecordClient(search_disk_name, page, 50);
-            if (rs?.IsSuccess != true)
+            isLoadingPage = true;
+            try
             {
-                return;
+                page++;
+                ApiResult rs = await VLogic.GetUserCardOfflineRecordClient(search_disk_name, page, 50);
+                if (rs?.IsSuccess != true)
+                {
+                    return;
+                }
+                DataEx<CloudPhoneOfflineRecordModel> data = rs.As<DataEx<CloudPhoneOfflineRecordModel>>("data") ?? new DataEx<CloudPhoneOfflineRecordModel>();
+                if (data.list.Count == 0)
+                {
+                    return;
+                }
+                data.list.AddRange(x => DataList.Add(x));
             }
-            DataEx<CloudPhoneOfflineRecordModel> data = rs.As<DataEx<CloudPhoneOfflineRecordModel>>("data") ?? new DataEx<CloudPhoneOfflineRecordModel>();
-            if (data.list.Count == 0)
+            finally
             {
-                return;
+                isLoadingPage = false;
             }
-            data.list.AddRange(x => DataList.Add(x));
         }
     }
 }

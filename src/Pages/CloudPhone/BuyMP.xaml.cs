@@ -892,14 +892,16 @@ namespace ZalveLix.Pages.CloudPhone
                 xsubLine1.IsEnabled = true;
                 xsubLine1.Stroke = "#BBBBBB".Brush();
             }
-            if (PhoneQuantity > ChooseSetMeal.phoneRemainQuantity)
+            // 剩余数量为负时最多100台（与 xtai 显示一致）
+            int maxQuantity = ChooseSetMeal.phoneRemainQuantity < 0 ? 100 : ChooseSetMeal.phoneRemainQuantity;
+            if (PhoneQuantity > maxQuantity)
             {
-                VToastBox.ShowWarning($"每次最多支持购买{ChooseSetMeal.phoneRemainQuantity}台");
+                VToastBox.ShowWarning($"每次最多支持购买{maxQuantity}台");
                 txtNumber1.Text = "100";
-                txtNumber1.Text = ChooseSetMeal.phoneRemainQuantity.ToString();
+                txtNumber1.Text = maxQuantity.ToString();
                 return;
             }
-            else if (PhoneQuantity == ChooseSetMeal.phoneRemainQuantity)
+            else if (PhoneQuantity == maxQuantity)
             {
                 xaddLine11.IsEnabled = false;
                 xaddLine11.Stroke = "#EDEEF0".Brush();

@@ -93,7 +93,8 @@ namespace ZalveLix.Pages.Main
                     }
 
 
-                    images.Add(new ImageBrush(new BitmapImage(new Uri(api.As<string>($"[{x}].imgUrls.[0]") ?? ""))) { Stretch = Stretch.Fill });
+                    string imgUrl = api.As<string>($"[{x}].imgUrls.[0]");
+                    images.Add(new ImageBrush(string.IsNullOrEmpty(imgUrl) ? null : new BitmapImage(new Uri(imgUrl))) { Stretch = Stretch.Fill });
                     Ellipse ellipse = new Ellipse
                     {
                         Fill = ellipsesColor,

@@ -24,6 +24,8 @@ namespace ZalveLix.Pages.StarCoins
     private int index = 0;
     //当前的页数
     private int page = 0;
+    //是否正在加载下一页
+    private bool isLoadingPage = false;
     //页面滚动条
     private ScrollViewer xScrollViewer;
 
@@ -141,8 +143,11 @@ namespace ZalveLix.Pages.StarCoins
 
     private async void ScrollViewer_ScrollChanged(object sender, ScrollChangedEventArgs e)
     {
-      if (V.IsBootomScrollView(sender as ScrollViewer))
+      if (V.IsBootomScrollView(sender as ScrollViewer) && !isLoadingPage)
       {
+        isLoadingPage = true;
+        try
+        {
         if (getStar.IsChecked.Value)
         {
           var _records = await VLogic.GetStarCoinGetList(page, 100);
@@ -210,6 +215,11 @@ namespace ZalveLix.Pages.StarCoins
           });
         }
         page++;
+        }
+        finally
+        {
+          isLoadingPage = false;
+        }
       }
     }
 

@@ -88,10 +88,10 @@ namespace ZalveLix.Pages.User
                                             "openId": "{{resu.openId}}",
                                             "unionid": "{{resu.unionid}}",
                                             "accessToken": "{{resu.accessToken}}",
-                                            "name": "{{resu.name}}",
+                                            "name": {{(resu.name ?? "").ToJson()}},
                                             "gender": "{{resu.gender}}",
                                             "authorizationType": "1",
-                                            "iconurl": "{{resu.iconurl}}",
+                                            "iconurl": {{(resu.iconurl ?? "").ToJson()}},
                                             "channelCode": "{{V.ChannelCode}}",
                                             "client": "3"
                                         }
@@ -221,8 +221,8 @@ namespace ZalveLix.Pages.User
                                             {
                                                 "gender": "{{resu.gender}}",
                                                 "openId": "{{resu.openId}}",
-                                                "name": "{{resu.name}}",
-                                                "iconurl": "{{resu.iconurl}}",
+                                                "name": {{(resu.name ?? "").ToJson()}},
+                                                "iconurl": {{(resu.iconurl ?? "").ToJson()}},
                                                 "sessionId": "{{resu.sessionId}}",
                                                 "client": "3",
                                                 "authorizationType": "2",

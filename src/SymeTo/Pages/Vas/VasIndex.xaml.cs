@@ -24,6 +24,7 @@ namespace ZalveLix.Pages.Vas
         int total;
         int pageSize = 100;
         int pageCurrent = 1;
+        bool isLoading;
         private void VasIndex_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {               
             xNone.Visibility = System.Windows.Visibility.Visible;
@@ -87,9 +88,10 @@ namespace ZalveLix.Pages.Vas
         }
         private async void LoadAsync(int page)
         {
-
+            isLoading = true;
             ApiResult<DataEx<CloudPhoneModel>> result =
                 await Business.VLogic.GetCloudPhoneList(page, pageSize, "", "", "", "");
+            isLoading = false;
 
             xWhite.Visibility = System.Windows.Visibility.Collapsed;
 
@@ -101,14 +103,15 @@ namespace ZalveLix.Pages.Vas
                 return;
 
 
+            total = result.As().total;
+            pages = total % pageSize != 0 ? total / pageSize + 1 : total / pageSize;
+
             /*云机已过期、授权云机 不可选*/
             l = l.Where(x => x.overdue == false && x.authPhone == "0").ToList();
             
             if (l.Count == 0)
                 return;
 
-            total = result.As().total;
-            pages = total % pageSize != 0 ? total / pageSize + 1 : total / pageSize;
             xNone.Visibility = System.Windows.Visibility.Collapsed;
             List<VasComboBoxItem> items = new List<VasComboBoxItem>();
 
@@ -179,7 +182,7 @@ namespace ZalveLix.Pages.Vas
         /// </summary>
         private void CmbChoosePhone_ScrollChanged(object sender, System.Windows.Controls.ScrollChangedEventArgs e)
         {
-            if (pageCurrent == pages) return;
+            if (isLoading || pageCurrent >= pages) return;
             var item = sender as System.Windows.FrameworkElement;
             item.IsEnabled = false;
             LoadAsync(++pageCurrent);

@@ -87,13 +87,17 @@ public sealed class VMediaStreamChannel : VIChannelInvoke, VIWebRtcInvoke
     {
         LogMessage?.Clear();
         if (nativePtr == 0) return;
+        var ptr = nativePtr;
         new Thread(async () =>
         {
-            Stop?.Invoke(nativePtr);
+            Stop?.Invoke(ptr);
             await Task.Delay(3000);
-            DeleteMediaStream?.Invoke(nativePtr);
-            VMediaLoader.Remove(nativePtr);
-            nativePtr = 0;
+            lock (LockObject)
+            {
+                DeleteMediaStream?.Invoke(ptr);
+                VMediaLoader.Remove(ptr);
+                if (nativePtr == ptr) nativePtr = 0;
+            }
 
         }).Start();
     }

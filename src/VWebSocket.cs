@@ -137,7 +137,7 @@ namespace ZalveLix.Foundation
                 // 等待连接结果或超时
                 await Task.WhenAny(_connectionTcs.Task, Task.Delay(ConnectionTimeoutMs, linkedCts.Token));
 
-                if (timeoutCts.IsCancellationRequested)
+                if (timeoutCts.IsCancellationRequested || !_connectionTcs.Task.IsCompleted)
                 {
                     return false;
                 }

@@ -242,7 +242,7 @@ public partial class DeviceChangeViewModel : ViewModelBase
             list.ForEach(x => x.mealUpgradeProductVOList?.Sort(new MealUpgradeProductVOComparer()));
             ChangeMealList = list;
 
-            phoneChangeMealList.Add(model.Phone.id, ChangeMealList);
+            phoneChangeMealList[model.Phone.id] = ChangeMealList;
         }
     }
 

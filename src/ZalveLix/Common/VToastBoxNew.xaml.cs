@@ -55,13 +55,8 @@ namespace ZalveLix.WindowViews
                                               // 显示
 
 
-            this.Dispatcher.Invoke(() => {
-                toast.Show();
-            });
-            
-            
-            Thread.Sleep(1500);//在主线程上休眠
-            toast.Close();
+            toast.Show();
+            toast.StartCloseTimer(ms);
             
         }
 

@@ -29,6 +29,7 @@ public partial class BuyCouponOrderItem : UserControl
 
     private void UserControl_Loaded(object sender, RoutedEventArgs e)
     {
+        timer?.Start();
         timer ??= OrderItemCountdown.Start(lbTimer, spTimer, spPay, spFinishPay, order.finishPay, order.closeTime, order.systemTime ?? 0);
     }
 }

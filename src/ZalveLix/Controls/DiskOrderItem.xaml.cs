@@ -56,6 +56,7 @@ public partial class DiskOrderItem : UserControl
         lbCtime.Content = Ctime;
         lbDiscount.Content = Discount;
         lbCouponValue.Content = CouponValue;
+        timer?.Start();
         timer ??= OrderItemCountdown.Start(lbTimer, spTimer, spPay, spFinishPay, finishPay, closeTime, SystemTime);
     }
 }

@@ -197,6 +197,8 @@ public partial class CloudPhoneAppOperateViewModel : ViewModelBase
                     x.PackageName = x.PackageName2;
                 });
 
+                this.apps = apps;
+
                 AppList = apps.Select(x => new AppPackageViewModel(x)).AddRange();
                 if (AppList.Count == 0)
                     IsNoneVisibility = Visibility.Visible;

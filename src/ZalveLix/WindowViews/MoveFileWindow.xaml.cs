@@ -30,8 +30,7 @@ namespace ZalveLix.WindowViews
         #region 方法
         private void GoForward(VTreeViewItem v)
         {
-            currentPath = v.Tag.ToString();
-            GetFileList(currentPath, 0,v);
+            GetFileList(v.Tag.ToString(), 0,v);
         }
 
         #endregion
@@ -119,6 +118,7 @@ namespace ZalveLix.WindowViews
             try
             {
                 bool ok = false;
+                bool unchanged = false;
 
                 List<DoucmentItem> removeList = new();
 
@@ -134,7 +134,8 @@ namespace ZalveLix.WindowViews
                             {
                                 VLoding2.Loading(false);
                                 VToastBox.ShowInvalid("文件位置无更改");
-                                return;
+                                unchanged = true;
+                                continue;
                             }
                             else
                             {
@@ -156,7 +157,8 @@ namespace ZalveLix.WindowViews
                                 {
                                     VLoding2.Loading(false);
                                     VToastBox.ShowInvalid("文件夹位置无更改");
-                                    return;
+                                    unchanged = true;
+                                    continue;
                                 }
                             }
                         }
@@ -174,7 +176,8 @@ namespace ZalveLix.WindowViews
                             {
                                 VLoding2.Loading(false);
                                 VToastBox.ShowInvalid("文件位置无更改");
-                                return;
+                                unchanged = true;
+                                continue;
                             }
                         }
                     }
@@ -190,7 +193,7 @@ namespace ZalveLix.WindowViews
                     VLoding2.Loading(false);
                     VToastBox.ShowSuccess("移动操作成功");
                 }
-                else
+                else if (!unchanged)
                 {
                     VLoding2.Loading(false);
                     VToastBox.ShowError("移动操作失败");

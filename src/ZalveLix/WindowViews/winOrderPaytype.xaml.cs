@@ -15,6 +15,7 @@ public partial class winOrderPaytype : Window
 {
     private DispatcherTimer timer;
     private bool checking;
+    private bool closed;
 
     public string price { get; set; }
     public string myOrderNum { get; set; }
@@ -41,11 +42,13 @@ public partial class winOrderPaytype : Window
         }
         imgQrCode.Source = await PaymentQRCode.LoadQrCode(myOrderNum, payType == 1 ? PayType.AliPay : PayType.WeChat);
         txtLoading.Visibility = imgQrCode.Source == null ? Visibility.Visible : Visibility.Collapsed;
+        if (closed) return;
         timer ??= VTimer.Timer(2000, _ => CheckResult());
     }
 
     private void Window_Closed(object sender, EventArgs e)
     {
+        closed = true;
         timer?.Stop();
         timer = null;
     }

@@ -148,6 +148,23 @@ public class DiskTransferTests : IDisposable
         Assert.Equal("old", File.ReadAllText(target));
     }
 
+    [Fact]
+    public async Task DownloadFromAServerWithoutRangesFetchesTheWholeFile()
+    {
+        var data = Encoding.UTF8.GetBytes("no ranges here");
+        var (listener, host) = Serve((ctx, body) => data);
+        using var _l = listener;
+        var transfer = new HttpFileTransfer();
+        var item = new DownloadFileInfo { Name = "c.txt", Path = Path.Combine(_home, "c.txt"), UriPath = new Uri($"http://{host}/nextcloud/remote.php/dav/files/u1/c.txt") };
+        transfer.Add(item);
+
+        transfer.Start();
+        await WaitDone(item);
+
+        Assert.Equal(HttpFileState.Completed, item.State);
+        Assert.Equal(data, File.ReadAllBytes(item.NewName));
+    }
+
     public void Dispose()
     {
         _opened.ForEach(x => x.FileStream?.Dispose());

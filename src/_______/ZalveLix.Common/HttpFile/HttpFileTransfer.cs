@@ -44,7 +44,10 @@ namespace ZalveLix.Common
         /// <summary>
         /// 任意状态数量
         /// </summary>
-        public int Count(HttpFileTransferType t, HttpFileState state) => TransferList.Where(x => x.TransferType == t && x.State == state).Count();
+        public int Count(HttpFileTransferType t, HttpFileState state)
+        {
+            lock (TransferList) return TransferList.Where(x => x.TransferType == t && x.State == state).Count();
+        }
 
         /// <summary>
         /// 任意状态数量
@@ -56,7 +59,7 @@ namespace ZalveLix.Common
         /// </summary>
         public void Add(HttpFileInfo file)
         {
-            TransferList.Add(file);
+            lock (TransferList) TransferList.Add(file);
         }
 
         /// <summary>
@@ -64,7 +67,7 @@ namespace ZalveLix.Common
         /// </summary>
         public void AddRange(IEnumerable<HttpFileInfo> file)
         {
-            TransferList.AddRange(file);
+            lock (TransferList) TransferList.AddRange(file);
         }
 
         /// <summary>
@@ -73,7 +76,7 @@ namespace ZalveLix.Common
         public void Clear()
         {
             if (TransferList == null) return;
-            TransferList.Clear();
+            lock (TransferList) TransferList.Clear();
         }
 
 
@@ -87,6 +90,7 @@ namespace ZalveLix.Common
             if (items == null) return;
 
             var list = items.ToList();
+            lock (TransferList)
             for (int i = list.Count() - 1; i >= 0; i--)
             {
                 TransferList.Remove(list[i]);
@@ -103,6 +107,7 @@ namespace ZalveLix.Common
             if (items == null) return;
 
             var list = items.ToList();
+            lock (TransferList)
             for (int i = list.Count() - 1; i >= 0; i--)
             {
                 TransferList.Remove(list[i]);
@@ -114,7 +119,7 @@ namespace ZalveLix.Common
         /// </summary>
         public void Clear(HttpFileInfo info)
         {
-            TransferList.Remove(info);
+            lock (TransferList) TransferList.Remove(info);
         }
 
         /// <summary>
@@ -132,9 +137,12 @@ namespace ZalveLix.Common
         /// </summary>
         public bool IsSatete(HttpFileState? state = null)
         {
-            if (state != null) return TransferList.Where(x => x.State == state).Count() > 0;
+            lock (TransferList)
+            {
+                if (state != null) return TransferList.Where(x => x.State == state).Count() > 0;
 
-            return TransferList.Where(x => x.State != HttpFileState.Completed && x.State != HttpFileState.Errored).Count() > 0;
+                return TransferList.Where(x => x.State != HttpFileState.Completed && x.State != HttpFileState.Errored).Count() > 0;
+            }
         }
 
         /// <summary>
@@ -229,7 +237,7 @@ namespace ZalveLix.Common
         {
             try
             {
-                TransferList.Clear();
+                lock (TransferList) TransferList.Clear();
                 if (!File.Exists(V.AppDataDir + "/TransferList_" + name +  ".json")) return;
                 using (var fs = File.OpenRead(V.AppDataDir + "/TransferList_" + name + ".json"))
                 {
@@ -241,11 +249,11 @@ namespace ZalveLix.Common
                             if (File.Exists(li.UriPath.LocalPath))
                             {
                                 li.Restfile();
-                                TransferList.Add(info as HttpFileInfo);
+                                lock (TransferList) TransferList.Add(info as HttpFileInfo);
                             }
                             return;
                         }
-                        TransferList.Add(info as HttpFileInfo);
+                        lock (TransferList) TransferList.Add(info as HttpFileInfo);
                     });
                     Start();
                 }
@@ -391,6 +399,7 @@ namespace ZalveLix.Common
         {
             var items = TransferList.Where(x => x.State == HttpFileState.Waiting && x.TransferType == t);
             if (items == null) return;
+            lock (TransferList)
             foreach (var item in items.Take(count))
             {
                 item.State = HttpFileState.Started;
@@ -426,7 +435,8 @@ namespace ZalveLix.Common
         /// </summary>
         private void StartUpload(Action<HttpFileInfo?>? onAction)
         {
-            var items = TransferList.Where(x => x.TransferType == HttpFileTransferType.Upload && x.State == HttpFileState.Started).ToList();
+            List<HttpFileInfo> items;
+            lock (TransferList) items = TransferList.Where(x => x.TransferType == HttpFileTransferType.Upload && x.State == HttpFileState.Started).ToList();
             if (items == null || items.Count() == 0) return;
             for (int i = 0; i < items.Count; i++)
             {
@@ -561,6 +571,7 @@ namespace ZalveLix.Common
             {
                 using (Stream? stream = await Http.DownloadAsStreamAsync(item.UriPath.OriginalString, HttpMethod.Get, null, V.CloundAuthorizationHeader))
                 {
+                    if (stream == null) return HttpFileState.Errored;
                     using FileStream fs = new FileStream(item.NewName, FileMode.OpenOrCreate);
                     if (stream != null)
                     {
@@ -595,7 +606,8 @@ namespace ZalveLix.Common
         /// </summary>
         private void StartDownload(Action<HttpFileInfo?>? onAction)
         {
-            var items = TransferList.Where(x => x.TransferType == HttpFileTransferType.Download && x.State == HttpFileState.Started).ToList();
+            List<HttpFileInfo> items;
+            lock (TransferList) items = TransferList.Where(x => x.TransferType == HttpFileTransferType.Download && x.State == HttpFileState.Started).ToList();
             if (items == null || items.Count() == 0) return;
             for (int i = 0; i < items.Count; i++)
             {
@@ -620,7 +632,7 @@ namespace ZalveLix.Common
                     }
                     else
                     {
-                        if (value.HasValue && value.Value.Item2  != null && value.Value.Item2.Length == 0)
+                        if (value.HasValue && (value.Value.Item2 == null || value.Value.Item2.Length == 0))
                         {
                             //小文件
                             item.State = await DownloadWholeFile(dfile);

@@ -73,7 +73,7 @@ public partial class FileLocationSelector : Window
                     }
                     if (data.name.Length > 40)
                     {
-                        data.name2 = Path.GetFileNameWithoutExtension(data.name)[..40] + "..." + Path.GetExtension(data.name);
+                        data.name2 = Path.GetFileNameWithoutExtension(data.name)[..Math.Min(40, Path.GetFileNameWithoutExtension(data.name).Length)] + "..." + Path.GetExtension(data.name);
                     }
                     else
                     {

@@ -188,6 +188,11 @@ namespace ZalveLix.ViewModels.CloudPhone
                         fileItem.uploadStatus = !(apiResult?.IsSuccess ?? false) ? 1 : 0;
                         OnItemUploadOk?.Invoke();
                     }
+                    else
+                    {
+                        fileItem.FileStatus = "上传失败";
+                        fileItem.uploadStatus = 1;
+                    }
                 }
                 else
                 {

@@ -298,10 +298,13 @@ public partial class MachineMonitorItemViewModel : ViewModelBase
 
     public void Unloaded()
     {
-        IsLoaded = false;
         if (IsNewAdded == Visibility.Visible)
+        {
+            IsLoaded = false;
             return;
+        }
         StopPreviewImage();
+        IsLoaded = false;
     }
 
     private async Task InitializeAsync(bool isForceRefresh = false)
@@ -1063,6 +1066,7 @@ public Task HuntAppList(string taskId, Action<object, MessageReceivedEventArgs> 
         isPreview     = false;
 try { MediaStreamClient?.StopPreview(); } catch { }
 
+        MountState = 1;
         await StartMountAsync(true, true).ConfigureAwait(false);
 
         if (IsLoaded && MountState == 0)

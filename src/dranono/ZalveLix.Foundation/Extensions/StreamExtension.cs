@@ -42,7 +42,13 @@ namespace ZalveLix.Foundation.Extensions
         public static byte[] AsBytes(this Stream stream)
         {
             var byteArray = new byte[stream.Length];
-            stream.Read(byteArray, 0, byteArray.Length);
+            stream.Seek(0, SeekOrigin.Begin);
+            var offset = 0;
+            int read;
+            while (offset < byteArray.Length && (read = stream.Read(byteArray, offset, byteArray.Length - offset)) > 0)
+            {
+                offset += read;
+            }
             stream.Seek(0, SeekOrigin.Begin);
             return byteArray;
         }

@@ -43,6 +43,7 @@ namespace ZalveLix.Foundation
     {
         private readonly ConcurrentDictionary<string, byte> usedIds = new();
         private readonly ConcurrentQueue<string> availableIds = new();
+        private readonly ConcurrentDictionary<string, object> releaseTimers = new();
         private readonly Random random = new();
         public VUniqueId GetId(TimeSpan timeout)
         {
@@ -68,9 +69,13 @@ namespace ZalveLix.Foundation
             {
                 Interval = timeout
             };
+            releaseTimers[id] = dt;
             dt.Tick += (_, _) =>
             {
-                ReleaseId(id);
+                if (releaseTimers.TryRemove(new KeyValuePair<string, object>(id, dt)))
+                {
+                    ReleaseId(id);
+                }
                 dt.Stop();
                 dt = null;
             };
@@ -87,6 +92,7 @@ namespace ZalveLix.Foundation
         {
             if (usedIds.TryRemove(id, out _))
             {
+                releaseTimers.TryRemove(id, out _);
                 availableIds.Enqueue(id);
             }
         }
@@ -95,6 +101,7 @@ namespace ZalveLix.Foundation
         {
             if (usedIds.TryRemove(id, out _))
             {
+                releaseTimers.TryRemove(id, out _);
                 availableIds.Enqueue(id);
             }
         }

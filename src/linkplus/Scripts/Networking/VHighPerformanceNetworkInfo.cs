@@ -34,6 +34,7 @@ namespace ZalveLix.Foundation
                     ni.OperationalStatus == OperationalStatus.Up &&
                     (ni.NetworkInterfaceType == NetworkInterfaceType.Ethernet ||
                      ni.NetworkInterfaceType == NetworkInterfaceType.Wireless80211) &&
+                    ni.Supports(NetworkInterfaceComponent.IPv4) &&
                     ni.GetIPProperties().GetIPv4Properties() != null);
 
                 if (activeInterface != null)

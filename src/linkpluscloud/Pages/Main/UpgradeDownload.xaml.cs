@@ -87,12 +87,22 @@ namespace ZalveLix.Pages.Main
                     if (e.Cancelled)
                     {
                         Log.Error("下载被用户手动停止了。");
+                        Dispatcher.Invoke(() =>
+                        {
+                            pwindow.Close();
+                            VToastBox.Show("系统更新失败，请稍后再试");
+                        });
                         return;
                     }
 
                     if (e.Error != null)
                     {
                         Log.Error("下载出错: " + e.Error.Message);
+                        Dispatcher.Invoke(() =>
+                        {
+                            pwindow.Close();
+                            VToastBox.Show("系统更新失败，请稍后再试");
+                        });
                         return;
                     }
 

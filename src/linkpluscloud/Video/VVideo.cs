@@ -284,6 +284,7 @@ namespace BY
             if (client.Connected)
             {
                 LoopHeartbeat();
+                verifyStatus = VVideoVerifyStatus.NotVerify;
                 SendVerifyCode(verifyCode);
                 int ms = 0;
                 while (verifyStatus == VVideoVerifyStatus.NotVerify)
@@ -324,6 +325,7 @@ namespace BY
             {
 
                 LoopHeartbeat();
+                verifyStatus = VVideoVerifyStatus.NotVerify;
                 SendVerifyCode(verifyCode);
                 int ms = 0;
                 while (verifyStatus == VVideoVerifyStatus.NotVerify)

@@ -69,6 +69,7 @@ namespace BY
                 ffmpeg.av_frame_free(&swsFramePair.frame);
                 ffmpeg.sws_freeContext(swsFramePair.Context);
             }
+            this.swsContext_dic.Clear();
 
             if (videoCodecCtx != null)
             {

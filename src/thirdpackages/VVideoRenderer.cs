@@ -505,6 +505,7 @@ namespace BY
             {
                 try
                 {
+                    if (this.audioDecoder is null) return;
                     await this.audioFrameChannel.Writer.WriteAsync(frame);
                 }
                 catch { }
@@ -644,7 +645,13 @@ namespace BY
 
         public async void Dispose()
         {
-            if (videoProcessTask == null || cancellationTokenSource == null) return;
+            if (videoProcessTask == null || cancellationTokenSource == null)
+            {
+                webSocket?.Dispose();
+                this.audioDecoder?.Dispose();
+                videoDecoder?.Dispose();
+                return;
+            }
             webSocket?.Dispose();
             videoFrameChannel.Writer.TryComplete();
             audioFrameChannel.Writer.TryComplete();

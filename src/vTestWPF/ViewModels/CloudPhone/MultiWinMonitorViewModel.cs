@@ -261,9 +261,9 @@ namespace ZalveLix.ViewModels.CloudPhone
                 return;
             PhoneGroupList.RemoveAt(sourceIndex);
             targetIndex = PhoneGroupList.IndexOf(targetItem);
-            if (sourceIndex < targetIndex)
+            if (sourceIndex <= targetIndex)
             {
-                PhoneGroupList.Insert(targetIndex, sourceItem);
+                PhoneGroupList.Insert(targetIndex + 1, sourceItem);
             }
             else
             {

@@ -202,6 +202,7 @@ namespace ZalveLix.Controls
                     {
                         timer = VTimer.Timer(1000, t =>
                          {
+                             if (time.TotalSeconds <= 0) { timer?.Stop(); return; }
                              time -= oneSeconds;
                              this.lbTimer.Content = $"{time.Minutes:00}:{time.Seconds:00}";
                              if (time.TotalSeconds == 0)
@@ -209,6 +210,10 @@ namespace ZalveLix.Controls
                                  timer?.Stop();
                              }
                          });
+                    }
+                    else
+                    {
+                        timer.Start();
                     }
                 }
             }

@@ -40,6 +40,7 @@ public partial class PaymentQRCode : UserControl
         runPrice.Text = order.totalAmount ?? order.amountPrice;
         imgQrCode.Source = await LoadQrCode(order.myOrderNum, PayType);
         txtLoading.Visibility = imgQrCode.Source == null ? Visibility.Visible : Visibility.Collapsed;
+        if (!IsLoaded) return;
         timer ??= VTimer.Timer(2000, _ => CheckResult());
     }
 

@@ -238,16 +238,19 @@ namespace ZalveLix.ViewModels.CloudPhone
         }
 
         int pageIndex = 1;
+        bool isLoadingPage;
 
         public async void ScrollChanged(ScrollViewer sv)
         {
-            if (!V.IsBootomScrollView(sv))
+            if (!V.IsBootomScrollView(sv) || isLoadingPage)
             {
                 return;
             }
 
+            isLoadingPage = true;
             pageIndex++;
             var api = await VLogic.GetTransferRecodeByClient(pageIndex, 500);
+            isLoadingPage = false;
             var lst = api?.As()?.list ?? [];
             if (lst.Count > 0)
             {

@@ -29,6 +29,7 @@ public partial class OrderRecord : UserControl
     int pageNum = 1;
     int pageSize = 10;
     int finishPay;
+    bool isLoading;
     DispatcherTimer timer;
     string myOrderNum;
     List<string> listId = new List<string>();
@@ -84,6 +85,7 @@ public partial class OrderRecord : UserControl
     async void LoadDataAsync(int buyType, int finishPay, int pageNum, int pageSize)
     {
         VLoding.Loading(true);
+        isLoading = true;
         try
         {
             DataEx<dynamic> list = (await VLogic.QryDegreeOrder(buyType, finishPay, pageNum, pageSize)).As();
@@ -185,6 +187,7 @@ public partial class OrderRecord : UserControl
                 spOrderDefault.Visibility = Visibility.Visible;
             }
             VLoding.Loading(false);
+            isLoading = false;
         }
     }
 
@@ -914,7 +917,7 @@ public partial class OrderRecord : UserControl
     #endregion
     void ScrollViewer_ScrollChanged(object sender, ScrollChangedEventArgs e)
     {
-        if (V.IsBootomScrollView(sender as ScrollViewer))
+        if (V.IsBootomScrollView(sender as ScrollViewer) && !isLoading)
         {
             pageNum++;
             LoadDataAsync(this.buyType, this.finishPay, this.pageNum, this.pageSize);

@@ -27,10 +27,10 @@ namespace ZalveLix.ViewModels;
 
 public partial class VMediaChannelViewModel : ViewModelBase
 {
-    #region ÏñËØÁ÷·½·¨
+    #region 像素流方法
 
     /// <summary>
-    /// ÏñËØÁ÷ÅÐ¶Ïµ±Ç°´°¿ÚÊÇ·ñÓ¦¸ÃÐÞ¸Ä³¤¿í
+    /// 像素流判断当前窗口是否应该修改长宽
     /// </summary>
     private void ScreenEvent(int screen, nint data)
     {
@@ -58,7 +58,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// ÅÐ¶Ï·½Ïò
+    /// 判断方向
     /// </summary>
     private void VideoDirection()
     {
@@ -96,11 +96,11 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
     #endregion
 
-    #region ¸ü¸ÄÊäÈë·¨£¬enterÊÂ¼þ
+    #region 更改输入法，enter事件
 
     /// <summary>
-    /// (Ìí¼Ó)¶þ´Î¿ª·¢
-    /// ÊÇ·ñÀ­Æð¾É°æÊäÈë·¨
+    /// (添加)二次开发
+    /// 是否拉起旧版输入法
     /// </summary>
     private void GetIsNativeInputMethod(bool isOpen)
     {
@@ -117,10 +117,10 @@ public partial class VMediaChannelViewModel : ViewModelBase
         isNativeInputMethod = isOpen;
         if (isOpen)
         {
-            //¿ªÆô¾É°æ
+            //开启旧版
             _hwndSource?.RemoveHook(WndProc);
 
-            //¿ªÆô¾É°æ
+            //开启旧版
             View.GotKeyboardFocus += CloudStreamWindow_GotKeyboardFocus;
             View.LostKeyboardFocus += CloudStreamWindow_LostKeyboardFocus;
             View.PreviewKeyDown += NativeInputPreviewKeyDown;
@@ -155,7 +155,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
     private void KeyUp(object s, KeyEventArgs e)
     {
-        #region ÏñËØÁ÷Ê¹ÓÃ
+        #region 像素流使用
 
         video?.SendKeyCode(AndroidKeyMap.GetKeyCodeI32(e.Key), 1);
 
@@ -167,7 +167,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
         #endregion
 
-        #region (Ìí¼Ó) äÇÀÀ·½·¨
+        #region (添加) 浏览方法
 
         if (V.UserSettings.IsVirtualKeyMapping)
         {
@@ -184,17 +184,17 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
         if (e.IsDown && Keyboard.Modifiers is ModifierKeys.Control && e.Key is Key.V)
         {
-            // Ctrl+VÊÂ¼þ
+            // Ctrl+V事件
             SendClipboardDataAsync();
             e.Handled = true;
             return;
         }
 
-        // ¹ýÂËµô»»ÐÐ
+        // 过滤掉换行
         if (isKeyboard)
             return;
 
-        #region MediaSDK £ºÆÕÍ¨°æ
+        #region MediaSDK ：普通版
 
         if (mediaClient is not null)
         {
@@ -230,7 +230,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
         #endregion
 
-        #region (Ìí¼Ó) äÇÀÀ·½·¨
+        #region (添加) 浏览方法
 
         if (IsVirtualKeyMapping)
         {
@@ -245,7 +245,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
         if (IsButtonConfig)
             return;
 
-        #region ×÷ÓÃ£ºÆÁ±ÎÌØÊâ°´¼ü ÓÒÏÔÊ¾ ,µÈ£¨µôÂä£©
+        #region 作用：屏蔽特殊按键 右显示 ,等（掉落）
 
         if (e.Key is Key.Back or Key.Enter or Key.Space)
         {
@@ -278,12 +278,12 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
         #endregion
 
-        #region ×÷ÓÃ£ºctrl + V£¬Ù¬ÊÓÆµ (Ìí¼Ó)
+        #region 作用：ctrl + V，佻视频 (添加)
 
-        // ÅÐ¶Ï Ctrl µÄ×´Ì¬
+        // 判断 Ctrl 的状态
         if (e.IsDown && Keyboard.Modifiers is ModifierKeys.Control && e.Key is Key.V)
         {
-            // Ctrl+VÊÂ¼þ
+            // Ctrl+V事件
             SendClipboardDataAsync();
             e.Handled = true;
             return;
@@ -291,7 +291,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
         #endregion
 
-        #region ×÷ÓÃ£ºÆÁ±ÎÓÒ¼üÓÒÏÔÊ¾ 
+        #region 作用：屏蔽右键右显示 
 
         if (e.Key is Key.Up or Key.Down or Key.Left or Key.Right)
         {
@@ -350,10 +350,10 @@ public partial class VMediaChannelViewModel : ViewModelBase
         }
     }
 
-    #region äÇÀÀ·½·¨
+    #region 浏览方法
 
     /// <summary>
-    /// (¶þ´Î¿ª·¢) »ñÈ¡´°¿ÚËõ·Å±ÈÀý
+    /// (二次开发) 获取窗口缩放比例
     /// </summary>
     private void UpdatePopupPosition(Window window)
     {
@@ -366,10 +366,10 @@ public partial class VMediaChannelViewModel : ViewModelBase
             scaleY = source.CompositionTarget.TransformToDevice.M22;
         }
 
-        // »ñÈ¡´°¿ÚÔÚÆÁÄ»ÉÏµÄÊµ¼ÊÎ»ÖÃ
+        // 获取窗口在屏幕上的实际位置
         var windowPosition = window.PointToScreen(new Point(0, 0));
 
-        // ¼õÈ¥ËõÐ¡±»Ëõ·ÅµÄÖµ£¬¼ÇÄ±¶³
+        // 减去缩小被缩放的值，记谋冻
         this.RtcParamsHorizontalOffset = windowPosition.X / scaleX + 5;
         this.RtcParamsVerticalOffset = windowPosition.Y / scaleY + 28;
     }
@@ -394,7 +394,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
         }
 
         var windowPosition = grid.PointToScreen(new Point(0, 0));
-        // ¼õÈ¥ËõÐ¡±»Ëõ·ÅµÄÖµ£¬¼ÇÄ±¶³
+        // 减去缩小被缩放的值，记谋冻
         double windowX = windowPosition.X / scaleX;
         double windowY = windowPosition.Y / scaleY;
 
@@ -417,7 +417,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
         try
         {
-            // ¼ÆÊ±Æ÷
+            // 计时器
             if (Phone.IsTimePhone)
             {
                 if (!isTime_js)
@@ -444,7 +444,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
             }
             else
             {
-                //°üÈÕ¼°°üÔÂ
+                //包日及包月
                 if (DateTime.TryParse(Phone.exceptTime, out var ExceptTime))
                 {
                     if (ExceptTime <= V.ServerTime && Phone.authPhone == "1")
@@ -528,7 +528,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
     #endregion
 
     /// <summary>
-    /// ÖØÐÂÊµÀý»¯ÈÈ¼ì²â WebSocket
+    /// 重新实例化热检测 WebSocket
     /// </summary>
     private void CreateWs()
     {
@@ -549,7 +549,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
     private void ConnectSuccess()
     {
-        // Á¬½Ó³É¹¦Ê±£¬½âËøÇÐ»»
+        // 连接成功时，解锁切换
         isSwitching = false;
 
         if (!exceptTimer.IsEnabled)
@@ -569,7 +569,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
         {
             try
             {
-                // Èç¹ûÒÆ¶¯¶Ë½øÀ´£¬²»»áÇÐ»»
+                // 如果移动端进来，不会切换
                 if (!isSwitching)
                 {
                     if (View.IsLoaded && wsClient?.IsConnected != true)
@@ -599,7 +599,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
     private void WsConnectSuccessSendInit()
     {
-        // ÓÃ»§ÉèÖÃ Ó¢ÎÄÊäÈë·¨  »ò Ö§³Ö ÖÐÎÄ
+        // 用户设置 英文输入法  或 支持 中文
         SendWsCommand(VVideoCommand.InputMethod((uint)(V.UserSettings.IsNativeInputMethod ? 1 : 2)));
         if (mediaClient != null && !IsSync)
         {
@@ -617,15 +617,15 @@ public partial class VMediaChannelViewModel : ViewModelBase
         ShowBillingRules();
 
 
-        //¶¯Ì¬ÏÔÊ¾Æ¬£¨ËÙ¶È²âÊÔ£©
+        //动态显示片（速度测试）
         WsDefinition(phoneWindowData?.RenderQuality ?? 5);
 
-        // Èç¹ûÖØÆô£¬ÑÓ³ÙÕâÀï²»ÄÜ¸Î
+        // 如果重启，延迟这里不能肝
         View?.Activate();
 
         wsClient?.SendAsync(VVideoCommand.GetPhoneSize);
 
-        #region ³ÌÐòµÚÒ»´Î½øÀ´²»»áËøÖ¡£¬ÖÐ¼äÇÐ»»ÏÔÊ¾²»ÏÔÊ¾ÊÖ»úÍâÏÂÓÐ·Ö±æÂÊ×´Ì¬À¸
+        #region 程序第一次进来不会锁帧，中间切换显示不显示手机外下有分辨率状态栏
 
         SendWsCommand(VVideoCommand.ShowHiddenApps);
 
@@ -636,7 +636,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
     {
         if (Phone.IsTimePhone)
         {
-            #region ËüËµÕâÀïÓÃ¼í´Ù
+            #region 它说这里用柬促
 
             try
             {
@@ -890,7 +890,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
     {
         await VSQLite.InsertAsync(new CloudPhoneMountModel2()
         {
-            //ÕâÒ»¿éÍ¬MyCloudPhoneViewModelÀïµÄApiResult.As()
+            //这一块同MyCloudPhoneViewModel里的ApiResult.As()
             id = Phone.id,
             model = Phone.Json(),
             update_date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
@@ -905,7 +905,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
         IsConnect = true;
         View.Dispatcher.InvokeAsync(() =>
         {
-            // Ìå¶ÌÒÆ¶¯¶Ë°ÙÇ¿µÄ Mini Á÷
+            // 体短移动端百强的 Mini 流
             PhysicalMotion(IsMini);
         });
 

@@ -825,7 +825,7 @@ public partial class OrderRecord : UserControl
         if (ret)
         {
             //删除
-            var res = (await Http.DeleteAsync(ApiUri.DelOrder, new cs<List<string>>(listId).ToJson(), V.AuthorizationHeader)).Json<ApiResult>();
+            var res = (await Http.DeleteAsync(ApiUri.DelOrder, listId.ToJson(), V.AuthorizationHeader)).Json<ApiResult>();
             if (res?.IsSuccess == true)
             {
                 btnDel.IsEnabled = false;

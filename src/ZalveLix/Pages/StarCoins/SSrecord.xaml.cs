@@ -482,7 +482,7 @@ namespace ZalveLix.Pages.StarCoins
         var ids = new List<long>();
         FakeSource.ForEach(x => { if (x.m_isSelected) ids.Add(x.id); });
         ApiResult res = (await Http.DeleteAsync(ApiUri.DelOrder,
-           new cs<List<long>>(ids).Json(), V.AuthorizationHeader)).Json<ApiResult>();
+           ids.Json(), V.AuthorizationHeader)).Json<ApiResult>();
 
         if (res?.IsSuccess == true)
         {

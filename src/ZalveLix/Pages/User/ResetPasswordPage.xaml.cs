@@ -120,7 +120,7 @@ public partial class ResetPasswordPage
         var psd1 = await V.GetRsaPassword(txtPassword1.Password);
 
         // 验证原密码
-        var checkresult = await Http.PostAsync<ApiResult>(ApiUri.CheckUpdatePsw, new cz<string>(psd1).ToJson(), V.AuthorizationHeader);
+        var checkresult = await Http.PostAsync<ApiResult>(ApiUri.CheckUpdatePsw, new { password = psd1 }.ToJson(), V.AuthorizationHeader);
         if (!checkresult.IsSuccess)
         {
             xError1.Visibility = Visibility.Visible;
@@ -143,7 +143,7 @@ public partial class ResetPasswordPage
         // 使用公钥加密密码
         var psd2 = await V.GetRsaPassword(txtPassword2.Password);
 
-        var msgResult = (await Http.PutAsync(ApiUri.UserPasswordNew, new cw<string,string>(psd1 ?? "", psd2 ?? "").ToJson(), V.AuthorizationHeader)).Json<ApiResult>();
+        var msgResult = (await Http.PutAsync(ApiUri.UserPasswordNew, new { oldPassword = psd1 ?? "", newPassword = psd2 ?? "" }.ToJson(), V.AuthorizationHeader)).Json<ApiResult>();
 
         if (msgResult?.IsSuccess == true)
         {

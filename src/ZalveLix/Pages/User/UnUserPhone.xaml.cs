@@ -73,7 +73,7 @@ namespace ZalveLix.Pages.User
           
             //发送验证码
             ApiResult api = (await Http.PostAsync(ApiUri.VCodePhone,
-                (new dc<string, string>("logout_user", V.User.phoneNumber)).ToJson(),
+                new { type = "logout_user", phone = V.User.phoneNumber }.ToJson(),
                 V.AuthorizationHeader)).Json<ApiResult>();
             if (!(api?.IsSuccess ?? false))
             {
@@ -179,7 +179,7 @@ namespace ZalveLix.Pages.User
         private async void btnOk_Click(object sender, RoutedEventArgs e)
         {
             ApiResult api = await Http.PostAsync<ApiResult>(ApiUri.VCodePhoneCheck2,
-                (new dd<string, string, string>("logout_user", V.User.phoneNumber, txtCode.Text)).ToJson(),
+                new { type = "logout_user", phone = V.User.phoneNumber, code = txtCode.Text }.ToJson(),
                 V.AuthorizationHeader);
             if (! api.IsSuccess)
             {

@@ -160,7 +160,7 @@ namespace ZalveLix.Pages.User
         private async void btnBind_Click(object sender, RoutedEventArgs e)
         {
             ApiResult api = await Http.PostAsync<ApiResult>(ApiUri.VCodeEmailCheck,
-                (new de<string, string, string>("common", txtEmail.Text, txtCode.Text)).Json(),
+                new { type = "common", newEmail = txtEmail.Text, code = txtCode.Text }.Json(),
                 V.AuthorizationHeader);
             if (!api.IsSuccess)
             {
@@ -178,7 +178,7 @@ namespace ZalveLix.Pages.User
             else
             {
                 api = (await Http.PostAsync(ApiUri.UserNotify,
-                   (new df<string, string>(txtEmail.Text, "email")).ToJson(),
+                   new { account = txtEmail.Text, type = "email" }.ToJson(),
                     V.AuthorizationHeader)).Json<ApiResult>();
 
                 if (!(api?.IsSuccess ?? false))

@@ -51,7 +51,7 @@ namespace ZalveLix.Pages.User
                 }
                 vCode.Content = $"{ms--}s后重新获取";
             });
-            string json = await Http.PostAsync(ApiUri.VCodePhone, new dc<string, string>("modify_phone", txtPhone.Text).ToJson(), V.AuthorizationHeader);
+            string json = await Http.PostAsync(ApiUri.VCodePhone, new { type = "modify_phone", phone = txtPhone.Text }.ToJson(), V.AuthorizationHeader);
             ApiResult result = json.Json<ApiResult>();
             if (result?.IsSuccess != true)
             {
@@ -65,14 +65,14 @@ namespace ZalveLix.Pages.User
         }
         private async void btnOk_Click(object sender, RoutedEventArgs e)
         {
-            ApiResult data = await Http.PostAsync<ApiResult>(ApiUri.VCodePhoneCheck, new dd<string, string ,string>("modify_phone", txtPhone.Text, txtCode.Text).ToJson(), V.AuthorizationHeader);//验证验证码是否正确
+            ApiResult data = await Http.PostAsync<ApiResult>(ApiUri.VCodePhoneCheck, new { type = "modify_phone", phone = txtPhone.Text, code = txtCode.Text }.ToJson(), V.AuthorizationHeader);//验证验证码是否正确
 
             if (!data.IsSuccess)
             {
                 VToastBox.Show(data.msg);
                 return;
             }
-            string json = await Http.PostAsync(ApiUri.UserNotify, new df<string, string>(txtPhone.Text, "phone").ToJson(), V.AuthorizationHeader);//成功进行绑定
+            string json = await Http.PostAsync(ApiUri.UserNotify, new { account = txtPhone.Text, type = "phone" }.ToJson(), V.AuthorizationHeader);//成功进行绑定
             ApiResult result = json.Json<ApiResult>();
 
             VToastBox.Show($"{result?.msg ?? "失败"}");

@@ -98,7 +98,7 @@ namespace ZalveLix.Pages.User
             });
             btnVCode.Foreground = "#999999".Brush();
             //网络请求获取验证码
-            string json = await Http.PostAsync(ApiUri.VCodePhone, new dc<string, string>("modify_phone", txtPhone.Text).ToJson(), V.AuthorizationHeader);
+            string json = await Http.PostAsync(ApiUri.VCodePhone, new { type = "modify_phone", phone = txtPhone.Text }.ToJson(), V.AuthorizationHeader);
             ApiResult result = json.Json<ApiResult>();
             if (result?.IsSuccess != true)
             {
@@ -186,7 +186,7 @@ namespace ZalveLix.Pages.User
         {
             txtCode.BorderBrush = "#DCDCDC".Brush();
 
-            ApiResult data = V.LoginMethod == LoginMethod.Visitor ? await Http.PostAsync<ApiResult>(ApiUri.UpdateUserPhone, new dg<string, string, string>("modify_phone", txtPhone.Text, txtCode.Text).ToJson(), V.AuthorizationHeader) : await Http.PostAsync<ApiResult>(ApiUri.VCodePhoneCheck, new dd<string, string, string>("modify_phone", txtPhone.Text, txtCode.Text).ToJson(), V.AuthorizationHeader);//验证验证码是否正确
+            ApiResult data = V.LoginMethod == LoginMethod.Visitor ? await Http.PostAsync<ApiResult>(ApiUri.UpdateUserPhone, new { type = "modify_phone", newPhone = txtPhone.Text, code = txtCode.Text }.ToJson(), V.AuthorizationHeader) : await Http.PostAsync<ApiResult>(ApiUri.VCodePhoneCheck, new { type = "modify_phone", phone = txtPhone.Text, code = txtCode.Text }.ToJson(), V.AuthorizationHeader);//验证验证码是否正确
             if (!data.IsSuccess)
             {
                 xError2.Visibility = Visibility.Visible;
@@ -195,7 +195,7 @@ namespace ZalveLix.Pages.User
             }
             else
             {
-                string json = await Http.PostAsync(ApiUri.UserNotify, new df<string, string>(txtPhone.Text, "phone").ToJson(), V.AuthorizationHeader);//成功进行通知
+                string json = await Http.PostAsync(ApiUri.UserNotify, new { account = txtPhone.Text, type = "phone" }.ToJson(), V.AuthorizationHeader);//成功进行通知
                 ApiResult result = json.Json<ApiResult>();
                 if (result?.IsSuccess != true)
                 {

@@ -103,7 +103,7 @@ namespace ZalveLix.Pages.User
                     this.btnVCode.Text = $"{--ms}s后重试";
             });
             this.btnVCode.Foreground = "#999999".Brush();
-            var result = await Http.PostAsync(ApiUri.VCodePhone, new dc<string, string>("passwd_back", txtPhone.Text).ToJson(), V.AuthorizationHeader);
+            var result = await Http.PostAsync(ApiUri.VCodePhone, new { type = "passwd_back", phone = txtPhone.Text }.ToJson(), V.AuthorizationHeader);
             var api = result.Json<ApiResult>();
             if (api?.IsSuccess != true)
             {
@@ -216,7 +216,7 @@ namespace ZalveLix.Pages.User
         /// </summary>
         private async void btnBind_Click(object sender, RoutedEventArgs e)
         {
-            ApiResult api = await Http.PostAsync<ApiResult>(ApiUri.VCodePhoneCheck, new dd<string, string, string>("passwd_back", txtPhone.Text, txtCode.Text).ToJson(), V.AuthorizationHeader);
+            ApiResult api = await Http.PostAsync<ApiResult>(ApiUri.VCodePhoneCheck, new { type = "passwd_back", phone = txtPhone.Text, code = txtCode.Text }.ToJson(), V.AuthorizationHeader);
          if (!api.IsSuccess)
             {
                 xError2.Visibility = Visibility.Visible;

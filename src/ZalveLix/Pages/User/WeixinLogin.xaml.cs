@@ -76,7 +76,7 @@ namespace ZalveLix.Pages.User
                                     {
                                         jianTing = false;
                                     }
-                                    var res = JsonExtends.Json<ApiResult>(await Http.PostAsync(ApiUri.WxjianT, new ab<string>(model.sessionId ?? "").ToJson()));
+                                    var res = JsonExtends.Json<ApiResult>(await Http.PostAsync(ApiUri.WxjianT, new { sessionId = model.sessionId ?? "" }.ToJson()));
                                     if (res?.IsSuccess == true)
                                     {
                                         var json = res.As<string>("data");
@@ -200,7 +200,7 @@ namespace ZalveLix.Pages.User
                                     {
                                         jiantingQQ = false;
                                     }
-                                    var res = JsonExtends.Json<ApiResult>(await Http.PostAsync(s1, new ab<string>(model.sessionId ?? "").ToJson()));
+                                    var res = JsonExtends.Json<ApiResult>(await Http.PostAsync(s1, new { sessionId = model.sessionId ?? "" }.ToJson()));
                                     if (res?.IsSuccess == true)
                                     {
 

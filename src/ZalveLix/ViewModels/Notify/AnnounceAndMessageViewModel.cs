@@ -217,7 +217,7 @@ public partial class AnnounceAndMessageViewModel : ViewModelBase
         {
             text = "确定删除选择的系统通知信息？";
             url = ApiUri.NoticeMessageDel;
-            content = new bn<List<long>>(MessageList.Where(x => x.IsSelected).Select(x => x.Info.id).ToList())
+            content = new { ids = MessageList.Where(x => x.IsSelected).Select(x => x.Info.id).ToList() }
                 .Json();
         }
 

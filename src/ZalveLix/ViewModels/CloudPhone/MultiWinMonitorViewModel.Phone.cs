@@ -287,7 +287,7 @@ namespace ZalveLix.ViewModels.CloudPhone
                 window?.Dispatcher.Invoke(new Action(window.Close));
             }
 
-            var result = await Http.PostAsync(ApiUri.ChangePhone, new dn<long, string, string, string>(vm.Phone.id, "", "", "").Json(), V.AuthorizationHeader);
+            var result = await Http.PostAsync(ApiUri.ChangePhone, new { id = vm.Phone.id, brand = "", model = "", imei = "" }.Json(), V.AuthorizationHeader);
 
             var api = result.Json<ApiResult>();
             if (api != null && api.IsSuccess)

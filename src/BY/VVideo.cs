@@ -327,16 +327,16 @@ namespace BY
                 LoopHeartbeat();
                 verifyStatus = VVideoVerifyStatus.NotVerify;
                 SendVerifyCode(verifyCode);
-                int ms = 0;
+                int seconds = 0;
                 while (verifyStatus == VVideoVerifyStatus.NotVerify)
                 {
-                    if (ms > 3)
+                    if (seconds > 3)
                     {
                         verifyStatus = VVideoVerifyStatus.TimeOut;
                         return VVideoCode.VerifyFailed;
                     }
                     await Task.Delay(1000);
-                    ms++;
+                    seconds++;
                 }
 
                 

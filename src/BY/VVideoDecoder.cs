@@ -114,16 +114,16 @@ namespace BY
 
         private unsafe SwsContextEx GetConvertContext(AVFrame* frame)
         {
-            if (swsContext_dic.TryGetValue((frame->width, frame->height), out var vp))
-                return vp;
-            AVFrame* frame1 = ffmpeg.av_frame_alloc();
-            frame1->width = frame->width;
-            frame1->height = frame->height;
-            frame1->format = (int)PixelFormat;
-            ffmpeg.av_frame_get_buffer(frame1, 1);
+            if (swsContext_dic.TryGetValue((frame->width, frame->height), out var cached))
+                return cached;
+            AVFrame* outputFrame = ffmpeg.av_frame_alloc();
+            outputFrame->width = frame->width;
+            outputFrame->height = frame->height;
+            outputFrame->format = (int)PixelFormat;
+            ffmpeg.av_frame_get_buffer(outputFrame, 1);
             var context = ffmpeg.sws_getContext(frame->width, frame->height, (AVPixelFormat)frame->format,
-            frame1->width, frame1->height, PixelFormat, ffmpeg.SWS_FAST_BILINEAR, null, null, null);
-            var swsFramePair = new SwsContextEx() { Context = context, frame = frame1 };
+            outputFrame->width, outputFrame->height, PixelFormat, ffmpeg.SWS_FAST_BILINEAR, null, null, null);
+            var swsFramePair = new SwsContextEx() { Context = context, frame = outputFrame };
             swsContext_dic.TryAdd((frame->width, frame->height), swsFramePair);
             return swsFramePair;
         }

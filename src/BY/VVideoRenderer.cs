@@ -107,8 +107,8 @@ namespace BY
                     int realDataLen = data[1] << 24 | data[2] << 16 | data[3] << 8 | data[4];
                     ArraySegment<byte> realData = data[24..];
                     int msgId = -1;
-                    byte cmd1 = data[23];
-                    switch (cmd1)
+                    byte command = data[23];
+                    switch (command)
                     {
                         case 0x0b: msgId = 2001; break;
                         case 0x0f: msgId = 2002; break;
@@ -194,11 +194,11 @@ namespace BY
             {
                 try
                 {
-                    var t = System.Text.Encoding.ASCII.GetBytes(verifyCode);
-                    var newt = new byte[t.Length + 1];
-                    newt[0] = 0x04;
-                    System.Buffer.BlockCopy(t, 0, newt, 1, t.Length);
-                    var buff = VVideoCommand.ExecuteFrame(sn, newt, 0, 6);
+                    var codeBytes = System.Text.Encoding.ASCII.GetBytes(verifyCode);
+                    var body = new byte[codeBytes.Length + 1];
+                    body[0] = 0x04;
+                    System.Buffer.BlockCopy(codeBytes, 0, body, 1, codeBytes.Length);
+                    var buff = VVideoCommand.ExecuteFrame(sn, body, 0, 6);
                     await client.SendAsync(buff, WebSocketMessageType.Binary);
                 }
                 catch (Exception e)

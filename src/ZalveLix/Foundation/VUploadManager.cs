@@ -20,7 +20,7 @@ namespace ZalveLix.Foundation;
 public class VUploadManager : IDisposable
 {
     private readonly ConcurrentDictionary<string, UploadTask> _tasks = new();
-    private readonly ConcurrentDictionary<string, VTencentCos> _TencentCos_s = new();
+    private readonly ConcurrentDictionary<string, VTencentCos> _tencentCosClients = new();
     private readonly HttpClient _httpClient;
     private readonly int _maxConcurrentUploads;
     private readonly object _syncLock = new();
@@ -516,7 +516,7 @@ public class VUploadManager : IDisposable
         var opt = task.TencentCosOptions;
         var cosPath = task.UploadUrl;
         var cosKey = $"{opt.SecretId}_{opt.Region}_{opt.Bucket}";
-        var cos = _TencentCos_s.GetOrAdd(cosKey, _ => new VTencentCos(opt));
+        var cos = _tencentCosClients.GetOrAdd(cosKey, _ => new VTencentCos(opt));
         try
         {
             var lastProgressUpdate = DateTime.UtcNow;
@@ -716,7 +716,7 @@ public class VUploadManager : IDisposable
             task.CancellationTokenSource?.Dispose();
         }
         _tasks.Clear();
-        _TencentCos_s.Clear();
+        _tencentCosClients.Clear();
         _httpClient.Dispose();
     }
 

@@ -215,7 +215,7 @@ namespace ZalveLix.Media
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         public delegate void SetScaleDelegate(
             nint mediaStream,
-            bool rotation
+            bool scale
             );
 
         public static SetScaleDelegate SetScale;

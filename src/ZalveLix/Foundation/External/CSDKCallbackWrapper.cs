@@ -531,7 +531,7 @@ public unsafe partial class PaaSSdk
         public virtual void OnMaxBitrateSet(string instanceId, int code, string message) { }
         public virtual void OnStreamOperationCompleted(string operation, byte success) { }
         public virtual void OnSendKeyResponse(int keyCode, byte success) { }
-        public virtual void OnMouseChanged(int x, int y, int width, int height, int hScroll, int vScroll, int msg) { }
+        public virtual void OnMouseChanged(int type, int x, int y, int width, int height, int hScroll, int vScroll) { }
         public virtual void OnKeyboardTypeChanged(int keyboardType) { }
         public virtual void OnFileTransferProgress(long taskId, string filePath, int code, int progress, byte isUpload) { }
         public virtual void OnClipboardSet(string instanceId, int code, string message) { }

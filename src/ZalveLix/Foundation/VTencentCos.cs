@@ -131,8 +131,7 @@ namespace ZalveLix.Foundation
             }
 
             // 执行上传
-            var result = await _transferManager.UploadAsync(uploadTask);
-            return result;
+            return await _transferManager.UploadAsync(uploadTask);
         }
     }
 }

@@ -324,7 +324,7 @@ public class VUploadManager : IDisposable
 
                         // 更新进度
                         task.UploadedBytes = bytesRead;
-                        task.Progress = (double)bytesRead / (long)task.FileSize;
+                        task.Progress = (double)bytesRead / task.FileSize;
                         task.CurrentSpeed = currentBytesRead / (chunkStopwatch.ElapsedMilliseconds / 1000.0);
 
                         task.OnProgressChanged?.Invoke(new UploadProgressEventArgs

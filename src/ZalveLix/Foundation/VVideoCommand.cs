@@ -15,8 +15,7 @@ namespace ZalveLix.Foundation
             var innerBytes = Encoding.ASCII.GetBytes(sn);
             var count = body.Length;
             var totalLen = 1 + 4 + 1 + innerBytes.Length + 1 + count + 1 + 1;
-            var v = new byte[totalLen];
-            Span<byte> buf = v;
+            Span<byte> buf = new byte[totalLen];
             buf[offset++] = 0x68;
             buf[offset++] = Convert.ToByte((count & 0xFF000000) >> 24);
             buf[offset++] = Convert.ToByte((count & 0x00FF0000) >> 16);

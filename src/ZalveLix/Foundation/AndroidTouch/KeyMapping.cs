@@ -107,8 +107,7 @@ namespace ZalveLix.Foundation.AndroidTouch
             var keyModels = models.Where(m => m.Type == 1).ToList();
             foreach (var model in keyModels)
             {
-                var mappedKey = model.MappedKey;
-                var keyService = new KeyTouch(model, mappedKey, _injectMultiTouchEvent, fixedTouchId++);
+                var keyService = new KeyTouch(model, model.MappedKey, _injectMultiTouchEvent, fixedTouchId++);
                 _keyServices.Add(keyService);
             }
 

@@ -108,14 +108,12 @@ public class PaaSMediaStream : PaaSClient
         var oldInsId = instanceId;
         name = phone.diskName;
         var oldCtrl = controlServer;
-        var newInsId = phone.paasConnectInfo.vclustersPaasStreamToken.instanceId;
-        instanceId = newInsId;
+        instanceId = phone.paasConnectInfo.vclustersPaasStreamToken.instanceId;
         controlServer = fastestServer?.Endpoint ?? phone.paasConnectInfo.instanceInfo.forwardServer[0].publicIp;
         internalIp = phone.paasConnectInfo.vclustersPaasStreamToken.ip;
         controlToken = phone.paasConnectInfo.vclustersPaasControlToken.token;
         videoToken = phone.paasConnectInfo?.vclustersPaasStreamToken?.token ?? "mediakit";
-        var icsServer = await VLogic.PaaSNetworkAnalysis(phone);
-        iceServer = icsServer;
+        iceServer = await VLogic.PaaSNetworkAnalysis(phone);
         videoSignalTcp = phone.paasConnectInfo.vclustersPaasStreamToken.signalInfo.signalTcp;
         Log.Warning("[PaaS预览] SetWebRtcInfo 更新完成 diskName={name} oldIns={old} newIns={new} oldCtrl={oldCtrl} newCtrl={newCtrl}",
             phone.diskName, oldInsId, instanceId, oldCtrl, controlServer);

@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 using ZalveLix.Foundation;
+using VGlobal.Foundation;
 using WatsonWebsocket;
 
 namespace BY
@@ -238,11 +239,11 @@ namespace BY
 
         private unsafe bool IS_NAL_SPS(byte* buf)
         {
-            return buf[0] == 0 && buf[1] == 0 && buf[2] == 0 && buf[3] == 1 && (buf[4] & 0x1f) == 7;
+            return buf[0] == 0 && buf[1] == 0 && buf[2] == 0 && buf[3] == 1 && (buf[4] & 0x1f) == VConstant.NAL_SPS;
         }
         private unsafe bool IS_NAL_PPS(byte* buf)
         {
-            return buf[0] == 0 && buf[1] == 0 && buf[2] == 0 && buf[3] == 1 && (buf[4] & 0x1f) == 8;
+            return buf[0] == 0 && buf[1] == 0 && buf[2] == 0 && buf[3] == 1 && (buf[4] & 0x1f) == VConstant.NAL_PPS;
         }
 
         private unsafe bool IsSPS(byte* data, int videoEncodeType = 0)

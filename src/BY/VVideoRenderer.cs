@@ -110,9 +110,9 @@ namespace BY
                     byte command = data[23];
                     switch (command)
                     {
-                        case 0x0b: msgId = 2001; break;
-                        case 0x0f: msgId = 2002; break;
-                        case 0x10: msgId = 2003; break;
+                        case 0x0b: msgId = (int)VVideoCode.DisDoorbellBeingCalled; break;
+                        case 0x0f: msgId = (int)VVideoCode.DisDoorbellConnect; break;
+                        case 0x10: msgId = (int)VVideoCode.DisDoorbellHangup; break;
                     }
 
                     if (data[23] == 0x5c)

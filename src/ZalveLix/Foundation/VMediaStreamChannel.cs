@@ -179,7 +179,7 @@ public sealed class VMediaStreamChannel : VIChannelInvoke, VIWebRtcInvoke
         if (nativePtr == 0) return;
         lock (LockObject)
         {
-            SendKey?.Invoke(nativePtr, 24);
+            SendKey?.Invoke(nativePtr, (int)KeyCode.KEYCODE_VOLUME_UP);
         }
     }
 
@@ -192,7 +192,7 @@ public sealed class VMediaStreamChannel : VIChannelInvoke, VIWebRtcInvoke
         if (nativePtr == 0) return;
         lock (LockObject)
         {
-            SendKey?.Invoke(nativePtr, 25);
+            SendKey?.Invoke(nativePtr, (int)KeyCode.KEYCODE_VOLUME_DOWN);
         }
     }
 
@@ -204,7 +204,7 @@ public sealed class VMediaStreamChannel : VIChannelInvoke, VIWebRtcInvoke
         if (nativePtr == 0) return;
         lock (LockObject)
         {
-            SendKey?.Invoke(nativePtr, 3);
+            SendKey?.Invoke(nativePtr, (int)KeyCode.KEYCODE_HOME);
         }
     }
 
@@ -216,7 +216,7 @@ public sealed class VMediaStreamChannel : VIChannelInvoke, VIWebRtcInvoke
         if (nativePtr == 0) return;
         lock (LockObject)
         {
-            SendKey?.Invoke(nativePtr, 4);
+            SendKey?.Invoke(nativePtr, (int)KeyCode.KEYCODE_BACK);
         }
     }
     /// <summary>
@@ -227,7 +227,7 @@ public sealed class VMediaStreamChannel : VIChannelInvoke, VIWebRtcInvoke
         if (nativePtr == 0) return;
         lock (LockObject)
         {
-            SendKey?.Invoke(nativePtr, 187);
+            SendKey?.Invoke(nativePtr, (int)KeyCode.KEYCODE_APP_SWITCH);
         }
     }
 

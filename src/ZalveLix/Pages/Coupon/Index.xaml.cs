@@ -70,7 +70,7 @@ namespace ZalveLix.Pages.Coupon
                             if (!string.IsNullOrWhiteSpace(item.surplusDay))
                                 item.DayContent = item.surplusDay;
                             item.Margin = new Thickness(0, 10, 0, 0);
-                            if (item.couponType == 2)
+                            if (item.couponType == (int)CouponType.Discount)
                             {
                                 item.spyouhui.Visibility = Visibility.Collapsed;
                                 item.spzhekou.Visibility = Visibility.Visible;
@@ -99,7 +99,7 @@ namespace ZalveLix.Pages.Coupon
                             if (!string.IsNullOrWhiteSpace(item.surplusDay))
                                 item.DayContent = item.surplusDay;
                             item.Margin = new Thickness(0, 10, 0, 0);
-                            if (item.couponType == 2)
+                            if (item.couponType == (int)CouponType.Discount)
                             {
                                 item.spyouhui.Visibility = Visibility.Collapsed;
                                 item.spzhekou.Visibility = Visibility.Visible;
@@ -124,7 +124,7 @@ namespace ZalveLix.Pages.Coupon
                         {
                             if (!string.IsNullOrWhiteSpace(item.surplusDay))
                                 item.DayContent = item.surplusDay;
-                            if (item.couponType == 2)
+                            if (item.couponType == (int)CouponType.Discount)
                             {
                                 item.spyouhui.Visibility = Visibility.Collapsed;
                                 item.spzhekou.Visibility = Visibility.Visible;
@@ -152,7 +152,7 @@ namespace ZalveLix.Pages.Coupon
                         {
                             if (!string.IsNullOrWhiteSpace(item.surplusDay))
                                 item.DayContent = item.surplusDay;
-                            if (item.couponType == 2)
+                            if (item.couponType == (int)CouponType.Discount)
                             {
                                 item.spyouhui.Visibility = Visibility.Collapsed;
                                 item.spzhekou.Visibility = Visibility.Visible;

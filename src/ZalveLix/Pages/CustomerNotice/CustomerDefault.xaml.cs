@@ -29,21 +29,21 @@ namespace ZalveLix.Pages.CustomerNotice {
                 return;
             }
 
-            var isu=result.As();
+            var info=result.As();
             var fileId = result.As<string>("fileId");
             if (!string.IsNullOrWhiteSpace(fileId)) {
                 VRCode.ImageSource = new BitmapImage(new Uri(VLogic.FileCenterDirectUri(fileId)));
             }
            
-            xContent1.Text = isu?.email;
-            xContent2.Content = isu?.microblog;
-            xContent3.Content = isu?.cusTel;
+            xContent1.Text = info?.email;
+            xContent2.Content = info?.microblog;
+            xContent3.Content = info?.cusTel;
         }
 
         private void Border_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
-            var lbl = (Button)((Border)sender).Tag;
-            Clipboard.SetDataObject(((lbl.Tag as Label) != null) ? ((Label)(lbl.Tag)).Content.ToString() : ((TextBlock)(lbl?.Tag)).Text);
-            VToastBox.Show((Window)V.MainWindow, "复制成功", 60, 170, 1000, VToastState.Success);
+            var btn = (Button)((Border)sender).Tag;
+            Clipboard.SetDataObject(((btn.Tag as Label) != null) ? ((Label)(btn.Tag)).Content.ToString() : ((TextBlock)(btn?.Tag)).Text);
+            VToastBox.Show(V.MainWindow, "复制成功", 60, 170, 1000, VToastState.Success);
         }
         private void Border_MouseEnter(object sender, MouseEventArgs e) {
         }
@@ -53,7 +53,7 @@ namespace ZalveLix.Pages.CustomerNotice {
         private void lblCopy1_Click(object sender, RoutedEventArgs e) {
             var btn = (Button)sender;
             Clipboard.SetDataObject(((btn.Tag as Label) != null) ? ((Label)(btn.Tag)).Content.ToString() : ((TextBlock)(btn?.Tag)).Text);
-            VToastBox.Show((Window)V.MainWindow, "复制成功", 60, 170, 1000, VToastState.Success);
+            VToastBox.Show(V.MainWindow, "复制成功", 60, 170, 1000, VToastState.Success);
         }
 
         private void img_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {

@@ -69,7 +69,7 @@ namespace ZalveLix.Pages.Main
 
             spPaying.Height = double.NaN;
             //检查支付结果
-            new System.Threading.Thread(() => { CheckTimer_Elapsed1(null, null); }).Start();
+            new System.Threading.Thread(() => { CheckPayResult(); }).Start();
 
             //获取轮播广告
             api = await VADService.GetAdInfoByAdPlace(AdPlacement._25, 1080, 960);
@@ -145,7 +145,7 @@ namespace ZalveLix.Pages.Main
             }
         }
 
-        private async void CheckTimer_Elapsed1(object sender, ElapsedEventArgs e)
+        private async void CheckPayResult()
         {
             try
             {
@@ -197,7 +197,7 @@ namespace ZalveLix.Pages.Main
                         {
                             Dispatcher.Invoke(() =>
                             {
-                                ShowDiskPayResult(new PayResultModel() { payResult = 0, payType = IsPayZhifubao ? 1 : 2 });
+                                ShowDiskPayResult(new PayResultModel() { payResult = 0, payType = IsPayZhifubao ? (int)PayType.AliPay : (int)PayType.WeChat });
                             });
                             return;
                         }
@@ -243,7 +243,7 @@ namespace ZalveLix.Pages.Main
                 lbPayMsg.Content = "支付成功";
                 spPayMoney.Height = double.NaN;
                 lbPayMoney.Content = payResult.price;
-                if (payResult.payType == 4)
+                if ((PayType)payResult.payType == PayType.StarCoin)
                 {
                     danWei.Visibility = Visibility.Hidden;
                     xingBi.Visibility = Visibility.Visible;

@@ -136,8 +136,7 @@ namespace ZalveLix.Pages.Main
         {
             // 定时器
             popTimer.Tick += popTimer_Tick;
-            var minutes = waitTime;
-            popTimer.Interval = new TimeSpan(0, 0, minutes);
+            popTimer.Interval = new TimeSpan(0, 0, waitTime);
             popTimer.Start();
         }
 

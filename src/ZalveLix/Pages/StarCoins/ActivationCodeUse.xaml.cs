@@ -34,7 +34,7 @@ public partial class ActivationCodeUse
 
     private void Page_Loaded(object sender, RoutedEventArgs e)
     {
-        var tiemUnit = model.timeUnit switch
+        var timeUnit = model.timeUnit switch
         {
             "day" => "天",
             "hour" => "小时",
@@ -42,8 +42,8 @@ public partial class ActivationCodeUse
             "second" => "秒",
             _ => "",
         };
-        lbDetailmeal.Content = $"{model.codeValue}{tiemUnit}{model.mealTypeName}云手机套餐";
-        lbexchange.Content = $"兑换{model.codeValue}{tiemUnit}{model.mealTypeName}云手机套餐";
+        lbDetailmeal.Content = $"{model.codeValue}{timeUnit}{model.mealTypeName}云手机套餐";
+        lbexchange.Content = $"兑换{model.codeValue}{timeUnit}{model.mealTypeName}云手机套餐";
         if (model.phoneList != null)
         {
             xPhoneList.Phones = model.phoneList.AddRange();
@@ -95,7 +95,7 @@ public partial class ActivationCodeUse
                 {
                     if (result.codeType == 1 && result.resultData != null)
                     {
-                        var tiemUnit = model.timeUnit switch
+                        var timeUnit = model.timeUnit switch
                         {
                             "day" => "天",
                             "hour" => "小时",
@@ -103,7 +103,7 @@ public partial class ActivationCodeUse
                             "second" => "秒",
                             _ => "",
                         };
-                        var mealDetail = $"{model.codeValue}{tiemUnit}{model.mealTypeName}云手机套餐";
+                        var mealDetail = $"{model.codeValue}{timeUnit}{model.mealTypeName}云手机套餐";
                         UINav.Navigate(new SSuccess(result.codeType, mealDetail), new List<System.Windows.Documents.Run>() { UINav.RunText("激活码", new ActiveCode()), UINav.RunText("兑换结果") });
                     }
                 }
@@ -125,7 +125,7 @@ public partial class ActivationCodeUse
                 {
                     if (result.codeType == 1 && result.resultData != null)
                     {
-                        var tiemUnit = model.timeUnit switch
+                        var timeUnit = model.timeUnit switch
                         {
                             "day" => "天",
                             "hour" => "小时",
@@ -133,7 +133,7 @@ public partial class ActivationCodeUse
                             "second" => "秒",
                             _ => "",
                         };
-                        var mealDetail = $"{model.codeValue}{tiemUnit}{model.mealTypeName}云手机套餐";
+                        var mealDetail = $"{model.codeValue}{timeUnit}{model.mealTypeName}云手机套餐";
                         UINav.Navigate(new SSuccess(result.codeType, mealDetail), new List<System.Windows.Documents.Run>() { UINav.RunText("激活码", new ActiveCode()), UINav.RunText("兑换结果") });
                     }
                 }

@@ -44,7 +44,7 @@ namespace ZalveLix.Pages.StarCoins
                 e.CancelCommand();
             }
         }
-        private bool iss;
+        private bool isTyped;
         private void TextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             if (e != null && !Regex.IsMatch(e.Text, @"^[0-9a-zA-Z-]+$"))
@@ -52,7 +52,7 @@ namespace ZalveLix.Pages.StarCoins
                 e.Handled = true;
                 return;
             }
-            iss = true;
+            isTyped = true;
         }
 
         private async void Button_Click(object sender, RoutedEventArgs e)
@@ -161,13 +161,12 @@ namespace ZalveLix.Pages.StarCoins
                 btnOk.IsEnabled = false;
                 qcImg.Visibility = Visibility.Hidden;
             }
-            if (iss)
+            if (isTyped)
             {
-                iss = false;
+                isTyped = false;
                 TextBox tb = (TextBox)sender;
                 tb.Text = tb.Text.Replace(" ", "");
-                string newStr = System.Text.RegularExpressions.Regex.Replace(tb.Text, ".{4}", "$0 ");
-                tb.Text = newStr;
+                tb.Text = System.Text.RegularExpressions.Regex.Replace(tb.Text, ".{4}", "$0 ");
                 tb.SelectionStart = tb.Text.Length;
             }
         }

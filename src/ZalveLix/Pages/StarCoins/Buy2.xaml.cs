@@ -117,7 +117,7 @@ namespace ZalveLix.Pages.StarCoins
             var price = Convert.ToDecimal(curRdo.Tag!);
             if (xCouponsList.DataSource != null)
             {
-                var list = ((IEnumerable<dynamic>)xCouponsList.DataSource).Cast<CouponModel>();
+                var list = xCouponsList.DataSource.Cast<CouponModel>();
                 list = list.OrderByDescending(x =>
                 {
                     if (x.id != 0)
@@ -134,8 +134,7 @@ namespace ZalveLix.Pages.StarCoins
                 xCouponsList.DataSource = list;
                 xCouponsList.ItemVisibility<CouponModel>(x =>
                 {
-                    CouponModel coupon = x as CouponModel;
-                    return coupon.maxValue > 0 && price < coupon.maxValue;
+                    return x.maxValue > 0 && price < x.maxValue;
                 });
                 //没有可用的优惠券
                 if (xCouponsList.ItemVisibilityCount() == 1 && xCouponsList.SelectedIndex != 0)
@@ -143,8 +142,7 @@ namespace ZalveLix.Pages.StarCoins
                     xCouponsList.SelectedIndex = 0;
                     xCouponsList.ItemVisibility<CouponModel>(x =>
                     {
-                        CouponModel coupon = x as CouponModel;
-                        return (coupon.maxValue > 0 && price < coupon.maxValue) || coupon.id == 0;
+                        return (x.maxValue > 0 && price < x.maxValue) || x.id == 0;
                     });
                     xCouponsList.Inlines.Clear();
                     xCouponsList.Inlines.Add(new Run
@@ -159,8 +157,7 @@ namespace ZalveLix.Pages.StarCoins
                 {
                     xCouponsList.ItemVisibility<CouponModel>(x =>
                     {
-                        CouponModel coupon = x as CouponModel;
-                        return (coupon.maxValue > 0 && price < coupon.maxValue) || coupon.id == 0;
+                        return (x.maxValue > 0 && price < x.maxValue) || x.id == 0;
                     });
                 }
                 

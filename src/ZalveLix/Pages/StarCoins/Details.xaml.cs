@@ -141,9 +141,9 @@ namespace ZalveLix.Pages.StarCoins
             {
                 var systemTime = V.GetDateTimeUTC1970(SystemTime);
                 var closeTimeSpan = V.GetDateTimeUTC1970(closeTime);
-                var timePast = closeTimeSpan - systemTime;
-                var minute = timePast.Minutes;
-                var second = timePast.Seconds;
+                var remaining = closeTimeSpan - systemTime;
+                var minute = remaining.Minutes;
+                var second = remaining.Seconds;
                 if (timer2 == null)
                 {
                     timer2 = VTimer.Timer(1000, t =>
@@ -162,8 +162,7 @@ namespace ZalveLix.Pages.StarCoins
                             timer2?.Stop();
                             timer2 = null;
                         }
-                        var time = $"{minute:00}:{second:00}";
-                        lbTimer.Content = time;
+                        lbTimer.Content = $"{minute:00}:{second:00}";
                     });
                 }
             }

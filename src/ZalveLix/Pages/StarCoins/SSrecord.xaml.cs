@@ -368,13 +368,13 @@ namespace ZalveLix.Pages.StarCoins
       {
         return;
       }
-      VRecord modle = ((sender as Canvas).TemplatedParent as ContentPresenter).Content as VRecord;
+      VRecord model = ((sender as Canvas).TemplatedParent as ContentPresenter).Content as VRecord;
 
       string result = string.Empty;
       if (getStar.IsChecked.Value || useStar.IsChecked.Value)
-        result = await Http.GetAsync($"{ApiUri.StarcoinRecordDelete}?id={modle.id}", V.AuthorizationHeader);
+        result = await Http.GetAsync($"{ApiUri.StarcoinRecordDelete}?id={model.id}", V.AuthorizationHeader);
       else
-        result = await Http.GetAsync($"{ApiUri.StarcoinRecordBuyDelete}?id={modle.id}", V.AuthorizationHeader);
+        result = await Http.GetAsync($"{ApiUri.StarcoinRecordBuyDelete}?id={model.id}", V.AuthorizationHeader);
       var res = result.Json<ApiResult>();
       VToastBox.Show(res?.msg ?? "删除失败", res?.IsSuccess == true ? VToastState.Success : VToastState.Error);
       if (res?.IsSuccess != true) return;
@@ -402,10 +402,10 @@ namespace ZalveLix.Pages.StarCoins
     private async void btnPay_Click(object sender, RoutedEventArgs e)
     {
       Button button = sender as Button;
-      VRecord modle = button.DataContext as VRecord;
-      myOrderNum = modle.myOrderNum;
+      VRecord model = button.DataContext as VRecord;
+      myOrderNum = model.myOrderNum;
 
-      string json = await Http.GetAsync(ApiUri.CancelOrderHandle + "?myOrderNum=" + modle.myOrderNum, V.AuthorizationHeader);
+      string json = await Http.GetAsync(ApiUri.CancelOrderHandle + "?myOrderNum=" + model.myOrderNum, V.AuthorizationHeader);
       ApiResult res = json.Json<ApiResult>();
       if (!(res?.IsSuccess ?? false))
       {
@@ -413,20 +413,20 @@ namespace ZalveLix.Pages.StarCoins
         return;
       }
 
-      if (modle.payType == "1" || modle.payType == "支付宝")
+      if (model.payType == "1" || model.payType == "支付宝")
       {
-        WindowsShell.Start(ApiUri.CPhoneAliPay + "?myOrderNum=" + modle.myOrderNum);
+        WindowsShell.Start(ApiUri.CPhoneAliPay + "?myOrderNum=" + model.myOrderNum);
         CheckPayResult();
       }
 
-      if (modle.payType == "2" || modle.payType == "微信")
+      if (model.payType == "2" || model.payType == "微信")
       {
 
         new winOrderPaytype()
         {
           Owner = V.MainWindow,
-          price = modle.totalAmount.Trim('￥').ToDouble().ToString("0.00"),
-          myOrderNum = modle.myOrderNum,
+          price = model.totalAmount.Trim('￥').ToDouble().ToString("0.00"),
+          myOrderNum = model.myOrderNum,
           BuyType = 2
         }.ShowDialog();
       }
@@ -435,9 +435,9 @@ namespace ZalveLix.Pages.StarCoins
 
     private async void btnCancelPay_Click(object sender, RoutedEventArgs e)
     {
-      VRecord modle = (sender as Button).DataContext as VRecord;
-      myOrderNum = modle.myOrderNum;
-      string json = await Http.GetAsync(ApiUri.CancelOrder + "?myOrderNum=" + modle.myOrderNum, V.AuthorizationHeader);
+      VRecord model = (sender as Button).DataContext as VRecord;
+      myOrderNum = model.myOrderNum;
+      string json = await Http.GetAsync(ApiUri.CancelOrder + "?myOrderNum=" + model.myOrderNum, V.AuthorizationHeader);
       ApiResult res = json.Json<ApiResult>();
       if (!(res?.IsSuccess ?? false))
       {
@@ -464,7 +464,7 @@ namespace ZalveLix.Pages.StarCoins
       {
         timer = VTimer.Timer(2000, t =>
         {
-          bei();
+          CheckResult();
         });
       }
 
@@ -535,7 +535,7 @@ namespace ZalveLix.Pages.StarCoins
       }
     }
 
-    private async void bei()
+    private async void CheckResult()
     {
       try
       {

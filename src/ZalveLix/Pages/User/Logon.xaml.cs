@@ -438,17 +438,16 @@ namespace ZalveLix.Pages.User
 
         private void ClearVisibility(Control sender, bool Vis)
         {
-            Control cbox = sender;
             int len = 0;
-            if (cbox is TextBox text)
+            if (sender is TextBox text)
             {
                 len = text.Text.Length;
             }
-            if (cbox is PasswordBox pwd)
+            if (sender is PasswordBox pwd)
             {
                 len = pwd.Password.Length;
             }
-            var img = (Image)cbox.Tag;
+            var img = (Image)sender.Tag;
             if ((len > 0) & Vis)
                 img.Visibility = Visibility.Visible;
             else

@@ -14,7 +14,7 @@ namespace ZalveLix.Pages.User
     public partial class MessagePage : System.Windows.Controls.Page
     {
         System.Windows.Window window;
-        int F = 0;
+        int bindType = 0;
         public MessagePage()
         {
             InitializeComponent();
@@ -25,21 +25,21 @@ namespace ZalveLix.Pages.User
         {
             window = UI.GetTag(this) as System.Windows.Window;
         }
-        public MessagePage(string message, string btn, int f) : this()
+        public MessagePage(string message, string btn, int bindType) : this()
         {
-            if(f==0)
+            if(bindType==0)
             {
                 xTitle.Text = "绑定邮箱";
                 txt1.Text = "当前绑定邮箱：";
             }
-            else if (f == 1)
+            else if (bindType == 1)
             {
                 xTitle.Text = "绑定邮箱";
                 txt1.Text = "当前绑定邮箱：";
             }
             txt2.Text = message;
             btnOk.Content = btn;
-            F = f;
+            this.bindType = bindType;
         }
 
         private void btnCancel_Click(object sender, System.Windows.RoutedEventArgs e)
@@ -50,11 +50,11 @@ namespace ZalveLix.Pages.User
         private void btnEdit_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             window?.Close();
-            if(F==0)
+            if(bindType==0)
             {
                 VDialogPage.ShowDialog(new UpdatePhone2(), "绑定邮箱");
             }
-            if (F == 1)
+            if (bindType == 1)
             {
                 VDialogPage.ShowDialog(new UpdateEmail(), "绑定邮箱");
             }

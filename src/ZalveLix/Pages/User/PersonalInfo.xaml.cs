@@ -193,8 +193,8 @@ namespace ZalveLix.Pages.User
             var tuple= ((Label, Label))UI.GetTag(province);
             if (gridTuple != null)
             {
-                ((Label)(gridTuple.Value.Item1)).Tag = "0";
-                ((Label)(gridTuple.Value.Item2)).Tag = "0";
+                gridTuple.Value.Item1.Tag = "0";
+                gridTuple.Value.Item2.Tag = "0";
             }
             tuple.Item1.Tag = "1";
             tuple.Item2.Tag = "1";
@@ -305,10 +305,10 @@ namespace ZalveLix.Pages.User
             {
                 rbGirl.IsChecked = true;
             }
-            txtCity.Text = bdx(lblCity.Content.ToString());
+            txtCity.Text = ClearPlaceholder(lblCity.Content.ToString());
 
-            txtEducation.SelectedValue = bdx(lblEducation.Content.ToString());
-            txtOccupation.SelectedValue = bdx(lblOccupation.Content.ToString());
+            txtEducation.SelectedValue = ClearPlaceholder(lblEducation.Content.ToString());
+            txtOccupation.SelectedValue = ClearPlaceholder(lblOccupation.Content.ToString());
 
             ClearVisibility(this.txtNickname, false);
         }
@@ -350,15 +350,14 @@ namespace ZalveLix.Pages.User
 
         private void ClearVisibility(System.Windows.Controls.Control sender, bool Vis)
         {
-            System.Windows.Controls.Control x = sender;
-            int rex = 0;
+            int len = 0;
 
-            if (x is System.Windows.Controls.TextBox)
+            if (sender is System.Windows.Controls.TextBox)
             {
-                rex = ((System.Windows.Controls.TextBox)x).Text.Length;
+                len = ((System.Windows.Controls.TextBox)sender).Text.Length;
             }
-            VIconFont img = (VIconFont)x.Tag;
-            if (rex > 0 && Vis)
+            VIconFont img = (VIconFont)sender.Tag;
+            if (len > 0 && Vis)
             {
                 img.Visibility = Visibility.Visible;
             }
@@ -396,7 +395,7 @@ namespace ZalveLix.Pages.User
             txtEducation.Inlines.Add(new Run(txtEducation.SelectedItem.ToString()) { Foreground = "#333333".Brush(), FontSize = 12 });
         }
 
-        internal static string bdx(string t)
+        internal static string ClearPlaceholder(string t)
         {
             if (t == "待完善")
                 return "";

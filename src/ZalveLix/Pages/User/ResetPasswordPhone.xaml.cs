@@ -15,7 +15,7 @@ namespace ZalveLix.Pages.User
     public partial class ResetPasswordPhone : Window
     {
         int flag;
-        WxLoginModel reY;
+        WxLoginModel wxLogin;
         public string JumpPhone;
         public Action<bool, string> OnResetpasswd;
 
@@ -71,12 +71,12 @@ namespace ZalveLix.Pages.User
             };
         }
 
-        public ResetPasswordPhone(int f, WxLoginModel res, string ss = "绑定邮箱")
+        public ResetPasswordPhone(int flag, WxLoginModel res, string title = "绑定邮箱")
         {
             this.InitializeComponent();
-            this.bangdingPhone.Content = ss;
-            flag = f;
-            reY = res;
+            this.bangdingPhone.Content = title;
+            this.flag = flag;
+            wxLogin = res;
         }
 
 
@@ -158,14 +158,14 @@ namespace ZalveLix.Pages.User
                 {
                     var result = await Http.PostAsync<ApiResult<UserModel>>(ApiUri.VCodeBangPhone, new
                     {
-                        uid = $"{reY.uid}",
-                        openId = $"{reY.openId}",
-                        unionid = $"{reY.unionid}",
-                        accessToken = $"{reY.accessToken}",
-                        name = $"{reY.name}",
-                        gender = $"{reY.gender}",
-                        authorizationType = $"{reY.authorizationType}",
-                        iconurl = $"{reY.iconurl}",
+                        uid = $"{wxLogin.uid}",
+                        openId = $"{wxLogin.openId}",
+                        unionid = $"{wxLogin.unionid}",
+                        accessToken = $"{wxLogin.accessToken}",
+                        name = $"{wxLogin.name}",
+                        gender = $"{wxLogin.gender}",
+                        authorizationType = $"{wxLogin.authorizationType}",
+                        iconurl = $"{wxLogin.iconurl}",
                         client = 3.ToString(),
                         phoneNumber = this.txtPhone.Text ?? "",
                         registerSource = zhuze ?? ""
@@ -174,10 +174,10 @@ namespace ZalveLix.Pages.User
                     if (result.status == 0 || result.status == 2)
                     {
                         V.User = result.As();
-                        var fgfg = result.As<string>("username2");
-                        if (!fgfg.IsEmpty())
+                        var username2 = result.As<string>("username2");
+                        if (!username2.IsEmpty())
                         {
-                            V.User.phoneNumber = fgfg;
+                            V.User.phoneNumber = username2;
                         }
                         V.IsLogin = true;
                         V.LoginMethod = Foundation.Enums.LoginMethod.WeChart;
@@ -272,7 +272,7 @@ namespace ZalveLix.Pages.User
             {
                 if (flag == 1)
                 {
-                    var apiResult = await Http.PostAsync<ApiResult>(ApiUri.VCodePhone, new { type = "common", phone = this.txtPhone.Text ?? "", authorizationType = $"{reY.authorizationType}" }.Json());
+                    var apiResult = await Http.PostAsync<ApiResult>(ApiUri.VCodePhone, new { type = "common", phone = this.txtPhone.Text ?? "", authorizationType = $"{wxLogin.authorizationType}" }.Json());
                     if (!apiResult.IsSuccess)
                     {
                         ms = 0;

@@ -129,14 +129,12 @@ namespace ZalveLix.Pages.User
 
         private void ClearVisibility(Control sender)
         {
-            var control = sender as FrameworkElement;
-
             int textLength = 0;
-            if (control is TextBox)
+            if (sender is TextBox)
             {
-                textLength = (control as TextBox).Text.Length;
+                textLength = (sender as TextBox).Text.Length;
             }
-            var image = control.Tag as Image;
+            var image = sender.Tag as Image;
 
             if (textLength > 0)
                 image.Visibility = Visibility.Visible;
@@ -147,13 +145,12 @@ namespace ZalveLix.Pages.User
 
         private void ClearVisibility(Control sender, bool Vis)
         {
-            var control = sender;
             int textLength = 0;
-            if (control is TextBox)
+            if (sender is TextBox)
             {
-                textLength = (control as TextBox).Text.Length;
+                textLength = (sender as TextBox).Text.Length;
             }
-            var image = control.Tag as Image;
+            var image = sender.Tag as Image;
 
             if (textLength > 0 && Vis)
                 image.Visibility = Visibility.Visible;

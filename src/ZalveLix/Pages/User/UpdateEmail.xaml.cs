@@ -205,13 +205,12 @@ namespace ZalveLix.Pages.User
 
         private void ClearVisibility(Control sender, bool Vis)
         {
-            var control = sender;
             int textLength = 0;
-            if (control is TextBox)
+            if (sender is TextBox)
             {
-                textLength = (control as TextBox).Text.Length;
+                textLength = (sender as TextBox).Text.Length;
             }
-            var image = control.Tag as Image;
+            var image = sender.Tag as Image;
 
             if (textLength > 0 && Vis)
                 image.Visibility = Visibility.Visible;

@@ -225,13 +225,12 @@ namespace ZalveLix.Pages.User
         }
         private void ClearVisibility(Control sender, bool Vis)
         {
-            Control c = sender;
             int len = 0;
-            if (c is TextBox)
+            if (sender is TextBox)
             {
-                len = ((TextBox)c).Text.Length;
+                len = ((TextBox)sender).Text.Length;
             }
-            var img = (Image)c.Tag;
+            var img = (Image)sender.Tag;
             if (len > 0 && Vis)
             {
                 img.Visibility = Visibility.Visible;

@@ -258,14 +258,13 @@ namespace ZalveLix.Pages.User
         ////控件是否显示清空按钮事件
         private void ClearVisibility(Control sender)
         {
-            Control txt = sender as Control;
-            int can = 0;
-            if (txt is TextBox)
+            int textLength = 0;
+            if (sender is TextBox)
             {
-                can = ((TextBox)txt).Text.Length;
+                textLength = ((TextBox)sender).Text.Length;
             }
-            Image qc = (Image)txt.Tag;
-            if (can > 0)
+            Image qc = (Image)sender.Tag;
+            if (textLength > 0)
             {
                 qc.Visibility = Visibility.Visible;
             }
@@ -298,14 +297,13 @@ namespace ZalveLix.Pages.User
         */
         private void ClearVisibility(Control sender, bool Vis)
         {
-            Control txt = sender as Control;
-            int can = 0;
-            if (txt is TextBox)
+            int textLength = 0;
+            if (sender is TextBox)
             {
-                can = ((TextBox)txt).Text.Length;
+                textLength = ((TextBox)sender).Text.Length;
             }
-            Image qc = (Image)txt.Tag;
-            if (can > 0 & Vis == true)
+            Image qc = (Image)sender.Tag;
+            if (textLength > 0 & Vis == true)
             {
                 qc.Visibility = Visibility.Visible;
             }

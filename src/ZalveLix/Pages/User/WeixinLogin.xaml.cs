@@ -26,12 +26,12 @@ namespace ZalveLix.Pages.User
     /// </summary>
     public partial class WeixinLogin : Window
     {
-        private int Mes;//1微信2QQ
-        public WeixinLogin(int mes)
+        private int loginType;//1微信2QQ
+        public WeixinLogin(int loginType)
         {
             InitializeComponent();
-            Mes = mes;
-            if (mes == 2)
+            this.loginType = loginType;
+            if (loginType == 2)
             {
                 Height = 500;
             }
@@ -40,19 +40,19 @@ namespace ZalveLix.Pages.User
 
         private void WeixinLogin_Loaded(object sender, RoutedEventArgs e)
         {
-            WxLoad(Mes);
+            WxLoad(loginType);
         }
 
         private bool jianTing = true;
         private bool jiantingQQ = true;
-        string ss = ApiUri.QQLoginPage;
-        string s1 = ApiUri.QQjianT;
-        async void WxLoad(int g)
+        string qqLoginPage = ApiUri.QQLoginPage;
+        string qqJianT = ApiUri.QQjianT;
+        async void WxLoad(int loginType)
         {
             try
             {
                 // 微信
-                if (g == 1)
+                if (loginType == 1)
                 {
                     if (!V.IsLogin)
                     {
@@ -176,14 +176,14 @@ namespace ZalveLix.Pages.User
 
                 }
                 //QQ
-                else if (g == 2)
+                else if (loginType == 2)
                 {
                     if (!V.IsLogin)
                     {
                         jiantingQQ = true;
                     }
 
-                    var api = await Http.PostAsync<ApiResult<WxModel>>(ss);
+                    var api = await Http.PostAsync<ApiResult<WxModel>>(qqLoginPage);
                     if (api.IsSuccess)
                         while (true)
                         {
@@ -200,7 +200,7 @@ namespace ZalveLix.Pages.User
                                     {
                                         jiantingQQ = false;
                                     }
-                                    var res = JsonExtends.Json<ApiResult>(await Http.PostAsync(s1, new { sessionId = model.sessionId ?? "" }.ToJson()));
+                                    var res = JsonExtends.Json<ApiResult>(await Http.PostAsync(qqJianT, new { sessionId = model.sessionId ?? "" }.ToJson()));
                                     if (res?.IsSuccess == true)
                                     {
 

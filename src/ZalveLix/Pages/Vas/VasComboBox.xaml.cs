@@ -156,11 +156,10 @@ namespace ZalveLix.Pages.Vas
                     return "#FFEFDA".Brush();
                 if (VipType == "星空")
                 {
-                    LinearGradientBrush l = new LinearGradientBrush("#FB97BE".Color(), "#E12A66".Color(), 100)
+                    return new LinearGradientBrush("#FB97BE".Color(), "#E12A66".Color(), 100)
                     {
                         Opacity = 0.1
                     };
-                    return l;
                 }
                 return "#4C454E".Brush();
             }

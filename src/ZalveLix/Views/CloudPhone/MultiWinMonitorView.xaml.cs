@@ -14,7 +14,7 @@ namespace ZalveLix.Views.CloudPhone
     /// </summary>  
     public partial class MultiWinMonitorView : UserControl
     {
-        MouseButtonEventHandler leftDownHandler, lefUpHandler = null;
+        MouseButtonEventHandler leftDownHandler, leftUpHandler = null;
         MouseEventHandler moveHandler, leaveHandler = null;
         public MultiWinMonitorViewModel ViewModel { get; set; }
         public void ScrollToTop()
@@ -32,7 +32,7 @@ namespace ZalveLix.Views.CloudPhone
             this.Unloaded += MultiWinMonitorView_Unloaded;
             this.SizeChanged += MultiWinMonitorView_SizeChanged;
             leftDownHandler = MainGrid_MouseLeftButtonDown;
-            lefUpHandler = MainGrid_MouseLeftButtonUp;
+            leftUpHandler = MainGrid_MouseLeftButtonUp;
             moveHandler = MainGrid_MouseMove;
             leaveHandler = MainGrid_MouseLeave;
         }
@@ -69,7 +69,7 @@ namespace ZalveLix.Views.CloudPhone
         {
             // 在此添加MainGrid_MouseLeftButtonDown与MainGrid_MouseLeftButtonUp及Move事件
             MainGrid.AddHandler(MouseLeftButtonDownEvent, leftDownHandler, true);
-            MainGrid.AddHandler(MouseLeftButtonUpEvent, lefUpHandler, true);
+            MainGrid.AddHandler(MouseLeftButtonUpEvent, leftUpHandler, true);
             MainGrid.AddHandler(MouseMoveEvent, moveHandler, true);
             MainGrid.AddHandler(MouseLeaveEvent, leaveHandler, true);
 
@@ -84,7 +84,7 @@ namespace ZalveLix.Views.CloudPhone
         {
             // 移除MainGrid_MouseLeftButtonDown与MainGrid_MouseLeftButtonUp及Move事件
             MainGrid.RemoveHandler(MouseLeftButtonDownEvent, leftDownHandler);
-            MainGrid.RemoveHandler(MouseLeftButtonUpEvent, lefUpHandler);
+            MainGrid.RemoveHandler(MouseLeftButtonUpEvent, leftUpHandler);
             MainGrid.RemoveHandler(MouseMoveEvent, moveHandler);
             MainGrid.RemoveHandler(MouseLeaveEvent, leaveHandler);
 

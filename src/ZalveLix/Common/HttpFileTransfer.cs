@@ -125,7 +125,7 @@ namespace ZalveLix.Common
         /// <summary>
         /// 任意状态
         /// </summary>
-        public bool IsSatete(HttpFileTransferType t, HttpFileState? state = null)
+        public bool IsState(HttpFileTransferType t, HttpFileState? state = null)
         {
             if (state != null) return TransferList.Where(x => x.TransferType == t && x.State == state).Count() > 0;
 
@@ -135,7 +135,7 @@ namespace ZalveLix.Common
         /// <summary>
         /// 任意状态
         /// </summary>
-        public bool IsSatete(HttpFileState? state = null)
+        public bool IsState(HttpFileState? state = null)
         {
             lock (TransferList)
             {
@@ -158,7 +158,7 @@ namespace ZalveLix.Common
         /// </summary>
         public bool IsUpload(HttpFileState? state = null)
         {
-            return IsSatete(HttpFileTransferType.Upload, state);
+            return IsState(HttpFileTransferType.Upload, state);
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace ZalveLix.Common
         /// </summary>
         public bool IsDownload( HttpFileState? state = null)
         {
-            return IsSatete(HttpFileTransferType.Download, state);
+            return IsState(HttpFileTransferType.Download, state);
         }
 
         /// <summary>
@@ -214,8 +214,8 @@ namespace ZalveLix.Common
                     {
                         var typename = item.GetType().FullName;
                         var obj = Convert.ChangeType(item, Type.GetType(typename));
-                        var dada = Newtonsoft.Json.JsonConvert.SerializeObject(obj);
-                        list.Add(new HttpFileInfoData() { Name = typename, Data = dada });
+                        var data = Newtonsoft.Json.JsonConvert.SerializeObject(obj);
+                        list.Add(new HttpFileInfoData() { Name = typename, Data = data });
                     }
                     else
                     {
@@ -344,7 +344,7 @@ namespace ZalveLix.Common
                     Start(onAction);
                     return;
                 }
-                int c = Count((HttpFileTransferType)item.TransferType, HttpFileState.Processing);
+                int c = Count(item.TransferType, HttpFileState.Processing);
                 if (c == ActionCount)
                 {
                     item.State = HttpFileState.Waiting;
@@ -368,7 +368,7 @@ namespace ZalveLix.Common
             await Task.Run(() =>
             {
                 IsStarting = true;
-                while (IsSatete(HttpFileState.Waiting))
+                while (IsState(HttpFileState.Waiting))
                 {
                     int u = Count(HttpFileTransferType.Upload, HttpFileState.Processing);
                     int d = Count(HttpFileTransferType.Download, HttpFileState.Processing);

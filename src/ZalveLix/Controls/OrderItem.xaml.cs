@@ -181,10 +181,10 @@ namespace ZalveLix.Controls
             //未支付
             if (finishPay == 2)
             {
-                var dt1 = V.GetDateTimeUTC1970FromTicks(SystemTime * 10000000);
+                var now = V.GetDateTimeUTC1970FromTicks(SystemTime * 10000000);
 
-                var dt2 = V.GetDateTimeUTC1970FromTicks(closeTime * 10000000);
-                if (dt2 < dt1)
+                var close = V.GetDateTimeUTC1970FromTicks(closeTime * 10000000);
+                if (close < now)
                 {
                     //已失效                    
                     this.spTimer.Visibility = Visibility.Collapsed;
@@ -195,7 +195,7 @@ namespace ZalveLix.Controls
                 {
 
                     var oneSeconds = new TimeSpan(0, 0, 1);
-                    TimeSpan time = dt2 - dt1;
+                    TimeSpan time = close - now;
                     this.lbTimer.Content = $"{time.Minutes:00}:{time.Seconds:00}";
 
                     if (timer == null)

@@ -162,8 +162,7 @@ namespace ZalveLix.Controls {
                             timer?.Stop();
                             timer = null;
                         }
-                        string time = $"{minute:00}:{second:00}";
-                        lbTimer.Content = time;
+                        lbTimer.Content = $"{minute:00}:{second:00}";
                     });
                 } else {
                     timer.Start();

@@ -30,10 +30,10 @@ namespace ZalveLix.WindowViews
         private async void OkBtn_Click(object sender, RoutedEventArgs e)
         {
             okBtn.IsEnabled = false;
-            var isSuccess = await VLogic.CreateCloundDirectory(Path == null || Path == "" ? "/" : Path, inputTextBox.Text);
+            var result = await VLogic.CreateCloundDirectory(Path == null || Path == "" ? "/" : Path, inputTextBox.Text);
             this.Visibility = Visibility.Hidden;
 
-            if (isSuccess.IsSuccess)
+            if (result.IsSuccess)
             {
                 IsSuccess = true;
                 VToastBox.ShowSuccess("文件夹创建成功");
@@ -41,7 +41,7 @@ namespace ZalveLix.WindowViews
             else
             {
                 IsSuccess = false;
-                VToastBox.ShowError(isSuccess.msg);
+                VToastBox.ShowError(result.msg);
             }
         }
         private void CancelBtn_Click(object sender, RoutedEventArgs e)
@@ -61,12 +61,11 @@ namespace ZalveLix.WindowViews
 
         }
 
-        private void InputTextBox_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e) { preventChange(); }
+        private void InputTextBox_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e) { CheckDirName(); }
 
         private async void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            var value = await VLogic.GetCloundFileList("/", 0);
-            list = value;
+            list = await VLogic.GetCloundFileList("/", 0);
 
             inputTextBox.Text = "新建文件夹";
             lbMark.Content = "1-24字符,支持中文、字母、数字及“-”、“__”组合";
@@ -120,7 +119,7 @@ namespace ZalveLix.WindowViews
         /// <summary>
         /// 校验输入的文件夹名称并刷新提示
         /// </summary>
-        private async void preventChange()
+        private async void CheckDirName()
         {
             await Task.Delay(10);
             okBtn.IsEnabled = false;

@@ -79,8 +79,8 @@ namespace ZalveLix.WindowViews
                     if (response.IsSuccess)
                     {
                         DocumentMentList[i].FileName = TextBoxStr;
-                        var rightIndex = Path.Substring(0, Path.LastIndexOf("/") + 1);
-                        DocumentMentList[i].location = rightIndex + TextBoxStr;
+                        var parentPath = Path.Substring(0, Path.LastIndexOf("/") + 1);
+                        DocumentMentList[i].location = parentPath + TextBoxStr;
                         break;
                     }
                 }
@@ -91,16 +91,16 @@ namespace ZalveLix.WindowViews
         private void inputTextBox_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
             okBtn.IsEnabled = false;
-            string inputLength = inputTextBox.Text;
+            string inputText = inputTextBox.Text;
             if (Option == ModifyOption.Directory)
             {
-                inputLength = inputTextBox.Text;
+                inputText = inputTextBox.Text;
             }
             else
             {
-                inputLength = inputTextBoxFile.Text;
+                inputText = inputTextBoxFile.Text;
             }
-            if (inputLength.Length > 0)
+            if (inputText.Length > 0)
             {
                 clearImage.Visibility = Visibility.Visible;
             }

@@ -44,9 +44,9 @@ namespace ZalveLix.WindowViews
             GetFileList("/", 0);
         }
 
-        public List<VTreeViewItem> getDepts(VTreeViewItem v = null)
+        public List<VTreeViewItem> GetDirItems(VTreeViewItem v = null)
         {
-            List<VTreeViewItem> dep = new();
+            List<VTreeViewItem> items = new();
             for (int i = 0; i < fileList.Count; i++)
             {
                 VTreeViewItem treeItem = new()
@@ -58,10 +58,10 @@ namespace ZalveLix.WindowViews
                     Tag = fileList[i].location,
                 };
 
-                dep.Add(treeItem);
+                items.Add(treeItem);
             }
 
-            return dep;
+            return items;
         }
 
         public ObservableCollection<VTreeViewItem> getTrees(int parentid, VTreeViewItem parent, IEnumerable<VTreeViewItem> nodes)
@@ -96,11 +96,11 @@ namespace ZalveLix.WindowViews
 
                 if (vitem == null)
                 {
-                    data = getDepts(null).ToObservableCollection();
+                    data = GetDirItems(null).ToObservableCollection();
                 }
                 else
                 {
-                    vitem.Children = getDepts(vitem).ToObservableCollection();
+                    vitem.Children = GetDirItems(vitem).ToObservableCollection();
                 }
 
                 treeView.ItemsSource = data;
@@ -126,9 +126,9 @@ namespace ZalveLix.WindowViews
                 {
                     if (item.m_isSelected)
                     {
-                        if (item.type == 1)
+                        if (item.type == (int)DoucmentType.dir)
                         {
-                            string index = item.location.Substring(0, item.location.LastIndexOf("/"));
+                            string parentPath = item.location.Substring(0, item.location.LastIndexOf("/"));
 
                             if (item.location == destPath)
                             {
@@ -139,7 +139,7 @@ namespace ZalveLix.WindowViews
                             }
                             else
                             {
-                                if (index != destPath)
+                                if (parentPath != destPath)
                                 {
                                     if (item.location == "/我的云盘")
                                     {
@@ -216,7 +216,7 @@ namespace ZalveLix.WindowViews
             bool result = false;
 
 
-            string index = ChooseItem.location.Substring(0, ChooseItem.location.LastIndexOf("/"));
+            string parentPath = ChooseItem.location.Substring(0, ChooseItem.location.LastIndexOf("/"));
 
             if (ChooseItem.location == destPath)
             {
@@ -225,7 +225,7 @@ namespace ZalveLix.WindowViews
             }
             else
             {
-                if (index != destPath)
+                if (parentPath != destPath)
                 {
                     if (ChooseItem.location == "/我的云盘")
                     {
@@ -255,7 +255,7 @@ namespace ZalveLix.WindowViews
         private async void okBtn_Click(object sender, System.Windows.RoutedEventArgs e)
         {
             okBtn.IsEnabled = false;
-            string destpaht = this.currentPath;
+            string destPath = this.currentPath;
             if (treeView.SelectedItem != null)
             {
                 ((VTreeViewItem)treeView.SelectedItem).IsChecked = true;
@@ -268,12 +268,12 @@ namespace ZalveLix.WindowViews
             {
                 if (ChooseItem == null)
                 {
-                    await MoveFileBatch(destpaht);
+                    await MoveFileBatch(destPath);
                     this.Close();
                     return;
                 }
 
-                bool result = await MoveFile(destpaht);
+                bool result = await MoveFile(destPath);
 
                 VLoding2.Loading(false);
                 if (result)

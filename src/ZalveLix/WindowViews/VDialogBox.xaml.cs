@@ -37,7 +37,7 @@ namespace ZalveLix.WindowViews
             VDialogBox vdialogBox = new VDialogBox();
             try {
             vdialogBox.lblContent.Text = msg;
-            vdialogBox.xTitle.Content = (object)title;
+            vdialogBox.xTitle.Content = title;
             try
             {
                 vdialogBox.Owner = owner;
@@ -48,9 +48,9 @@ namespace ZalveLix.WindowViews
             vdialogBox.VMessageBoxButton = button;
             if (btnTexts != null && btnTexts.Length != 0)
             {
-                vdialogBox.btnOK.Content = (object)btnTexts[0];
+                vdialogBox.btnOK.Content = btnTexts[0];
                 if (btnTexts.Length > 1)
-                    vdialogBox.btnCancel.Content = (object)btnTexts[1];
+                    vdialogBox.btnCancel.Content = btnTexts[1];
             }
             switch (button)
             {
@@ -58,8 +58,8 @@ namespace ZalveLix.WindowViews
                     vdialogBox.btnCancel.Visibility = Visibility.Collapsed;
                     break;
                 case MessageBoxButton.YesNo when btnTexts == null:
-                    vdialogBox.btnCancel.Content = (object)"否";
-                    vdialogBox.btnOK.Content = (object)"是";
+                    vdialogBox.btnCancel.Content = "否";
+                    vdialogBox.btnOK.Content = "是";
                     break;
             }
             vdialogBox.OkOrCancel = okOrCancel;
@@ -80,9 +80,9 @@ namespace ZalveLix.WindowViews
             VDialogBox vdialogBox = new VDialogBox();
             try
             {
-                vdialogBox.lblContent.Inlines.AddRange((System.Collections.IEnumerable)messages);
+                vdialogBox.lblContent.Inlines.AddRange(messages);
                 
-                vdialogBox.xTitle.Content = (object)title;
+                vdialogBox.xTitle.Content = title;
                 try
                 {
                     vdialogBox.Owner = owner;
@@ -94,9 +94,9 @@ namespace ZalveLix.WindowViews
                 vdialogBox.VMessageBoxButton = button;
                 if (btnTexts != null && btnTexts.Length != 0)
                 {
-                    vdialogBox.btnOK.Content = (object)btnTexts[0];
+                    vdialogBox.btnOK.Content = btnTexts[0];
                     if (btnTexts.Length > 1)
-                        vdialogBox.btnCancel.Content = (object)btnTexts[1];
+                        vdialogBox.btnCancel.Content = btnTexts[1];
                 }
                 switch (button)
                 {
@@ -104,8 +104,8 @@ namespace ZalveLix.WindowViews
                         vdialogBox.btnCancel.Visibility = Visibility.Collapsed;
                         break;
                     case MessageBoxButton.YesNo when btnTexts == null:
-                        vdialogBox.btnCancel.Content = (object)"否";
-                        vdialogBox.btnOK.Content = (object)"是";
+                        vdialogBox.btnCancel.Content = "否";
+                        vdialogBox.btnOK.Content = "是";
                         break;
                 }
                 vdialogBox.OkOrCancel = okOrCancel;
@@ -125,7 +125,7 @@ namespace ZalveLix.WindowViews
           string title = "系统消息",
           MessageBoxButton button = MessageBoxButton.OKCancel)
         {
-            return Show(System.Windows.Window.GetWindow((DependencyObject)owner), msg, title, button);
+            return Show(System.Windows.Window.GetWindow(owner), msg, title, button);
         }
 
         public static bool Show(
@@ -134,7 +134,7 @@ namespace ZalveLix.WindowViews
           string title = "系统消息",
           MessageBoxButton button = MessageBoxButton.OKCancel)
         {
-            return Show(System.Windows.Window.GetWindow((DependencyObject)owner), msg, title, button);
+            return Show(System.Windows.Window.GetWindow(owner), msg, title, button);
         }
 
         public static bool Show(string msg, string title = "系统消息", MessageBoxButton button = MessageBoxButton.OKCancel)

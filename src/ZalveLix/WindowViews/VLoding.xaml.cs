@@ -65,8 +65,7 @@ namespace ZalveLix.WindowViews
 
         public static bool? Loading(bool isLoading)
         {
-            var win = Application.Current.MainWindow;
-            return Loading(win, isLoading);
+            return Loading(Application.Current.MainWindow, isLoading);
         }
 
         public static VLoding LoadingWindow { get => _loading; private set => _loading = value; }

@@ -106,14 +106,12 @@ namespace ZalveLix.WindowViews
 
         public static bool? Loading(bool isLoading)
         {
-            var win = Application.Current.MainWindow;
-            return Loading(win, isLoading, null);
+            return Loading(Application.Current.MainWindow, isLoading, null);
         }
 
         public static bool? Loading(bool isLoading, string text)
         {
-            var win = Application.Current.MainWindow;
-            return Loading(win, isLoading, text);
+            return Loading(Application.Current.MainWindow, isLoading, text);
         }
     }
 

@@ -93,13 +93,13 @@ namespace ZalveLix.WindowViews
 					IsOvertime = ts.Days <= 3 ? "1" : "0",
 					Overtime = $"还剩{(ts.Days == 0 ? 1 : ts.Days)}天",
 					HeadContent = item.couponName,  // "平台专属优惠券1"
-					DiscountPrice = item.couponType == 2 ? item.deductionPrice : item.couponValue,  //"5"
+					DiscountPrice = item.couponType == (int)CouponType.Discount ? item.deductionPrice : item.couponValue,  //"5"
 					Price = item.useThreshold,  //"¥300"
 					Products = item.products,   // "适用产品：会员"V(年卡8.8折)
 					Indate = item.expirationTime, //"1.06-1.30 23h59m过期"
                     Explain=item.explain
                 };
-				if (item.couponType != 2)
+				if (item.couponType != (int)CouponType.Discount)
 				{
 					x.lbyh.Visibility = Visibility.Visible;
 					x.lbzk.Visibility = Visibility.Collapsed;
@@ -136,14 +136,14 @@ namespace ZalveLix.WindowViews
 		private void btnUse_Click(object sender, RoutedEventArgs e)
 		{
 			this.Close();
-			DiscountCouponItem user = (DiscountCouponItem)(sender as System.Windows.Controls.Button).DataContext;
+			DiscountCouponItem coupon = (DiscountCouponItem)(sender as System.Windows.Controls.Button).DataContext;
             //mProduct
-            if (user.productId==1 || user.productId == 10 || user.productId == 20 || user.productId == 30 || user.productId == 40 || user.productId == 50 || user.productId == 60)
+            if (coupon.productId==1 || coupon.productId == 10 || coupon.productId == 20 || coupon.productId == 30 || coupon.productId == 40 || coupon.productId == 50 || coupon.productId == 60)
             {
                 V.MainWindow.VM.ToBuy();
             }
 			//cloudDisk
-            if (user.productId == 2)
+            if (coupon.productId == 2)
             {
 				UINav.Navigate(new BuyDisk(), new List<System.Windows.Documents.Run>()
 				{
@@ -152,7 +152,7 @@ namespace ZalveLix.WindowViews
             }
             
 			//星币
-            if (user.productId == 4)
+            if (coupon.productId == 4)
             {
 				UINav.Navigate(new Buy2(), new List<System.Windows.Documents.Run>()
 				{

@@ -32,7 +32,7 @@ public partial class winOrderPaytype : Window
     {
         runOrderNum.Text = myOrderNum;
         runPrice.Text = price;
-        if (payType == 1)
+        if (payType == (int)PayType.AliPay)
         {
             zfb.Visibility = Visibility.Visible;
         }
@@ -40,7 +40,7 @@ public partial class winOrderPaytype : Window
         {
             wx.Visibility = Visibility.Visible;
         }
-        imgQrCode.Source = await PaymentQRCode.LoadQrCode(myOrderNum, payType == 1 ? PayType.AliPay : PayType.WeChat);
+        imgQrCode.Source = await PaymentQRCode.LoadQrCode(myOrderNum, payType == (int)PayType.AliPay ? PayType.AliPay : PayType.WeChat);
         txtLoading.Visibility = imgQrCode.Source == null ? Visibility.Visible : Visibility.Collapsed;
         if (closed) return;
         timer ??= VTimer.Timer(2000, _ => CheckResult());

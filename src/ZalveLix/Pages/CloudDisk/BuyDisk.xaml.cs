@@ -225,9 +225,9 @@ namespace ZalveLix.Pages.CloudDisk
             //优惠券选中项重新排序
             if (xCouponsList.DataSource != null)
             {
-                IEnumerable<CouponModel>? s = xCouponsList.DataSource.Cast<CouponModel>();
-                s = s.OrderByDescending(x => x.id != 0 ? (x.couponType == (int)CouponType.Discount ? (1 - x.deductionPrice.ToDecimal() / 10) * totalprice : x.couponValue.ToDecimal()) : decimal.MaxValue).ToList();//不使用优惠券在最前面，
-                xCouponsList.DataSource = s;
+                IEnumerable<CouponModel>? coupons = xCouponsList.DataSource.Cast<CouponModel>();
+                coupons = coupons.OrderByDescending(x => x.id != 0 ? (x.couponType == (int)CouponType.Discount ? (1 - x.deductionPrice.ToDecimal() / 10) * totalprice : x.couponValue.ToDecimal()) : decimal.MaxValue).ToList();//不使用优惠券在最前面，
+                xCouponsList.DataSource = coupons;
 
                 xCouponsList.ItemVisibility<CouponModel>(x => x.maxValue > 0 && totalprice < x.maxValue);
                 if (xCouponsList.ItemVisibilityCount() == 1 && xCouponsList.SelectedIndex != 0)
@@ -285,7 +285,7 @@ namespace ZalveLix.Pages.CloudDisk
                         decimal ret;
                         if (couponModel.couponType == (int)CouponType.Discount)
                         {
-                            ret = payTotal * (decimal)(couponModel.deductionPrice.ToDecimal() / 10);
+                            ret = payTotal * (couponModel.deductionPrice.ToDecimal() / 10);
                         }
                         else
                         {

@@ -82,8 +82,8 @@ namespace ZalveLix.Pages.CloudDisk
                 if (phone != null)
                 {
                     var pwin = new CloudPhoneUpload();
-                    var okawait = await VLogic.GetCloudPhoneTokenAndIp(phone);
-                    if (!okawait)
+                    var gotToken = await VLogic.GetCloudPhoneTokenAndIp(phone);
+                    if (!gotToken)
                     {
                         VToastBox.ShowWarning("网络繁忙，请稍后再试");
                         return;

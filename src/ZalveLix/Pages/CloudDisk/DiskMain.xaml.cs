@@ -89,18 +89,18 @@ namespace ZalveLix.Pages.CloudDisk
 
         async void GetRedbotlist()
         {
-            var thisfinequality = await Http.GetAsync(ApiUri.Redbotlist, V.CloundAuthorizationHeader);
-            var resulttype = thisfinequality.Json<ApiResult<DiskRedDotModel>>();
-            if (resulttype != null && resulttype.IsSuccess)
+            var json = await Http.GetAsync(ApiUri.Redbotlist, V.CloundAuthorizationHeader);
+            var result = json.Json<ApiResult<DiskRedDotModel>>();
+            if (result != null && result.IsSuccess)
             {
-                var vlduty = resulttype.As();
-                lbimageNum.Content = vlduty.image > 99 ? "..." : vlduty.image.ToString();
-                lbaudioNum.Content = vlduty.audio > 99 ? "..." : vlduty.audio.ToString();
-                lbvideoNum.Content = vlduty.video > 99 ? "..." : vlduty.video.ToString();
-                lbtextNum.Content = vlduty.text > 99 ? "..." : vlduty.text.ToString();
-                lbapkNum.Content = vlduty.apk > 99 ? "..." : vlduty.apk.ToString();
-                lbpackageNum.Content = vlduty.package > 99 ? "..." : vlduty.package.ToString();
-                lbotherNum.Content = vlduty.other > 99 ? "..." : vlduty.other.ToString();
+                var redDot = result.As();
+                lbimageNum.Content = redDot.image > 99 ? "..." : redDot.image.ToString();
+                lbaudioNum.Content = redDot.audio > 99 ? "..." : redDot.audio.ToString();
+                lbvideoNum.Content = redDot.video > 99 ? "..." : redDot.video.ToString();
+                lbtextNum.Content = redDot.text > 99 ? "..." : redDot.text.ToString();
+                lbapkNum.Content = redDot.apk > 99 ? "..." : redDot.apk.ToString();
+                lbpackageNum.Content = redDot.package > 99 ? "..." : redDot.package.ToString();
+                lbotherNum.Content = redDot.other > 99 ? "..." : redDot.other.ToString();
             }
         }
 
@@ -119,8 +119,7 @@ namespace ZalveLix.Pages.CloudDisk
 
         private void ScrollViewer_ScrollChanged(object sender, ScrollChangedEventArgs e)
         {
-            bool boo = isBootomScrollView((ScrollViewer)sender);
-            if (boo)
+            if (isBootomScrollView((ScrollViewer)sender))
             {
                 AddObservableCollection(MyDocuments);
             }
@@ -156,37 +155,36 @@ namespace ZalveLix.Pages.CloudDisk
                     documentMyObj.location = item.location;
                     documentMyObj.quota_used_bytes = $"{item.quota_used_bytes}";
                     documentMyObj.getcontentlength = $"{item.getcontentlength}";
-                    var vditem = documentMyObj;
                     if (bDiskHistory)
                     {
-                        vditem.spFullCheck.Visibility = Visibility.Hidden;
-                        vditem.spOperation.Visibility = Visibility.Hidden;
-                        vditem.imgFileType.Margin = new Thickness(30, 0, 0, 0);
-                        vditem.lbCreateTime.Margin = new Thickness(30, 0, 0, 0);
+                        documentMyObj.spFullCheck.Visibility = Visibility.Hidden;
+                        documentMyObj.spOperation.Visibility = Visibility.Hidden;
+                        documentMyObj.imgFileType.Margin = new Thickness(30, 0, 0, 0);
+                        documentMyObj.lbCreateTime.Margin = new Thickness(30, 0, 0, 0);
                     }
                     else
                     {
-                        vditem.spFullCheck.Visibility = Visibility.Visible;
-                        vditem.spOperation.Visibility = Visibility.Visible;
-                        vditem.imgFileType.Margin = new Thickness(30, 0, 0, 0);
-                        vditem.lbCreateTime.Margin = new Thickness(20, 0, 0, 0);
+                        documentMyObj.spFullCheck.Visibility = Visibility.Visible;
+                        documentMyObj.spOperation.Visibility = Visibility.Visible;
+                        documentMyObj.imgFileType.Margin = new Thickness(30, 0, 0, 0);
+                        documentMyObj.lbCreateTime.Margin = new Thickness(20, 0, 0, 0);
                     }
-                    vditem.HorizontalAlignment = HorizontalAlignment.Left;
-                    vditem.Padding = new Thickness(0);
-                    vditem.MouseDoubleClick += MyDocumentObj_MouseDoubleClick;
-                    vditem.ckbox.Click += Ckbox_Checked;
-                    vditem.imgDown.MouseLeftButtonUp += ImgDown_MouseLeftButtonUp;
-                    vditem.imgMove.MouseLeftButtonUp += ImgMove_MouseLeftButtonUp;
-                    vditem.imgEdit.MouseLeftButtonUp += ImgEdit_MouseLeftButtonUp;
-                    vditem.imgDel.MouseLeftButtonUp += ImgDel_MouseLeftButtonUp;
+                    documentMyObj.HorizontalAlignment = HorizontalAlignment.Left;
+                    documentMyObj.Padding = new Thickness(0);
+                    documentMyObj.MouseDoubleClick += MyDocumentObj_MouseDoubleClick;
+                    documentMyObj.ckbox.Click += Ckbox_Checked;
+                    documentMyObj.imgDown.MouseLeftButtonUp += ImgDown_MouseLeftButtonUp;
+                    documentMyObj.imgMove.MouseLeftButtonUp += ImgMove_MouseLeftButtonUp;
+                    documentMyObj.imgEdit.MouseLeftButtonUp += ImgEdit_MouseLeftButtonUp;
+                    documentMyObj.imgDel.MouseLeftButtonUp += ImgDel_MouseLeftButtonUp;
                     if (this.fullCheck.IsChecked != null)
                     {
                         if ((bool)this.fullCheck.IsChecked)
                         {
-                            vditem.m_isSelected = true;
+                            documentMyObj.m_isSelected = true;
                         }
                     }
-                    docs.Add(vditem);
+                    docs.Add(documentMyObj);
                 }
             }
         }
@@ -223,10 +221,10 @@ namespace ZalveLix.Pages.CloudDisk
         //判断是否滑动到底部  
         private bool isBootomScrollView(ScrollViewer view)
         {
-            double Viewport = view.VerticalOffset;//滚动条Y轴上的位置
+            double verticalOffset = view.VerticalOffset;//滚动条Y轴上的位置
             double ViewHeight = view.ViewportHeight;//滚动条的Height
             double ExtentHeight = view.ExtentHeight;//ListBox控件中的子元素的高度
-            if (Viewport != 0 && Viewport + ViewHeight == ExtentHeight)
+            if (verticalOffset != 0 && verticalOffset + ViewHeight == ExtentHeight)
             {
                 return true;
             }
@@ -424,11 +422,11 @@ namespace ZalveLix.Pages.CloudDisk
             int dtype = 0;
             if (ChooseItem == null)
             {
-                dtype = list[0].type == 1 ? 1 : 0;
+                dtype = list[0].type == (int)DoucmentType.dir ? 1 : 0;
             }
             else
             {
-                dtype = ChooseItem!.type == 1 ? 1 : 0;
+                dtype = ChooseItem!.type == (int)DoucmentType.dir ? 1 : 0;
             }
 
             string dtitle = "";
@@ -568,7 +566,7 @@ namespace ZalveLix.Pages.CloudDisk
             modifyWindow.Path = doucmentItem.location;
             modifyWindow.DocumentMentList = GetSelectItem();
             modifyWindow.FileName = doucmentItem.FileName;
-            modifyWindow.Option = doucmentItem.type == 1 ? ModifyWindow.ModifyOption.Directory : ModifyWindow.ModifyOption.File;
+            modifyWindow.Option = doucmentItem.type == (int)DoucmentType.dir ? ModifyWindow.ModifyOption.Directory : ModifyWindow.ModifyOption.File;
             modifyWindow.okBtn.Click += async (sender, e) =>
             {
                 modifyWindow.okBtn.IsEnabled = false;
@@ -649,7 +647,7 @@ namespace ZalveLix.Pages.CloudDisk
             reFlag = false;
             DoucmentItem mydoc = (DoucmentItem)sender;
             //文件夹操作
-            if (mydoc.type == 1)
+            if (mydoc.type == (int)DoucmentType.dir)
             {
                 spHead.Height = new GridLength(0);
                 spMenu.Height = new GridLength(0);
@@ -691,8 +689,8 @@ namespace ZalveLix.Pages.CloudDisk
 
         private void ImgDown_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            var ChooseItem = (VIconFont)sender;
-            var imgItem = (DoucmentItem)ChooseItem.DataContext;
+            var icon = (VIconFont)sender;
+            var doc = (DoucmentItem)icon.DataContext;
             if (HttpFileTransfer.Current.IsDownload())
             {
                 VToastBox.Show(this, "当前有文件正在下载，暂不能下载其它文件", 60, 170, 2000, VToastState.Warning);
@@ -701,29 +699,29 @@ namespace ZalveLix.Pages.CloudDisk
             FileDownloadSelector fileDownloadSelector = new FileDownloadSelector();
             fileDownloadSelector.Owner = V.MainWindow;
             fileDownloadSelector.Files.Clear();
-            fileDownloadSelector.Files.Add(imgItem);
+            fileDownloadSelector.Files.Add(doc);
             fileDownloadSelector.ShowDialog();
         }
 
         private void ImgMove_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            var ChooseItem = (VIconFont)sender;
-            var imgItem = (DoucmentItem)ChooseItem.DataContext;
-            MoveFile(MyDocuments.ToList(), imgItem);
+            var icon = (VIconFont)sender;
+            var doc = (DoucmentItem)icon.DataContext;
+            MoveFile(MyDocuments.ToList(), doc);
         }
 
         private void ImgEdit_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            var ChooseItem = (VIconFont)sender;
-            var imgItem = (DoucmentItem)ChooseItem.DataContext;
-            ModifyFile(imgItem);
+            var icon = (VIconFont)sender;
+            var doc = (DoucmentItem)icon.DataContext;
+            ModifyFile(doc);
         }
 
         private void ImgDel_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            var ChooseItem = (VIconFont)sender;
-            var imgItem = (DoucmentItem)ChooseItem.DataContext;
-            DeleteFile(MyDocuments.ToList(), imgItem);
+            var icon = (VIconFont)sender;
+            var doc = (DoucmentItem)icon.DataContext;
+            DeleteFile(MyDocuments.ToList(), doc);
         }
 
         private void Ckbox_Checked(object sender, RoutedEventArgs e)
@@ -995,8 +993,7 @@ namespace ZalveLix.Pages.CloudDisk
                 VToastBox.Show(this, "当前有文件正在上传，暂不能上传其它文件", 60, 170, 2000, VToastState.Warning);
                 return;
             }
-            var vss = new FileUploadSelector() { LocationPath = currentPath == "/" ? "/我的云盘" : currentPath, Owner = V.MainWindow };
-            vss.ShowDialog();
+            new FileUploadSelector { LocationPath = currentPath == "/" ? "/我的云盘" : currentPath, Owner = V.MainWindow }.ShowDialog();
         }
 
 
@@ -1025,7 +1022,7 @@ namespace ZalveLix.Pages.CloudDisk
                         item.m_isSelected = true;
                     }
 
-                    if (MyDocuments.ToList().Exists(x => x.type == 1))
+                    if (MyDocuments.ToList().Exists(x => x.type == (int)DoucmentType.dir))
                     {
                         downBtn.IsEnabled = false;
                         createDirBtn.IsEnabled = false;
@@ -1152,8 +1149,7 @@ namespace ZalveLix.Pages.CloudDisk
         private void imgUpList_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
 
-            var vd = new ChuanShuPage { ChuanShufilter = 2 };
-            UINav.Navigate(vd, new List<Run> { UINav.RunText("云盘", this), UINav.RunText("传输列表", null) });
+            UINav.Navigate(new ChuanShuPage { ChuanShufilter = 2 }, new List<Run> { UINav.RunText("云盘", this), UINav.RunText("传输列表", null) });
 
         }
         //buydisk
@@ -1167,15 +1163,15 @@ namespace ZalveLix.Pages.CloudDisk
         //顶部盘容量加载
         private async void LoadDiskCapacity()
         {
-            double vdd = 0;
+            double relative = 0;
             VLoding.Loading(true);
             this.IsEnabled = false;
-            var activities = await VLogic.GetCapacityDetails();
+            var capacity = await VLogic.GetCapacityDetails();
             this.IsEnabled = true;
             VLoding.Loading(false);
-            if (activities != null)
+            if (capacity != null)
             {
-                if (activities.inTotal == "0MB")
+                if (capacity.inTotal == "0MB")
                 {
                     spMain.Visibility = Visibility.Hidden;
                     spbuyDisk.Visibility = Visibility.Visible;
@@ -1186,12 +1182,12 @@ namespace ZalveLix.Pages.CloudDisk
                     spbuyDisk.Visibility = Visibility.Hidden;
 
                 }
-                cloudDiskTotal = activities.surplusB;
-                vdd = activities.relative.ToDouble();
-                lbTotal.Content = "/共" + activities.inTotal;
-                lbIsLeft.Content = "剩" + activities.surplus;
+                cloudDiskTotal = capacity.surplusB;
+                relative = capacity.relative.ToDouble();
+                lbTotal.Content = "/共" + capacity.inTotal;
+                lbIsLeft.Content = "剩" + capacity.surplus;
                 //解决diskmain 相对容量弹跳问题
-                if (vdd > 50)
+                if (relative > 50)
                 {
                     bdRelativeNum.HorizontalAlignment = HorizontalAlignment.Left;
                 }
@@ -1199,9 +1195,9 @@ namespace ZalveLix.Pages.CloudDisk
                 {
                     bdRelativeNum.HorizontalAlignment = HorizontalAlignment.Right;
                 }
-                bdRelative.Margin = new Thickness(vdd * 3, -20, 0, 0);
-                lbRelative.Content = vdd.ToString() + "%";
-                var wid = bdTotal.Width * (Math.Ceiling(vdd) / 100);
+                bdRelative.Margin = new Thickness(relative * 3, -20, 0, 0);
+                lbRelative.Content = relative.ToString() + "%";
+                var wid = bdTotal.Width * (Math.Ceiling(relative) / 100);
                 bdUsed.Width = wid < 15 ? 15 : wid;
                 if (cloudDiskTotal == 0)
                 {

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using ZalveLix.Common;
+using ZalveLix.Controls;
 using ZalveLix.Models;
 using ZalveLix.WindowViews;
 
@@ -65,7 +66,7 @@ public partial class FileLocationSelector : Window
             this.gTips.Visibility = Visibility.Collapsed;
             foreach (var data in datas)
             {
-                if (data.type != 0)
+                if (data.type != (int)DoucmentType.file)
                 {
                     if (location == "")
                     {

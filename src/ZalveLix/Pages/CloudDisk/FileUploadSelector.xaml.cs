@@ -51,14 +51,14 @@ public partial class FileUploadSelector : Window
             }
             double max = 4_294967296;
             //文件总大小不能超过4G
-            long longs = files.Sum(x => x.Length);
-            if (longs > max)
+            long totalSize = files.Sum(x => x.Length);
+            if (totalSize > max)
             {
                 VToastBox.ShowWarning("上传文件大小不能超过4G");
                 return;
             }
             //验证空间大小
-            if (await CloundSizeX(longs))
+            if (await IsCloundSpaceShort(totalSize))
             {
                 VToastBox.ShowWarning("云手机云盘空间不足");
                 return;
@@ -92,20 +92,20 @@ public partial class FileUploadSelector : Window
         }
     }
 
-    private async Task<bool> CloundSizeX(long szie)
+    private async Task<bool> IsCloundSpaceShort(long size)
     {
-        var s = await VLogic.GetCapacityVolum();
-        if (s == null)
+        var capacity = await VLogic.GetCapacityVolum();
+        if (capacity == null)
         {
             return false;
         }
-        return szie > s.surplusB;
+        return size > capacity.surplusB;
     }
 
     private void btnCloudPhone_Click(object sender, RoutedEventArgs e)
     {
         this.Close();
-        new CloudPhoneSelector() { Owner = (Window)V.MainWindow }.ShowDialog();
+        new CloudPhoneSelector() { Owner = V.MainWindow }.ShowDialog();
     }
 
     private void btnThirdParty_Click(object sender, RoutedEventArgs e)

@@ -137,8 +137,7 @@ namespace ZalveLix.Pages.CloudPhone
                 var slider = (Slider)sender;
                 var point = e.GetPosition(slider);
                 var ratio = 1.0 / slider.ActualWidth * point.X;
-                var result = slider.Maximum * ratio;
-                (slider.Value) = result;
+                slider.Value = slider.Maximum * ratio;
             }
             else if(e.LeftButton == MouseButtonState.Released && isSliderDown)
             {

@@ -50,8 +50,8 @@ namespace ZalveLix.Pages.CloudPhone
 
         void Checked()
         {
-            bool str1 = this.txtAccount.Text.IsPhone();
-            bool str2 = false;
+            bool isPhoneValid = this.txtAccount.Text.IsPhone();
+            bool isDaysValid = false;
             bool hasSelected = GetSelectedCount() > 0;
 
             if (int.TryParse(txtNameStr.Text, out int day))
@@ -63,25 +63,22 @@ namespace ZalveLix.Pages.CloudPhone
                 }
                 else
                 {
-                    str2 = true;
+                    isDaysValid = true;
                 }
             }
 
-            this.btnOK.IsEnabled = str1 && str2 && hasSelected;
+            this.btnOK.IsEnabled = isPhoneValid && isDaysValid && hasSelected;
         }
 
         void UpdateSelectedCount()
         {
-            int count = GetSelectedCount();
-            txtSelectedCount.Text = $"（已选{count}台）";
+            txtSelectedCount.Text = $"（已选{GetSelectedCount()}台）";
             Checked();
         }
 
         void UpdateGroupCheckState(AuthGroupItem group)
         {
-            bool allChecked = group.Phones.All(p => p.IsSelected);
-
-            group.IsGroupChecked = allChecked;
+            group.IsGroupChecked = group.Phones.All(p => p.IsSelected);
         }
 
         public string phone { get; set; }
@@ -102,8 +99,8 @@ namespace ZalveLix.Pages.CloudPhone
 
             if (pr == null || !pr.IsSuccess) return;
 
-            var dices = pr.As().diskInfo;
-            if (dices == null || dices.Count == 0) return;
+            var allPhones = pr.As().diskInfo;
+            if (allPhones == null || allPhones.Count == 0) return;
 
             // 初始化显示
             ghead.Visibility = Visibility.Visible;
@@ -117,13 +114,13 @@ namespace ZalveLix.Pages.CloudPhone
             // 3. 不足1天的限时手机
             // 4. authPhone == "1" 授权手机(从platform-list授权列表返回的1表示这台是'授权给我'的手机，不能再继续授权)
             // 5. phoneAuthStatus == "1" 已被授权的手机
-            dices.RemoveAll(x => x.freeTrial == "10" 
+            allPhones.RemoveAll(x => x.freeTrial == "10" 
                 || x.sourceType == 1 || x.sourceType == 2 
                 || x.IsTimePhone || x.validTime < 1440
                 || x.authPhone == "1" || x.phoneAuthStatus == "1");
 
             // 过滤后没有可授权的手机则直接返回
-            if (dices.Count == 0)
+            if (allPhones.Count == 0)
             {
                 return;
             }
@@ -136,7 +133,7 @@ namespace ZalveLix.Pages.CloudPhone
 
             foreach (var gm in groupList)
             {
-                var phones = dices.Where(p => p.groupId == gm.id).ToList();
+                var phones = allPhones.Where(p => p.groupId == gm.id).ToList();
                 if (phones.Count == 0) continue;
 
                 newGroupItems.Add(new AuthGroupItem
@@ -159,7 +156,7 @@ namespace ZalveLix.Pages.CloudPhone
 
             // 加入未分组的手机
             var assignedIds = newGroupItems.SelectMany(g => g.Phones).Select(p => p.Phone.id).ToHashSet();
-            var unassigned = dices.Where(p => !assignedIds.Contains(p.id)).ToList();
+            var unassigned = allPhones.Where(p => !assignedIds.Contains(p.id)).ToList();
             if (unassigned.Count > 0)
             {
                 newGroupItems.Insert(0, new AuthGroupItem

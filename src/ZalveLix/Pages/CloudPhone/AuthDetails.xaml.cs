@@ -74,30 +74,30 @@ namespace ZalveLix.Pages.CloudPhone
                 lbExceptTime.Content = record.exceptTime;
                 lbPhoneName.Content = record.phoneName;
                 //授权剩余有效时间（分钟）
-                int seconds = record.validTime ?? 0;
+                int validMinutes = record.validTime ?? 0;
                 int hours = 0;
                 int min = 0;
                 string timeStr = string.Empty;
-                if (seconds <= 0)
+                if (validMinutes <= 0)
                 {
                     timeStr = "已过期";
                     lbAuthDays.Content=timeStr;
                 }
-                else if (seconds >=60&& seconds<= 1440)
+                else if (validMinutes >=60&& validMinutes<= 1440)
                 {
-                    hours = (int)seconds / 60;
+                    hours = validMinutes / 60;
                     timeStr = hours + "小时";
-                    min = (int)seconds % 60;
+                    min = validMinutes % 60;
                     timeStr += min + "分钟";
                     lbAuthDays.Content=timeStr;
                 }
-                else if (seconds < 60)
+                else if (validMinutes < 60)
                 {
-                    lbAuthDays.Content=seconds+"分";
+                    lbAuthDays.Content=validMinutes+"分";
                 }
                 else
                 {
-                    int day = seconds % 1440 == 0 ? (int)seconds / 1440 : (int)seconds / 1440 + 1;
+                    int day = validMinutes % 1440 == 0 ? validMinutes / 1440 : validMinutes / 1440 + 1;
                     timeStr = day + "天";
                     lbAuthDays.Content=timeStr;
                 }

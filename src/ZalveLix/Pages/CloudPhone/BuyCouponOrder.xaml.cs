@@ -26,7 +26,7 @@ namespace ZalveLix.Pages.CloudPhone
             Loaded += BuyCouponOrder_Loaded;
             this.Unloaded += BuyCouponOrder_Unloaded;
             this.DataContext = Coupon = _coupon;
-            if (_coupon.couponType == 2)
+            if (_coupon.couponType == (int)CouponType.Discount)
             {
                 xtext.Text = _coupon.discount + "折";
                 xisText.ItemsSource = "青禾套餐" + _coupon.discount + "折优惠券";

@@ -333,8 +333,8 @@ namespace ZalveLix.Pages.CloudPhone
             xSellCoupons.ItemsSource = (await VLogic.QrySellCoupon())?.As();
 
             #region  机型加载
-            var arg = await VLogic.GetMealList(false);
-            var data = arg?.As<MealListModel>("data");
+            var mealResult = await VLogic.GetMealList(false);
+            var data = mealResult?.As<MealListModel>("data");
             var details = data?.phoneMealConfigureList;
             if (details?.Length > 0) phoneMealList = details;
             xMealTypeItems.ItemsSource = phoneMealList;
@@ -453,14 +453,14 @@ namespace ZalveLix.Pages.CloudPhone
         /// <returns></returns>
         private async Task LoadCoupons(int typ, int mealId)
         {
-            var args = await VLogic.GetCouponList(typ);
-            if (args?.IsSuccess == true)
+            var couponResult = await VLogic.GetCouponList(typ);
+            if (couponResult?.IsSuccess == true)
             {
                 //检查未使用的优惠券
-                var pag = args.As();
+                var couponPage = couponResult.As();
                 do
                 {
-                    if (pag == null || pag.list == null || pag.list.Count <= 0)
+                    if (couponPage == null || couponPage.list == null || couponPage.list.Count <= 0)
                     {
                         xCouponsList.DataSource = null;
                         xCouponsList.Inlines.Clear();
@@ -473,18 +473,18 @@ namespace ZalveLix.Pages.CloudPhone
                         );
                         return;
                     }
-                    for (int i = pag.list.Count - 1; i >= 0; i--)
+                    for (int i = couponPage.list.Count - 1; i >= 0; i--)
                     {
                         //products: 1, //1翼 10V 20S 30* 40通用
-                        var isSkip = pag.list[i].productsList?.Exists(x => x.products == typ && !string.IsNullOrWhiteSpace(x.mealId) && !x.mealId.Split(',').Contains($"{mealId}"));
+                        var isSkip = couponPage.list[i].productsList?.Exists(x => x.products == typ && !string.IsNullOrWhiteSpace(x.mealId) && !x.mealId.Split(',').Contains($"{mealId}"));
                         if (isSkip == true)
-                            pag.list.RemoveAt(i);
+                            couponPage.list.RemoveAt(i);
                     }
                     //存在 且 都不满足使用条件
-                } while (pag.list.Count == 0);
+                } while (couponPage.list.Count == 0);
 
                 //处理显示文字
-                pag.list.ForEach(x =>
+                couponPage.list.ForEach(x =>
                 {
                     string desc2 = "无门槛";
                     if (x.couponType != (int)CouponType.折扣)
@@ -502,7 +502,7 @@ namespace ZalveLix.Pages.CloudPhone
                     }
                 });
                 //加入一个第一条信息
-                pag.list.Insert(0, new()
+                couponPage.list.Insert(0, new()
                 {
                     id = 0,
                     couponName = "不使用优惠券",
@@ -513,15 +513,15 @@ namespace ZalveLix.Pages.CloudPhone
                 xCouponsList.DisplayName = "DisplayName";
                 xCouponsList.DisplayValue = "id";
                 //加入
-                for (int i = pag.list.Count - 1; i >= 0; i--)
+                for (int i = couponPage.list.Count - 1; i >= 0; i--)
                 {
-                    if (pag.list[i].useStatus == 0)
+                    if (couponPage.list[i].useStatus == 0)
                     {
-                        pag.list.Remove(pag.list[i]);
+                        couponPage.list.Remove(couponPage.list[i]);
                     }
                 }
 
-                xCouponsList.DataSource = pag.list;
+                xCouponsList.DataSource = couponPage.list;
             }
         }
         /// <summary>
@@ -585,40 +585,40 @@ namespace ZalveLix.Pages.CloudPhone
             btnBuy.IsEnabled = false;
             try
             {
-                string[] aa = [];
-                long[] bb = [];
-                int cc = CouponModel == null ? 0 : CouponModel.id;
-                string dd = CurreSourceType switch
+                string[] diskNames = [];
+                long[] userCardIds = [];
+                int couponId = CouponModel == null ? 0 : CouponModel.id;
+                string sourceTypeText = CurreSourceType switch
                 {
                     0 => "-非试用",
                     1 => "-普通试用",
                     2 => "-激活码试用",
                     _ => ""
                 };
-                string ff = CurreSourcePage switch
+                string sourcePage = CurreSourcePage switch
                 {
                     0 => "购买按钮进入",
                     1 => "试用界面购买",
-                    2 => "预览界面续费按钮进入" + dd,
-                    3 => "列表续费按钮进入" + dd,
-                    4 => "文件流量不足续费" + dd,
-                    5 => "弹窗续费进入" + dd,
-                    6 => "试用广告弹窗进入" + dd,
+                    2 => "预览界面续费按钮进入" + sourceTypeText,
+                    3 => "列表续费按钮进入" + sourceTypeText,
+                    4 => "文件流量不足续费" + sourceTypeText,
+                    5 => "弹窗续费进入" + sourceTypeText,
+                    6 => "试用广告弹窗进入" + sourceTypeText,
                     _ => "",
                 };
                 //传入套餐Id 套餐类型 数量 云机Id 创建类型 1购买套餐 2 绑定手机 3绑定手机免费购买到期时间
-                var t = await VLogic.CloudPhoneOrder(ChooseSetMeal.id, (int)CreateType.购买套餐, mealIconInfoModel.cloudSetMealType, PhoneQuantity, string.Join(",", aa), 0, cc, 0, string.Join(",", bb), ff, androidVersion, mealBatchPurchaseModel?.id, 0);
-                if (t?.IsSuccess != true)
+                var result = await VLogic.CloudPhoneOrder(ChooseSetMeal.id, (int)CreateType.购买套餐, mealIconInfoModel.cloudSetMealType, PhoneQuantity, string.Join(",", diskNames), 0, couponId, 0, string.Join(",", userCardIds), sourcePage, androidVersion, mealBatchPurchaseModel?.id, 0);
+                if (result?.IsSuccess != true)
                 {
-                    if (t?.status == 4406)
+                    if (result?.status == 4406)
                     {
                         btnBuy.Tag = "0";
                         btnBuy.Content = "已售罄";
                     }
-                    VToastBox.ShowWarning(t?.msg ?? "已售罄");
+                    VToastBox.ShowWarning(result?.msg ?? "已售罄");
                     return;
                 }
-                var datas = t.As<OrderModel>("data");
+                var datas = result.As<OrderModel>("data");
                 if (datas == null)
                 {
                     VToastBox.ShowWarning("订单创建失败，请重试");
@@ -962,7 +962,7 @@ namespace ZalveLix.Pages.CloudPhone
             {
                 return false;
             }
-            var data = ((IEnumerable)xCouponsList.DataSource).Cast<CouponModel>();
+            var data = xCouponsList.DataSource.Cast<CouponModel>();
 
             //排序
             data = data.OrderByDescending(x =>

@@ -14,8 +14,10 @@ using ZalveLix.Business;
 using ZalveLix.Common;
 using ZalveLix.Controls;
 using ZalveLix.Foundation;
+using ZalveLix.Foundation.Enums;
 using ZalveLix.Foundation.Extensions;
 using ZalveLix.Models;
+using ZalveLix.Models.VCodes;
 using ZalveLix.WindowViews;
 using Button = System.Windows.Controls.Button;
 using ListBox = System.Windows.Controls.ListBox;
@@ -129,13 +131,13 @@ public partial class OrderRecord : UserControl
                                 order = IApiResultEx.As<OrderModel>(item, "purchaseRecordComputerVO");
                                 break;
                             }
-                        case 60:
+                        case (int)OrderBuyType.AddedValueService:
                             {
                                 order = IApiResultEx.As<OrderModel>(item, "cloudAddedServiceVO");
                                 break;
 
                             }
-                        case 70:
+                        case (int)OrderBuyType.CouponOrder:
                             {
                                 order = IApiResultEx.As<OrderModel>(item, "couponOrderVo");
                                 break;
@@ -158,8 +160,8 @@ public partial class OrderRecord : UserControl
                             4 or 5 => DataInputCloudDisk(order),
                             6 => DataInputStarDisk(order),
                             50 or 51 => order.chargeType == "1" ? (FrameworkElement)DataInputCloudComputer(order) : DataInputAddCloudComputer(order),
-                            60 => DataInputAddedValueService(order),
-                            70 => DataInputBuyCouponOrder(order),
+                            (int)OrderBuyType.AddedValueService => DataInputAddedValueService(order),
+                            (int)OrderBuyType.CouponOrder => DataInputBuyCouponOrder(order),
                             80 => DataInputDeviceChange(order),
                             _ => null
                         };
@@ -260,8 +262,8 @@ public partial class OrderRecord : UserControl
         var con = (Button)sender;
         dynamic myorder = con.DataContext;
         var type = myorder.GetType();
-        var myOrderNum = type.GetProperty("OrderNo")/*云手机订单号*/ ?? type.GetProperty("myOrderNum")/*激活码/云盘订单*/ ?? type.GetProperty("orderNum"); /*优惠券订单类型*/
-        this.myOrderNum = (string)myOrderNum.GetValue(myorder);
+        var orderNumProperty = type.GetProperty("OrderNo")/*云手机订单号*/ ?? type.GetProperty("myOrderNum")/*激活码/云盘订单*/ ?? type.GetProperty("orderNum"); /*优惠券订单类型*/
+        this.myOrderNum = (string)orderNumProperty.GetValue(myorder);
         var res = (await Http.GetAsync($"{ApiUri.CancelOrder}?myOrderNum=" + this.myOrderNum, V.AuthorizationHeader)).Json<ApiResult>();
         if (res?.IsSuccess == true)
         {
@@ -300,7 +302,7 @@ public partial class OrderRecord : UserControl
                     win.Owner = V.MainWindow;
                     win.price = ((price1 ?? price2).Trim('元')).ToDouble().ToString("0.00");
                     win.myOrderNum = myOrderNum;
-                    win.payType = 1;
+                    win.payType = (int)PayType.AliPay;
                     win.ShowDialog();
                 }
                 else
@@ -316,7 +318,7 @@ public partial class OrderRecord : UserControl
                 win.Owner = V.MainWindow;
                 win.price = ((price1 ?? price2).Trim('元')).ToDouble().ToString("0.00");
                 win.myOrderNum = myOrderNum;
-                win.payType = 2;
+                win.payType = (int)PayType.WeChat;
                 win.ShowDialog();
             }
         }
@@ -591,9 +593,9 @@ public partial class OrderRecord : UserControl
     //云手机订单信息
     OrderItem DataInputCloudPhone(OrderModel order)
     {
-        string desc0 = "";
+        string orderPrice = "";
         string couponValue = "";
-        string price2 = "";
+        string orderPriceStr = "";
         string description = order.description == null ? "" : order.description + (order.description.Contains("套餐") ? "" : "套餐");
 
         if (order.couponType == 2)
@@ -620,41 +622,41 @@ public partial class OrderRecord : UserControl
         {
             if ((order.starCoin.ToDouble() * 100).ToString("0").ToInt32() % 100 != 0)
             {
-                desc0 = (order.starCoin.ToDouble()).ToString("0.00") + "星币";
+                orderPrice = (order.starCoin.ToDouble()).ToString("0.00") + "星币";
             }
             else
             {
-                desc0 = (order.starCoin.ToDouble()).ToString("0") + "星币";
+                orderPrice = (order.starCoin.ToDouble()).ToString("0") + "星币";
             }
-            price2 = (order.starCoin.ToDouble()).ToString("0") + "星币";
+            orderPriceStr = (order.starCoin.ToDouble()).ToString("0") + "星币";
         }
         if (order.payType == "5")
         {
-            price2 = order.activationCode;
-            desc0 = "激活码兑换云手机";
+            orderPriceStr = order.activationCode;
+            orderPrice = "激活码兑换云手机";
         }
         if (order.payType == "0" || order.payType == "1" || order.payType == "2" || order.payType == "3")
         {
             if ((order.totalAmount.ToDouble() * 100).ToString("0").ToInt32() % 100 != 0)
             {
-                desc0 = $"￥" + order.totalAmount.ToDouble().ToString("0.00");
+                orderPrice = $"￥" + order.totalAmount.ToDouble().ToString("0.00");
             }
             else
             {
-                desc0 = $"￥" + order.totalAmount.ToDouble().ToString("0.00");
+                orderPrice = $"￥" + order.totalAmount.ToDouble().ToString("0.00");
             }
-            price2 = (order.totalAmount.ToDouble()).ToString("0.00") + "元";
+            orderPriceStr = (order.totalAmount.ToDouble()).ToString("0.00") + "元";
         }
 
         string desc1 = V.MealIconName[order.buyVipType] + "云手机 " + description;
-        string desc2 = V.MealIconName[order.buyVipType] + "云手机";
+        string versionType = V.MealIconName[order.buyVipType] + "云手机";
 
         var s = new OrderItem { payType = order.payType.ToInt32(), RenewRbdDay = order.renewRbdDay + "天", RenewRbdMoney = (string.IsNullOrWhiteSpace(order.renewRbdMoney) ? "0" : order.renewRbdMoney) + "元" };
         s.OrderNo = order.myOrderNum;
         s.Description = desc1;
-        s.OrderPrice = desc0;
-        s.OrderPriceStr = price2;
-        s.VersionType = desc2;
+        s.OrderPrice = orderPrice;
+        s.OrderPriceStr = orderPriceStr;
+        s.VersionType = versionType;
         s.Discount = order.preferentialContent == null || order.preferentialContent == "" ? "无" : order.preferentialContent;
         s.PayAway = GetPayAway(order.payType.ToString().Trim());
         s.PayType = GetPayType(order.finishPay.ToString());
@@ -710,7 +712,7 @@ public partial class OrderRecord : UserControl
     private void CheckPayResult()
     {
         if (timer == null)
-            timer = VTimer.Timer(2000, t => bfb());
+            timer = VTimer.Timer(2000, t => CheckResult());
     }
 
     #region 事件
@@ -719,15 +721,15 @@ public partial class OrderRecord : UserControl
     {
         var ckbox = (CheckBox)sender;
         var pctype = ckbox.DataContext.GetType();
-        var orderId = pctype.GetProperty("orderId");
-        var finishPay = pctype.GetProperty("finishPay");
-        string id = (string)orderId.GetValue(ckbox.DataContext);
+        var orderIdProperty = pctype.GetProperty("orderId");
+        var finishPayProperty = pctype.GetProperty("finishPay");
+        string id = (string)orderIdProperty.GetValue(ckbox.DataContext);
         listId.Add(id);
         if (listId.Count > 0)
         {
             btnDel.IsEnabled = true;
         }
-        var pay = Convert.ToInt32(finishPay.GetValue(ckbox.DataContext));
+        var pay = Convert.ToInt32(finishPayProperty.GetValue(ckbox.DataContext));
         if (pay == 2 || pay == 0)
         {
             if (!isAllState)
@@ -743,8 +745,8 @@ public partial class OrderRecord : UserControl
     {
         CheckBox ckbox = (sender as CheckBox);
         var pctype = ckbox.DataContext.GetType();
-        var orderId = pctype.GetProperty("orderId");
-        string id = (string)orderId.GetValue(ckbox.DataContext);
+        var orderIdProperty = pctype.GetProperty("orderId");
+        string id = (string)orderIdProperty.GetValue(ckbox.DataContext);
         listId.Remove(id);
         if (listId.Count == 0)
         {
@@ -821,8 +823,7 @@ public partial class OrderRecord : UserControl
 
     async private void btnDel_Click(object sender, RoutedEventArgs e)
     {
-        var ret = VDialogBox.Show(V.MainWindow, "确定删除选择的订单信息？");
-        if (ret)
+        if (VDialogBox.Show(V.MainWindow, "确定删除选择的订单信息？"))
         {
             //删除
             var res = (await Http.DeleteAsync(ApiUri.DelOrder, listId.ToJson(), V.AuthorizationHeader)).Json<ApiResult>();
@@ -923,7 +924,7 @@ public partial class OrderRecord : UserControl
             LoadDataAsync(this.buyType, this.finishPay, this.pageNum, this.pageSize);
         }
     }
-    async void bfb()
+    async void CheckResult()
     {
         try
         {

@@ -196,8 +196,7 @@ namespace ZalveLix.Pages.CloudPhone
             { 
                 if ((item.Children[0] as CheckBox).IsChecked.Value)
                 {
-                    var model = (CloudPhoneModel)(item as StackPanel).DataContext;
-                    list.Add(model);
+                    list.Add((CloudPhoneModel)item.DataContext);
                     CurrentSelecteds.Add(item);
                     selecteds++;
                 }
@@ -218,11 +217,11 @@ namespace ZalveLix.Pages.CloudPhone
             xtrigger.Icon = "\ue80c";
         }
 
-        public bool SelectedPhoneName(long name)
+        public bool SelectedPhoneName(long phoneId)
         {
             foreach (StackPanel item in this.xsp.Children)
             {
-                if ((item.DataContext as CloudPhoneModel).id == name)
+                if ((item.DataContext as CloudPhoneModel).id == phoneId)
                 {
                     Sp_MouseLeftButtonDown(item, null);
                     btnOk_Click(null, null);

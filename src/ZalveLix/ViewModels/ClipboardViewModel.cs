@@ -70,13 +70,12 @@ namespace ZalveLix.ViewModels
                 File.Create(ClipboardFile).Close();
 
             // 2. 读取文件
-            var sr = File.ReadAllText(ClipboardFile);
+            var json = File.ReadAllText(ClipboardFile);
 
             // 3. 尝试反序列化，失败则初始化空集合
-            var temp = !string.IsNullOrWhiteSpace(sr)
-                ? sr.Json<ObservableCollection<ClipboardTextItemViewModel>>() ?? new ObservableCollection<ClipboardTextItemViewModel>()
+            var clipboardItem = !string.IsNullOrWhiteSpace(json)
+                ? json.Json<ObservableCollection<ClipboardTextItemViewModel>>() ?? new ObservableCollection<ClipboardTextItemViewModel>()
                 : new ObservableCollection<ClipboardTextItemViewModel>();
-            ObservableCollection<ClipboardTextItemViewModel> clipboardItem = temp;
             
             // 4. 清除选中的item
             clipboardItem.ForEach(item=>item.IsSelected =false);
@@ -104,8 +103,7 @@ namespace ZalveLix.ViewModels
             if (windowHandle != HWND.Null)
                 PInvoke.RemoveClipboardFormatListener(windowHandle);
             source?.RemoveHook(WndProc);
-            var str = ClipboardItems.Json();
-            File.WriteAllText(ClipboardFile, str);
+            File.WriteAllText(ClipboardFile, ClipboardItems.Json());
         }
         /// <summary>
         /// 视图加载
@@ -138,9 +136,7 @@ namespace ZalveLix.ViewModels
         // 窗口消息处理
         private IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
-            const int WM_CLIPBOARDUPDATE = 0x031D;
-
-            if (msg == WM_CLIPBOARDUPDATE)
+            if (msg == PInvoke.WM_CLIPBOARDUPDATE)
             {
                 var now = DateTime.Now;
                 if ((now - _lastUpdateTime).TotalMilliseconds < 100)
@@ -164,11 +160,10 @@ namespace ZalveLix.ViewModels
 
                                 if (ClipboardItems.Count >= 10)
                                 {
-                                    var hided = ClipboardItems.All(x => x.IsLock);
-                                    if(hided)
+                                    if(ClipboardItems.All(x => x.IsLock))
                                         return;
-                                    var sure = ClipboardItems.First(x=>x.IsLock == false);
-                                    sure.Text = text;
+                                    var firstUnlocked = ClipboardItems.First(x=>x.IsLock == false);
+                                    firstUnlocked.Text = text;
                                 }
                                 else
                                     ClipboardItems.Add(new ClipboardTextItemViewModel { Text = text});
@@ -235,8 +230,7 @@ namespace ZalveLix.ViewModels
             
             if (items.Count == 0)
             {
-                var lockItems = ClipboardItems.Any(x => x.IsLock);
-                if (lockItems)
+                if (ClipboardItems.Any(x => x.IsLock))
                 {
                     VMessageDialogViewModel.ShowDialog(VDialogPageView.Get(View), "提示", "请先解锁被锁定内容");
                     return;
@@ -273,12 +267,12 @@ namespace ZalveLix.ViewModels
             if (!V.UserSettings.ClipboardSendAllTextNoTips)
             {
                 var result = VMessageDialogViewModel.ShowDialogForNotTipsShow(VDialogPageView.Get(View), "提示", "系统会将输入的内容全部粘贴到所选云手机");
-                if (result.Item1)
+                if (result.IsNotTips)
                 {
                     V.UserSettings.ClipboardSendAllTextNoTips = true;
                     V.UserSettings.Save();
                 }
-                if (result.Item2 != true)
+                if (result.DialogResult != true)
                     return;
             }
             
@@ -300,12 +294,12 @@ namespace ZalveLix.ViewModels
             if (!V.UserSettings.ClipboardSendOrderTextNoTips)
             {
                 var result = VMessageDialogViewModel.ShowDialogForNotTipsShow(VDialogPageView.Get(View), "提示", "根据所选同步操作云手机在客户端页面的\r\n排序，依次将第一行内容粘贴到排序第一\r\n的云手机中，第二行内容粘贴到排序第二\r\n的云手机中，直至内容粘贴完毕。");
-                if (result.Item1)
+                if (result.IsNotTips)
                 {
                     V.UserSettings.ClipboardSendOrderTextNoTips = true;
                     V.UserSettings.Save();
                 }
-                if (result.Item2 != true)
+                if (result.DialogResult != true)
                     return;
             }
             

@@ -89,7 +89,7 @@ namespace ZalveLix.ViewModels
             Self = this;
         }
 
-        public async void Loaded(PasswordBox pb1, PasswordBox pb2, PasswordBox pb3)
+        public async void Loaded(PasswordBox loginPasswordBox, PasswordBox registerPasswordBox, PasswordBox rePasswordBox)
         {
             V.Maintenance(false);
             GetVersionInfo();
@@ -97,9 +97,9 @@ namespace ZalveLix.ViewModels
             IsAgreementChecked=Settings.IHaveReadTheAgreementByDefault;
             IsRememberPassword = Settings.RememberPassword;
 
-            this.LoginPasswordBox = pb1;
-            this.RegisterPasswordBox = pb2;
-            this.RePasswordBox = pb3;
+            this.LoginPasswordBox = loginPasswordBox;
+            this.RegisterPasswordBox = registerPasswordBox;
+            this.RePasswordBox = rePasswordBox;
             NativeConfig.Load();
             this.Users = NativeConfig.Enumerables().AddRange()!;
             var user= NativeConfig.GetUser();
@@ -261,9 +261,9 @@ namespace ZalveLix.ViewModels
             e.Handled = true;
         }
 
-        public async void Login(string m)
+        public async void Login(string mode)
         {
-            if (m != "1" && m != "2" && m != "4" && this.IsLoginEnabled == false) return;
+            if (mode != "1" && mode != "2" && mode != "4" && this.IsLoginEnabled == false) return;
             if (IsLoggingIn) return;
             IsLoggingIn = true;
             IsLoginEnabled = false;
@@ -276,11 +276,11 @@ namespace ZalveLix.ViewModels
             }
             try
             {
-                switch (int.Parse(m))
+                switch (int.Parse(mode))
                 {
                     case 1:
                     case 2:
-                        new WeixinLogin(int.Parse(m)).ShowDialog();
+                        new WeixinLogin(int.Parse(mode)).ShowDialog();
                         if (V.IsLogin)
                         {
                             //保存配置
@@ -382,7 +382,7 @@ namespace ZalveLix.ViewModels
                             var phone = this.Phone??"";
                             IApiResult<UserModel>? apiResult = null;
                             string password = "";
-                            if (m == "7")//短信验证激活账户
+                            if (mode == "7")//短信验证激活账户
                             {
                                 loginMethod = LoginMethod.Phone;
                                 apiResult = await VLogic.ActivationUser(phone, this.VerifyCode);
@@ -474,7 +474,7 @@ namespace ZalveLix.ViewModels
             }
             finally
             {
-                this.IsLogin();
+                this.UpdateIsLoginEnabled();
                 IsLoggingIn = false;
             }
         }
@@ -535,7 +535,7 @@ namespace ZalveLix.ViewModels
             this.VerifyCode = "";
             IsQrCodeLogin = IsRegister = IsRePassword= IsActive = IsSMSSecurityVerify = false;
         }
-        public void IsLogin()
+        public void UpdateIsLoginEnabled()
         {
             if (IsActive)
             {
@@ -669,22 +669,22 @@ namespace ZalveLix.ViewModels
         partial void OnPhoneChanged(string value)
         {
             VerifyCodeEnabled = VerifyCodeGet == false && value.IsEmail();
-            this.IsLogin();
+            this.UpdateIsLoginEnabled();
         }
 
         partial void OnPasswordChanged(string value)
         {
-            this.IsLogin();
+            this.UpdateIsLoginEnabled();
         }
 
         partial void OnVerifyCodeChanged(string value)
         {
-            this.IsLogin();
+            this.UpdateIsLoginEnabled();
         }
 
         partial void OnIsAccountModeChanged(bool value)
         {
-            this.IsLogin();
+            this.UpdateIsLoginEnabled();
         }
 
         private string registerSign;

@@ -102,8 +102,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
                         await Task.Delay(1000);
 
                         //获取链接超时
-                        int exExecTime = 1000;
-                        execTimeLimit = execTimeLimit - exExecTime;
+                        execTimeLimit -= 1000;
                         if (execTimeLimit <= 0)
                         {
                             ErrorVisibility = Visibility.Visible;
@@ -262,14 +261,8 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
                     ErrorVisibility = Visibility.Visible;
 
-                    //上报日志使用
-                    string anal = WebRtcNetAnalysis?.OutIpPort ?? "";
-                    DateTime startTime = webRtcStartConnectedTime;
-                    int type = 0;
-                    int platfrom = 2;
-                    string log = video.LogMessage?.ToString() ?? "";
                     //VDI上报日志WebRtc阶段日志
-                    ReportCardLinkLog(anal, startTime, type, platfrom, log);
+                    ReportCardLinkLog(WebRtcNetAnalysis?.OutIpPort ?? "", webRtcStartConnectedTime, 0, 2, video.LogMessage?.ToString() ?? "");
 
                     video.LogMessage = null;
                     return;

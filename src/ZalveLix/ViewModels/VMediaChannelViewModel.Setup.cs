@@ -40,7 +40,7 @@ public partial class VMediaChannelViewModel
     /// <summary>
     /// 首帧到达：窗口不在最小化时置前
     /// </summary>
-    private void PhysicalMotion(bool isMini)
+    private void ActivateUnlessMinimized(bool isMini)
     {
         if (!isMini)
             View?.Activate();
@@ -49,12 +49,12 @@ public partial class VMediaChannelViewModel
     /// <summary>
     /// 多端同控主窗口
     /// </summary>
-    public void Synchronized2()
+    public void UpdateIsSync()
     {
         IsSync = IsSynchronize && IsMainSynchronize;
     }
 
-    partial void OnIsMainSynchronizeChanged(bool value) => Synchronized2();
+    partial void OnIsMainSynchronizeChanged(bool value) => UpdateIsSync();
 
     private void SetDefinitionItem(VItemViewModel<int> item)
     {

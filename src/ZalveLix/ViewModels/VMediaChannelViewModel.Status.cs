@@ -36,17 +36,16 @@ namespace ZalveLix.ViewModels;
 
 public partial class VMediaChannelViewModel : ViewModelBase
 {
-    void OnError(object a, EventArgs b)
+    void OnError(object sender, EventArgs e)
     {
         ErrorVisibility = Visibility.Visible;
         webRtcConnectTimer.Stop();
         webRtcConnectTimer = null;
-        WebRtcParams webRtcParams;
-        RtcParams = webRtcParams = new WebRtcParams
+        RtcParams = new WebRtcParams
         {
             CurrentRoundTripTime = 999
         };
-        WebRtcLatencyState(webRtcParams);
+        WebRtcLatencyState(RtcParams);
         if (!View.IsLoaded)
         {
             return;
@@ -74,7 +73,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
         }
     }
 
-    void OnTimeout(object a, EventArgs b)
+    void OnTimeout(object sender, EventArgs e)
     {
         this.mediaClient?.GetStreamStatus();
     }
@@ -105,7 +104,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
     {
         if (EmbedMediaControl != null)
             PInvoke.ShowWindow((Windows.Win32.Foundation.HWND)EmbedMediaControl.Handle, Windows.Win32.UI.WindowsAndMessaging.SHOW_WINDOW_CMD.SW_SHOW);
-        this.mediaClient?.Let((Action<PaaSMediaStream>)(it => it.State = PaaSMediaStreamState.Connected));
+        this.mediaClient?.Let(it => it.State = PaaSMediaStreamState.Connected);
         this.isReload = false;
         this.ShowStopwatch.Stop();
         this.OneFrameTime = this.ShowStopwatch.Elapsed;
@@ -205,7 +204,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
         return x.Phone.id == this.Phone.id;
     }
 
-    private void OnClipboardViewUnloaded(object a, RoutedEventArgs b)
+    private void OnClipboardViewUnloaded(object sender, RoutedEventArgs e)
     {
         isReProduceText = false;
         this.ClipboardViewModel = null;

@@ -20,6 +20,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using ZalveLix.Foundation;
+using ZalveLix.Foundation.AndroidTouch;
 using ZalveLix.Foundation.Enums;
 using ZalveLix.Models;
 using ZalveLix.ViewModels.CloudPhone;
@@ -237,11 +238,11 @@ namespace ZalveLix.ViewModels {
 				{
 					if (isMouseDown && type == 512)
 					{
-						mediaClient?.SendMultiTouchGroupControl(2, x, y, w, h, 9999);
+						mediaClient?.SendMultiTouchGroupControl(KeyTouch.ACTION_MOVE, x, y, w, h, 9999);
 					}
 					else if (type == 513 || type == 514)
 					{
-						mediaClient?.SendMultiTouchGroupControl((type == 513) ? 0 : 1, x, y, w, h, 9999);
+						mediaClient?.SendMultiTouchGroupControl((type == 513) ? KeyTouch.ACTION_DOWN : KeyTouch.ACTION_UP, x, y, w, h, 9999);
 					}
 				}
 				else if (isMultiControl && mediaClient != null)
@@ -256,7 +257,7 @@ namespace ZalveLix.ViewModels {
 					SendWsCommand(data);
 					if (isMultiControl)
 					{
-						MultiWinMonitorViewModel.AddPaasCommand(7, 0, null, 2, x, y, w, h, 9999);
+						MultiWinMonitorViewModel.AddPaasCommand(7, 0, null, KeyTouch.ACTION_MOVE, x, y, w, h, 9999);
 					}
 				}
 				else if (type == 513 || type == 514)
@@ -264,7 +265,7 @@ namespace ZalveLix.ViewModels {
 					SendWsCommand(data);
 					if (isMultiControl)
 					{
-						MultiWinMonitorViewModel.AddPaasCommand(7, 0, null, (type == 513) ? 0 : 1, x, y, w, h, 9999);
+						MultiWinMonitorViewModel.AddPaasCommand(7, 0, null, (type == 513) ? KeyTouch.ACTION_DOWN : KeyTouch.ACTION_UP, x, y, w, h, 9999);
 					}
 				}
 			}
@@ -417,11 +418,11 @@ namespace ZalveLix.ViewModels {
 				SendWsCommand(VVideoCommand.MouseUp(point, 99, touchCount));
 				if (isMultiControl)
 				{
-					MultiWinMonitorViewModel.AddPaasCommand(7, 0, null, 1, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
+					MultiWinMonitorViewModel.AddPaasCommand(7, 0, null, KeyTouch.ACTION_UP, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
 				}
 				else if (mediaClient != null && !IsSync)
 				{
-					mediaClient.SendMultiTouchGroupControl(1, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
+					mediaClient.SendMultiTouchGroupControl(KeyTouch.ACTION_UP, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
 				}
 				Interlocked.Decrement(ref touchCount);
 			}
@@ -442,7 +443,7 @@ namespace ZalveLix.ViewModels {
 			FrameworkElement frameworkElement = (FrameworkElement)e.Source;
 			Point position = e.GetPosition((FrameworkElement)e.Source);
 			DateTime now = DateTime.Now;
-			if ((now - lastRecordedTime).TotalMilliseconds < 50.0 || (lastMousePosition.HasValue && CalculateDistance(lastMousePosition.Value, position) < 5.0))
+			if ((now - lastRecordedTime).TotalMilliseconds < 50.0 || (lastMousePosition.HasValue && CalculateDistance(lastMousePosition.Value, position) < DistanceThreshold))
 			{
 				return;
 			}
@@ -451,11 +452,11 @@ namespace ZalveLix.ViewModels {
 				SendWsCommand(VVideoCommand.MouseMove(point, 99, touchCount));
 				if (isMultiControl)
 				{
-					MultiWinMonitorViewModel.AddPaasCommand(7, 0, null, 2, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
+					MultiWinMonitorViewModel.AddPaasCommand(7, 0, null, KeyTouch.ACTION_MOVE, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
 				}
 				else if (mediaClient != null && !IsSync)
 				{
-					mediaClient.SendMultiTouchGroupControl(2, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
+					mediaClient.SendMultiTouchGroupControl(KeyTouch.ACTION_MOVE, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
 				}
 				lastMousePosition = position;
 				lastRecordedTime = now;
@@ -472,11 +473,11 @@ namespace ZalveLix.ViewModels {
 				SendWsCommand(VVideoCommand.MouseUp(point, 99, touchCount));
 				if (isMultiControl)
 				{
-					MultiWinMonitorViewModel.AddPaasCommand(7, 0, null, 1, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
+					MultiWinMonitorViewModel.AddPaasCommand(7, 0, null, KeyTouch.ACTION_UP, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
 				}
 				else if (mediaClient != null && !IsSync)
 				{
-					mediaClient.SendMultiTouchGroupControl(1, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
+					mediaClient.SendMultiTouchGroupControl(KeyTouch.ACTION_UP, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
 				}
 				Interlocked.Decrement(ref touchCount);
 			}
@@ -491,11 +492,11 @@ namespace ZalveLix.ViewModels {
 			SendWsCommand(VVideoCommand.MouseDown(point, 99, touchCount));
 			if (isMultiControl)
 			{
-				MultiWinMonitorViewModel.AddPaasCommand(7, 0, null, 0, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
+				MultiWinMonitorViewModel.AddPaasCommand(7, 0, null, KeyTouch.ACTION_DOWN, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
 			}
 			else if (mediaClient != null && !IsSync)
 			{
-				mediaClient.SendMultiTouchGroupControl(0, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
+				mediaClient.SendMultiTouchGroupControl(KeyTouch.ACTION_DOWN, (int)position.X, (int)position.Y, (int)frameworkElement.ActualWidth, (int)frameworkElement.ActualHeight, touchCount);
 			}
 		}
 

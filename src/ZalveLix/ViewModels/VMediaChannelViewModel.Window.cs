@@ -166,9 +166,9 @@ namespace ZalveLix.ViewModels
         {
 
             HwndSource source = (HwndSource)PresentationSource.FromVisual(View);  // 获取窗口句柄
-            int hwnd = PInvoke.GetWindowLong((HWND)source.Handle, WINDOW_LONG_PTR_INDEX.GWL_STYLE);                             // 获取窗口样式
+            int style = PInvoke.GetWindowLong((HWND)source.Handle, WINDOW_LONG_PTR_INDEX.GWL_STYLE);                             // 获取窗口样式
 
-            PInvoke.SetWindowLong((HWND)source.Handle, WINDOW_LONG_PTR_INDEX.GWL_STYLE, hwnd & ~0x80000);       // 取消窗口样式对关闭按钮的设置        
+            PInvoke.SetWindowLong((HWND)source.Handle, WINDOW_LONG_PTR_INDEX.GWL_STYLE, style & ~0x80000);       // 取消窗口样式对关闭按钮的设置        
         }
         public System.Action Closed { get; set; }
         public bool IsTileMode { get; set; }
@@ -292,8 +292,7 @@ namespace ZalveLix.ViewModels
             Connect();
             LoadKeyMappingState();
   
-            var push = await VLogic.GetPushFlowPopup();
-            isGetPushFlowPopup = push;
+            isGetPushFlowPopup = await VLogic.GetPushFlowPopup();
             AdjustMenuVisibility(true);
         }
     
@@ -541,8 +540,7 @@ namespace ZalveLix.ViewModels
         private IntPtr WndProc(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
 
-            uint Msg = (uint)msg;
-            switch (Msg)
+            switch ((uint)msg)
             {
                 case PInvoke.WM_SIZING:
                     var rect = Marshal.PtrToStructure<RECT>(lParam);

@@ -743,7 +743,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
             else
             {
                 if (!IsSync)
-                    mediaClient?.SendKeyGroupControl(3);
+                    mediaClient?.SendKeyGroupControl((int)KeyCode.KEYCODE_HOME);
                 else
                     mediaClient?.Home();
             }
@@ -775,7 +775,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
             else
             {
                 if (!IsSync)
-                    mediaClient?.SendKeyGroupControl(4);
+                    mediaClient?.SendKeyGroupControl((int)KeyCode.KEYCODE_BACK);
                 else
                     mediaClient?.Back();
             }
@@ -807,7 +807,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
             else
             {
                 if (!IsSync)
-                    mediaClient?.SendKeyGroupControl(187);
+                    mediaClient?.SendKeyGroupControl((int)KeyCode.KEYCODE_APP_SWITCH);
                 else
                     mediaClient?.Switch();
             }
@@ -839,7 +839,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
             else
             {
                 if (!IsSync)
-                    mediaClient?.SendKeyGroupControl(24);
+                    mediaClient?.SendKeyGroupControl((int)KeyCode.KEYCODE_VOLUME_UP);
                 else
                     mediaClient?.VolumeUp();
             }
@@ -871,7 +871,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
             else
             {
                 if (!IsSync)
-                    mediaClient?.SendKeyGroupControl(25);
+                    mediaClient?.SendKeyGroupControl((int)KeyCode.KEYCODE_VOLUME_DOWN);
                 else
                     mediaClient?.VolumeDown();
             }
@@ -906,7 +906,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
         View.Dispatcher.InvokeAsync(() =>
         {
             // 体短移动端百强的 Mini 流
-            PhysicalMotion(IsMini);
+            ActivateUnlessMinimized(IsMini);
         });
 
         SaveConnectInfo();

@@ -177,7 +177,7 @@ namespace ZalveLix.ViewModels
         /// <param name="title">标题文字</param>
         /// <param name="content">内容</param>
         /// <returns>是否点击确认，还是关闭窗体</returns>
-        public static (bool, bool?) ShowDialogForNotTipsShow(Window owner, string title, string content)
+        public static (bool IsNotTips, bool? DialogResult) ShowDialogForNotTipsShow(Window owner, string title, string content)
         {
             // 加载viewModel数据和View
             VMessageDialogViewModel messageDialogViewModel = new()

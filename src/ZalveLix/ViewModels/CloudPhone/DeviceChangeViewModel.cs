@@ -264,8 +264,7 @@ public partial class DeviceChangeViewModel : ViewModelBase
 
         if (!AllChecked.HasValue)
         {
-            var c = false;
-            AllChecked = c;
+            AllChecked = false;
         }
         var allChecked = AllChecked.Value;
 
@@ -310,7 +309,7 @@ public partial class DeviceChangeViewModel : ViewModelBase
     /// </summary>
     List<PhoneItemViewModel> GetPhoneList(List<PhoneItemViewModel> raw, string diskName = null!)
     {
-        var v = AndroidVersionList.FirstOrDefault(x => x.IsChecked)?.Version;
+        var checkedVersion = AndroidVersionList.FirstOrDefault(x => x.IsChecked)?.Version;
         if (IsOrderName)
             return raw
                 .Where(x =>
@@ -318,11 +317,11 @@ public partial class DeviceChangeViewModel : ViewModelBase
                     if (!string.IsNullOrWhiteSpace(diskName)!)
                     {
                         return x.Phone.buyVipType == BuyVip
-                                   && x.Phone.androidVersion == v
+                                   && x.Phone.androidVersion == checkedVersion
                                    && x.Phone.diskName.ToLower().Contains(diskName.ToLower())!;
                     }
                     return x.Phone.buyVipType == BuyVip
-                                       && x.Phone.androidVersion == v;
+                                       && x.Phone.androidVersion == checkedVersion;
                 })
                 .OrderBy(x => x.Phone.diskName)
                 .ToList();
@@ -333,11 +332,11 @@ public partial class DeviceChangeViewModel : ViewModelBase
                     if (!string.IsNullOrWhiteSpace(diskName)!)
                     {
                         return x.Phone.buyVipType == BuyVip
-                                   && x.Phone.androidVersion == v
+                                   && x.Phone.androidVersion == checkedVersion
                                    && x.Phone.diskName.ToLower().Contains(diskName.ToLower())!;
                     }
                     return x.Phone.buyVipType == BuyVip
-                                       && x.Phone.androidVersion == v;
+                                       && x.Phone.androidVersion == checkedVersion;
                 })
                 .OrderByDescending(x => x.Phone.diskName)
                 .ToList();
@@ -348,11 +347,11 @@ public partial class DeviceChangeViewModel : ViewModelBase
                     if (!string.IsNullOrWhiteSpace(diskName)!)
                     {
                         return x.Phone.buyVipType == BuyVip
-                                   && x.Phone.androidVersion == v
+                                   && x.Phone.androidVersion == checkedVersion
                                    && x.Phone.diskName.ToLower().Contains(diskName.ToLower())!;
                     }
                     return x.Phone.buyVipType == BuyVip
-                                       && x.Phone.androidVersion == v;
+                                       && x.Phone.androidVersion == checkedVersion;
                 })
                 .OrderBy(x => x.Phone.validTime)
                 .ToList();
@@ -363,11 +362,11 @@ public partial class DeviceChangeViewModel : ViewModelBase
                     if (!string.IsNullOrWhiteSpace(diskName)!)
                     {
                         return x.Phone.buyVipType == BuyVip
-                                   && x.Phone.androidVersion == v
+                                   && x.Phone.androidVersion == checkedVersion
                                    && x.Phone.diskName.ToLower().Contains(diskName.ToLower())!;
                     }
                     return x.Phone.buyVipType == BuyVip
-                                       && x.Phone.androidVersion == v;
+                                       && x.Phone.androidVersion == checkedVersion;
                 })
                 .OrderByDescending(x => x.Phone.validTime)
                 .ToList();

@@ -116,17 +116,17 @@ namespace ZalveLix.ViewModels.CloudPhone
 
         private async void StartUpload(int count)
         {
-            List<FileItemViewModel> us = this.FileInfoList.Where(x => x.uploadStatus == 3).ToList();
-            if (us == null || us.Count == 0)
+            List<FileItemViewModel> waitingItems = this.FileInfoList.Where(x => x.uploadStatus == 3).ToList();
+            if (waitingItems == null || waitingItems.Count == 0)
                 return;
 
-            (long, long) space = await GetSpaceSize();
+            var space = await GetSpaceSize();
             var actualSize = this.FileInfoList.Where(x => x.uploadStatus == 4).Sum(x => x.Info.fileSpace);
             var t = Task.Factory.StartNew(() =>
             {
-                foreach (var item in us.Take(count))
+                foreach (var item in waitingItems.Take(count))
                 {
-                    if (space.Item2 + actualSize + item.Info.fileSpace > space.Item1)
+                    if (space.Used + actualSize + item.Info.fileSpace > space.Total)
                     {
                         item.uploadStatus = 1;
                         item.FileStatus = "文件中心存储已满，请删除其他文件";
@@ -218,7 +218,7 @@ namespace ZalveLix.ViewModels.CloudPhone
             }
         }
 
-        private async ValueTask<(long, long)> GetSpaceSize()
+        private async ValueTask<(long Total, long Used)> GetSpaceSize()
         {
             ApiResult apiResult = await VLogic.GetFileSpaceSize();
             if (apiResult != null && apiResult.IsSuccess)

@@ -407,9 +407,9 @@ namespace ZalveLix.ViewModels.CloudPhone
                                                   V.TencentCosInfo.bucket,
                                                   30 * 60);
                                               key = V.TencentCosPath(iconName);
-                                              var fileName1 = Path.Combine(Path.GetTempPath(), iconName);
-                                              File.WriteAllBytes(fileName1, apk.iconData);
-                                              await tencentCos.UploadFileAsync(fileName1, key);
+                                              var iconTempPath = Path.Combine(Path.GetTempPath(), iconName);
+                                              File.WriteAllBytes(iconTempPath, apk.iconData);
+                                              await tencentCos.UploadFileAsync(iconTempPath, key);
                                           }
                                           catch (Exception ex)
                                           {

@@ -741,15 +741,15 @@ public partial class MachineMonitorItemViewModel : ViewModelBase
             string.IsNullOrWhiteSpace(cardToken))
             return false;
 
-        WatsonWsClient command = null;
+        WatsonWsClient client = null;
         int count = 1;
         while (true)
         {
-            command =
+            client =
                 new WatsonWsClient(new Uri($"ws://{http_url}/businessChannel?cardIp={localIp}&token={cardToken}&type=business"));
 
-            command.EnableStatistics = false;
-            command.ConfigureOptions(options =>
+            client.EnableStatistics = false;
+            client.ConfigureOptions(options =>
             {
                 options.Proxy = null;
                 options.DangerousDeflateOptions = null;
@@ -757,15 +757,15 @@ public partial class MachineMonitorItemViewModel : ViewModelBase
                 options.KeepAliveInterval = TimeSpan.FromSeconds(2);
             });
 
-            command.MessageReceived += (_, e) =>
+            client.MessageReceived += (_, e) =>
             {
-                command.Dispose();
+                client.Dispose();
                 messageHandler(e);
             };
 
-            await command.StartAsync();
+            await client.StartAsync();
             await Task.Delay(50); //待websocket连上的时间
-            if (command.Connected)
+            if (client.Connected)
                 break;
 
             if (count > 3)
@@ -775,7 +775,7 @@ public partial class MachineMonitorItemViewModel : ViewModelBase
             await StartMountAsync(true, true);
         }
 
-        await command.SendAsync(commandJson, WebSocketMessageType.Text);
+        await client.SendAsync(commandJson, WebSocketMessageType.Text);
         return true;
     }
     catch (Exception e)
@@ -1217,13 +1217,13 @@ try { MediaStreamClient?.StopPreview(); } catch { }
                 {
                     try
                     {
-                        var t = await VSQLite.SelectByPrimaryKeyAsync<CloudPhoneMountModel2>($"{PhoneVM.Phone.id}");
-                        if (t != null && !string.IsNullOrWhiteSpace(t.model) &&
-                            DateTime.TryParse(t.update_date, out var updateTime))
+                        var cachedMount = await VSQLite.SelectByPrimaryKeyAsync<CloudPhoneMountModel2>($"{PhoneVM.Phone.id}");
+                        if (cachedMount != null && !string.IsNullOrWhiteSpace(cachedMount.model) &&
+                            DateTime.TryParse(cachedMount.update_date, out var updateTime))
                         {
                             if ((DateTime.Now - updateTime).TotalHours <= 1)
                             {
-                                var rbdModel = t.model.Json<CloudPhoneModel>();
+                                var rbdModel = cachedMount.model.Json<CloudPhoneModel>();
                                 if (rbdModel?.resourceId is not null && rbdModel.resourceId == PhoneVM.Phone.resourceId)
                                 {
                                     PhoneVM.Phone.internetHttp = rbdModel.internetHttp;

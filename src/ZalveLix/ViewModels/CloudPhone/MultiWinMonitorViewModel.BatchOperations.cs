@@ -113,9 +113,9 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
             }
             
             // 平铺模式
-            if (window is ZalveLix.Views.VMediaChannelView mediaView && mediaView.ViewModel != null)
+            if (window.ViewModel != null)
             {
-                mediaView.ViewModel.IsTileMode = true;
+                window.ViewModel.IsTileMode = true;
             }
             
             window.Width = winW;
@@ -808,6 +808,6 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
             return;
 
         if (Self.SyncOperateSelected)
-            PaasCommands.Enqueue((op, keyCode, text, action, x, y, w,(h, id)));
+            PaasCommands.Enqueue((op, keyCode, text, action, x, y, w, h, id));
     }
 }

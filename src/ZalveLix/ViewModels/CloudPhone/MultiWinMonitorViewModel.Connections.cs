@@ -38,7 +38,7 @@ namespace ZalveLix.ViewModels.CloudPhone
         }
 
         static readonly ConcurrentQueue<string> Commands = new();
-        static readonly ConcurrentQueue<(int command, int paramEx, string param, int point1, int point2, int point3, int point4, (int x, int y) topLeftDelta)> PaasCommands = new();
+        static readonly ConcurrentQueue<(int op, int keyCode, string text, int action, int x, int y, int width, int height, int id)> PaasCommands = new();
 
         private async void SaveGroupOrder()
         {

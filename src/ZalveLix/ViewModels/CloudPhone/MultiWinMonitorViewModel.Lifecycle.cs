@@ -515,8 +515,8 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
 
     public void ShowItems(IEnumerable<PhoneItemViewModel>? phones = null)
     {
-        var (width, height, row, fpsFontSize, snCenter, fpsMiddle) = GetItemViewSize(ItemViewSizeMode);
-        var currentSizeConfig = (width, height, row, fpsFontSize, snCenter, fpsMiddle, ItemViewSizeMode);
+        var (width, height, fontSize, bHeight, bSize, diskNameWidth) = GetItemViewSize(ItemViewSizeMode);
+        var currentSizeConfig = (width, height, fontSize, bHeight, bSize, diskNameWidth, ItemViewSizeMode);
         var currentSelectionConfig = (BatchModeChecked, SyncOperateAllEnabled);
         
         bool needsClear = (lastSizeConfig != currentSizeConfig) ||
@@ -598,10 +598,10 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
             x.ConfigureSizeBatch(
                 width,
                 height,
-                row,
-                fpsFontSize,
-                snCenter,
-                fpsMiddle,
+                fontSize,
+                bHeight,
+                bSize,
+                diskNameWidth,
                 ItemViewSizeMode);
             
             // 禁止添加/修改IP里从底层修改选中状态

@@ -152,8 +152,8 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
     /// <summary>
     /// Phone选中状态变更时触发
     /// </summary>
-    /// <param name="e">是否选中</param>
-    private void PhoneSelectedChanged(bool e, MachineMonitorItemViewModel monitorItem)
+    /// <param name="isSelected">是否选中</param>
+    private void PhoneSelectedChanged(bool isSelected, MachineMonitorItemViewModel monitorItem)
     {
         // 如果处于同步操作修改状态，则不做任何处理
         if (SyncOperateSelected)
@@ -161,7 +161,7 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
             return;
         }
 
-        if (e)
+        if (isSelected)
         {
             // 添加到选中列表
             bool added = PhoneSelectedList.TryAdd(monitorItem.PhoneVM.Phone.id, monitorItem);
@@ -211,7 +211,7 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
     {
         MachineMonitorItemViewModel monitorItem = new(phoneVM);
 
-        monitorItem.PhoneSelectedChanged = (e, _) =>
+        monitorItem.PhoneSelectedChanged = (isSelected, _) =>
         {
             // 如果处于同步操作修改状态，则不做任何处理
             if (SyncOperateSelected)
@@ -219,7 +219,7 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
                 return;
             }
 
-            if (e)
+            if (isSelected)
             {
                 // 添加到选中列表
                 bool added = PhoneSelectedList.TryAdd(monitorItem.PhoneVM.Phone.id, monitorItem);
@@ -271,8 +271,8 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
         PhoneGroupList.Clear();
         groupItemMap.Clear();
 
-        var da = await VLogic.GetMultiWindowMonitorGroupList();
-        List<PhoneGroupModel> groupList = da?.As<List<PhoneGroupModel>>("data") ?? [];
+        var result = await VLogic.GetMultiWindowMonitorGroupList();
+        List<PhoneGroupModel> groupList = result?.As<List<PhoneGroupModel>>("data") ?? [];
         string orderFilePath = Path.Combine(V.UserDataDir, "group_order.json");
         List<GroupOrderData> savedOrder = [];
 
@@ -407,8 +407,8 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
     /// </summary>
     private async Task ReGetPhoneGroupList()
     {
-        var da = await VLogic.GetMultiWindowMonitorGroupList();
-        List<PhoneGroupModel> groupList = da?.As<List<PhoneGroupModel>>("data") ?? [];
+        var result = await VLogic.GetMultiWindowMonitorGroupList();
+        List<PhoneGroupModel> groupList = result?.As<List<PhoneGroupModel>>("data") ?? [];
 
         var ids = new HashSet<int>(groupList.Select(x => x.id));
 

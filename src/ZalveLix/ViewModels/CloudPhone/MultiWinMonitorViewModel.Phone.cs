@@ -162,8 +162,8 @@ namespace ZalveLix.ViewModels.CloudPhone
             }
             if (vm.Phone.resourceStatus == 1)
             {
-                var fix = $"{vm.Phone.maintenanceEndTime}".Split(' ');
-                VToastViewModel.Show("设备维护中，预计" + fix[0] + fix[1] + "维护结束");
+                var endTimeParts = $"{vm.Phone.maintenanceEndTime}".Split(' ');
+                VToastViewModel.Show("设备维护中，预计" + endTimeParts[0] + endTimeParts[1] + "维护结束");
 
                 return;
             }
@@ -299,18 +299,17 @@ namespace ZalveLix.ViewModels.CloudPhone
                     var model = await VLogic.GetPhoneObj(vm.Phone.id);
                     if (model is { IsSuccess: true })
                     {
-                        if (model.As() is { } rp)
+                        if (model.As() is { } phone)
                         {
-                            await VSQLite.ExecuteNonQueryAsync($"delete from cloud_phone_mount2 where id='{rp.id}'");
-                            vm.Refresh(rp);
-                            item.BusinessStatus11Button = rp.businessStatus == 11 ? Visibility.Visible : Visibility.Collapsed;
-                            item.BusinessStatus12Button = rp.businessStatus == 12 ? Visibility.Visible : Visibility.Collapsed;
+                            await VSQLite.ExecuteNonQueryAsync($"delete from cloud_phone_mount2 where id='{phone.id}'");
+                            vm.Refresh(phone);
+                            item.BusinessStatus11Button = phone.businessStatus == 11 ? Visibility.Visible : Visibility.Collapsed;
+                            item.BusinessStatus12Button = phone.businessStatus == 12 ? Visibility.Visible : Visibility.Collapsed;
                         }
                         if(PaaSMediaStream.Clients.TryGetValue(item.PhoneVM.Phone.userCardId, out var stream)) {
                             stream.Dispose();
                             item.MediaStreamClient = null;
-                            PaaSMediaStream outs;
-                            PaaSMediaStream.Clients.TryRemove(item.PhoneVM.Phone.userCardId, out outs);
+                            PaaSMediaStream.Clients.TryRemove(item.PhoneVM.Phone.userCardId, out _);
                         }
                         await item.Refresh();
                     }
@@ -367,8 +366,8 @@ namespace ZalveLix.ViewModels.CloudPhone
             }
             if (vm.Phone.resourceStatus == 1)
             {
-                var fix = $"{vm.Phone.maintenanceEndTime}".Split(' ');
-                VToastViewModel.Show("设备维护中，预计" + fix[0] + fix[1] + "维护结束");
+                var endTimeParts = $"{vm.Phone.maintenanceEndTime}".Split(' ');
+                VToastViewModel.Show("设备维护中，预计" + endTimeParts[0] + endTimeParts[1] + "维护结束");
 
                 return;
             }
@@ -458,18 +457,18 @@ namespace ZalveLix.ViewModels.CloudPhone
             VToastViewModel.Show($"移动到分组【{vm.GroupName}】成功！");
             MovePhoneList.ForEach(x =>
             {
-                if (groupItemMap.TryGetValue(x.groupId, out var item0))
+                if (groupItemMap.TryGetValue(x.groupId, out var oldGroup))
                 {
-                    var itemChild = item0.UserCards.FirstOrDefault(y => y.Phone.id == x.id);
+                    var itemChild = oldGroup.UserCards.FirstOrDefault(y => y.Phone.id == x.id);
                     if (itemChild is not null)
                     {
-                        item0.UserCards.Remove(itemChild);
+                        oldGroup.UserCards.Remove(itemChild);
                     }
 
-                    var itemChild2 = item0.UserCards.FirstOrDefault(y => y.Phone.id == x.id);
+                    var itemChild2 = oldGroup.UserCards.FirstOrDefault(y => y.Phone.id == x.id);
                     if (itemChild2 is not null)
                     {
-                        item0.UserCards.Remove(itemChild2);
+                        oldGroup.UserCards.Remove(itemChild2);
                     }
                 }
 

@@ -400,20 +400,20 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
         var mainGrid = selectionCanvas.Parent as Grid;
         if (mainGrid == null)
             return;
-        var vii = mainGrid.Children.OfType<ItemsControl>()
+        var itemsControl = mainGrid.Children.OfType<ItemsControl>()
             .FirstOrDefault(x => x.Name == "VItemsControl");
 
-        if (vii == null)
+        if (itemsControl == null)
             return;
 
-        vii.UpdateLayout();
-        GeneralTransform colTransform = selectionCanvas.TransformToVisual(vii);
+        itemsControl.UpdateLayout();
+        GeneralTransform colTransform = selectionCanvas.TransformToVisual(itemsControl);
         Rect correctedSelectionRect = colTransform.TransformBounds(selectionRect);
 
         RectangleGeometry rectGeometry = new(correctedSelectionRect);
         HashSet<MachineMonitorItemViewModel> hitViewModels = new();
         VisualTreeHelper.HitTest(
-            vii,
+            itemsControl,
             null,
             result =>
             {
@@ -426,7 +426,7 @@ public partial class MultiWinMonitorViewModel : ViewModelBase
                     if (itemView.DataContext is not MachineMonitorItemViewModel vm)
                         return HitTestResultBehavior.Continue;
 
-                    Rect itemBounds = itemView.TransformToVisual(vii).TransformBounds(
+                    Rect itemBounds = itemView.TransformToVisual(itemsControl).TransformBounds(
                         new Rect(0, 0, itemView.ActualWidth, itemView.ActualHeight));
 
                     if (correctedSelectionRect.IntersectsWith(itemBounds))

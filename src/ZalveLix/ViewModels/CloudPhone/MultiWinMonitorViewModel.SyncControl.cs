@@ -221,27 +221,27 @@ namespace ZalveLix.ViewModels.CloudPhone
                                 continue;
                             }
 
-                            switch (command.command)
+                            switch (command.op)
                             {
-                                //Back
-                                case 0:
-                                    sub.MediaStreamClient.SendKeyGroupControl(3);
-                                    break;
                                 //Home
+                                case 0:
+                                    sub.MediaStreamClient.SendKeyGroupControl((int)KeyCode.KEYCODE_HOME);
+                                    break;
+                                //Back
                                 case 1:
-                                    sub.MediaStreamClient.SendKeyGroupControl(4);
+                                    sub.MediaStreamClient.SendKeyGroupControl((int)KeyCode.KEYCODE_BACK);
                                     break;
                                 //MultiTask
                                 case 2:
-                                    sub.MediaStreamClient.SendKeyGroupControl(187);
+                                    sub.MediaStreamClient.SendKeyGroupControl((int)KeyCode.KEYCODE_APP_SWITCH);
                                     break;
                                 //VolumeUp
                                 case 3:
-                                    sub.MediaStreamClient.SendKeyGroupControl(24);
+                                    sub.MediaStreamClient.SendKeyGroupControl((int)KeyCode.KEYCODE_VOLUME_UP);
                                     break;
                                 //VolumeDown
                                 case 4:
-                                    sub.MediaStreamClient.SendKeyGroupControl(25);
+                                    sub.MediaStreamClient.SendKeyGroupControl((int)KeyCode.KEYCODE_VOLUME_DOWN);
                                     break;
                                 //Menu
                                 case 5:
@@ -250,13 +250,13 @@ namespace ZalveLix.ViewModels.CloudPhone
 
                                 //RequestKeyCode
                                 case 6:
-                                    sub.MediaStreamClient.SendKeyGroupControl(command.paramEx);
+                                    sub.MediaStreamClient.SendKeyGroupControl(command.keyCode);
                                     break;
 
                                 //SendAndroidTouchEvent
                                 case 7:
-                                    sub.MediaStreamClient.SendMultiTouchGroupControl(command.point1, command.point2,
-                                        command.point3, command.point4, command.topLeftDelta.x, command.topLeftDelta.y);
+                                    sub.MediaStreamClient.SendMultiTouchGroupControl(command.action, command.x,
+                                        command.y, command.width, command.height, command.id);
                                     break;
 
                                 //OpenSystemInputMethod
@@ -271,7 +271,7 @@ namespace ZalveLix.ViewModels.CloudPhone
 
                                 //SendText
                                 case 10:
-                                    sub.MediaStreamClient.SendToClipboardAndExecutePaste(command.param);
+                                    sub.MediaStreamClient.SendToClipboardAndExecutePaste(command.text);
                                     break;
                                 default:
                                     break;
@@ -511,8 +511,7 @@ namespace ZalveLix.ViewModels.CloudPhone
             client.MessageReceived += (_, e) =>
             {
                 if (e.MessageType != WebSocketMessageType.Text) return;
-                var arrayTo = e.Data.ToArray();
-                var str = System.Text.Encoding.UTF8.GetString(arrayTo);
+                var str = System.Text.Encoding.UTF8.GetString(e.Data.ToArray());
                 try
                 {
                     // 空值或空字符串检查
@@ -633,11 +632,11 @@ namespace ZalveLix.ViewModels.CloudPhone
         /// </summary>
         /// <param name="viewMode"></param>
         /// <returns></returns>
-        public (double ItemWidth, double ItemHeight, int ItemMargin, double WidthPadding, double HeightPadding,
-            double ButtonWidth) GetItemViewSize(
+        public (double ItemWidth, double ItemHeight, int FontSize, double BHeight, double BSize,
+            double DiskNameWidth) GetItemViewSize(
                 string viewMode)
         {
-            var size = viewMode switch
+            return viewMode switch
             {
                 "100%" => screenDirection == VScreenDirection.Portrait
                     ? (270, 480, 12, 30, 20, 160)
@@ -658,7 +657,6 @@ namespace ZalveLix.ViewModels.CloudPhone
                     ? (162, 288, 12, 25, 16, 100)
                     : (288, 162, 12, 25, 16, 100)
             };
-            return (size.Item1, size.Item2, size.Item3, size.Item4, size.Item5, size.Item6);
         }
 
         #endregion

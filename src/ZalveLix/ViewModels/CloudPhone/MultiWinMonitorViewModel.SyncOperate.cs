@@ -99,7 +99,7 @@ namespace ZalveLix.ViewModels.CloudPhone
                     {
                         winPushFlow.ViewModel.IsSynchronize = true;
                         winPushFlow.ViewModel.IsMainSynchronize = true;
-                        winPushFlow.ViewModel.Synchronized2();
+                        winPushFlow.ViewModel.UpdateIsSync();
 
                         this.MainMediaSyncVM = winPushFlow.ViewModel;
                         if (!winPushFlow.ViewModel.Phone.IsPaaS)
@@ -238,13 +238,13 @@ namespace ZalveLix.ViewModels.CloudPhone
                     .Where(x => x.Key != mainVm.PhoneVM.Phone.id)
                     .Select(k => k.Value).ToList();
                 foreach (var pw in list2) //关闭主控设备外开启的窗口
-                    pw.Dispatcher.Invoke(((VMediaChannelView)pw).ViewModel.Close);
+                    pw.Dispatcher.Invoke(pw.ViewModel.Close);
                 this.SetMainSyncOp(mainVm, false);
 
                 try
                 {
-                    var arr1 = list.Select(record => record.PhoneVM.Phone.userCardId).ToList();
-                    var res = await VLogic.MultiControlStart(arr1, mainVm.PhoneVM.Phone.userCardId);
+                    var userCardIds = list.Select(record => record.PhoneVM.Phone.userCardId).ToList();
+                    var res = await VLogic.MultiControlStart(userCardIds, mainVm.PhoneVM.Phone.userCardId);
 
                     if (res is not { IsSuccess: true })
                     {
@@ -304,11 +304,7 @@ namespace ZalveLix.ViewModels.CloudPhone
 
                     if (V.OpenedWindows.TryGetValue(mainId, out var window))
                     {
-                        var win = (VMediaChannelView)window;
-                        win.Dispatcher.Invoke(() =>
-                        {
-                            win.Close();
-                        });
+                        window.Dispatcher.Invoke(window.Close);
                     }
                 }
             }

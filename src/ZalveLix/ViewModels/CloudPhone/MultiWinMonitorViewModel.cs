@@ -220,7 +220,7 @@ namespace ZalveLix.ViewModels.CloudPhone
         /// </summary>
         public List<MachineMonitorItemViewModel> OrderPhoneSelectedList()
         {
-            List<MachineMonitorItemViewModel> list = phoneItemOrder switch
+            return phoneItemOrder switch
             {
                 PhoneItemOrder.NameDesc => [.. PhoneSelectedList.Values.OrderBy(x => x.PhoneVM.Phone.DiskNameOrderDesc)],
                 PhoneItemOrder.TimeAsc => [.. PhoneSelectedList.Values.OrderBy(x => x.PhoneVM.Phone.ValidTimeOrderAsc)],
@@ -229,7 +229,6 @@ namespace ZalveLix.ViewModels.CloudPhone
                 PhoneItemOrder.CreateTimeDesc => [.. PhoneSelectedList.Values.OrderBy(x => x.PhoneVM.Phone.CreateTimeOrderDesc)],
                 _ => [.. PhoneSelectedList.Values.OrderBy(x => x.PhoneVM.Phone.DiskNameOrderAsc)],
             };
-            return list;
         }
         /// <summary>
         /// 列表排序
@@ -237,7 +236,7 @@ namespace ZalveLix.ViewModels.CloudPhone
         /// </summary>
         public List<PhoneItemViewModel> OrderPhoneList()
         {
-            List<PhoneItemViewModel> list = phoneItemOrder switch
+            return phoneItemOrder switch
             {
                 PhoneItemOrder.NameDesc => [.. RawVMList.OrderBy(x => x.Phone.DiskNameOrderDesc)],
                 PhoneItemOrder.TimeAsc => [.. RawVMList.OrderBy(x => x.Phone.ValidTimeOrderAsc)],
@@ -246,7 +245,6 @@ namespace ZalveLix.ViewModels.CloudPhone
                 PhoneItemOrder.CreateTimeDesc => [.. RawVMList.OrderBy(x => x.Phone.CreateTimeOrderDesc)],
                 _ => [.. RawVMList.OrderBy(x => x.Phone.DiskNameOrderAsc)],
             };
-            return list;
         }
         /// <summary>
         /// 重新排序

@@ -221,7 +221,7 @@ public partial class AnnounceAndMessageViewModel : ViewModelBase
                 .Json();
         }
 
-        if (VDialogBox.Show((Window)V.MainWindow, text, "", MessageBoxButton.OKCancel, new[] { "确定" }, null))
+        if (VDialogBox.Show(V.MainWindow, text, "", MessageBoxButton.OKCancel, new[] { "确定" }, null))
         {
             var result = (await Http.DeleteAsync(url, content, V.AuthorizationHeader)).Json<ApiResult>();
             if (result?.IsSuccess == true)
@@ -290,7 +290,7 @@ public partial class NoticeInfoItemViewModel : ViewModelBase
         var wv2 = new WebView2();
         var w = new Window
         {
-            Owner = (Window)V.MainWindow,
+            Owner = V.MainWindow,
             Width = 640,
             Height = 320,
             WindowStartupLocation = WindowStartupLocation.CenterOwner,

@@ -136,7 +136,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
         }
         else
         {
-            //¹Ø±Õ¾É°æ
+            //关闭旧版
             View.KeyDown += KeyDown;
             View.KeyUp += KeyUp;
             InputMethod.SetPreferredImeState(View, InputMethodState.Off);
@@ -161,7 +161,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
 
         #endregion
 
-        #region Media·½·¨
+        #region Media方法
 
         mediaClient?.SendKeyCode(AndroidKeyMap.GetKeyCodeI32(e.Key, e.SystemKey), 1);
 
@@ -484,7 +484,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
                 }
             }
 
-            //ÏµÍ³µ¯´°
+            //系统弹窗
             if (isGetPushFlowPopup)
             {
                 if (noneOpTime.TotalMinutes >= 5)
@@ -722,7 +722,7 @@ public partial class VMediaChannelViewModel : ViewModelBase
             auto);
     }
 
-    #region °´Å¥·½·¨
+    #region 按钮方法
 
     public void Home(MouseButtonEventArgs e)
     {

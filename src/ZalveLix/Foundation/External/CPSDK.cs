@@ -443,8 +443,7 @@ public unsafe partial class PaaSSdk
         /// </summary>
         [DllImport("CloudPhoneToolbox64.dll", ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
         [return: NativeTypeName("const char *")]
-        [return: MarshalAs(UnmanagedType.LPStr)]
-        public static extern string getSdkVersion();
+        public static extern byte* getSdkVersion();
 
         /// <summary>
         /// 获取终端设备ID

@@ -38,7 +38,7 @@ public unsafe partial class PaaSSdk
         /// </summary>
         public static string GetSdkVersion()
         {
-            return NativeMethods.getSdkVersion();
+            return Utf8String.ToString(NativeMethods.getSdkVersion()) ?? "";
         }
 
         /// <summary>

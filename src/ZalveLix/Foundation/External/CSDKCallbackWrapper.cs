@@ -561,15 +561,15 @@ public unsafe partial class PaaSSdk
         #endregion
 
         /// <summary>
-        /// 转换Ice地址信息
+        /// 转换Ice地址信息，地址字符串在原生调用之后由调用方以 Marshal.FreeCoTaskMem 释放
         /// </summary>
         unsafe CIceAddressInfo[] ConvertIceAddressInfo(IceAddressInfo[] iceInfo)
         {
             var cInfo = new CIceAddressInfo[iceInfo.Length];
             for (int i = 0; i < iceInfo.Length; i++)
             {
-                using var ipPtr = iceInfo[i].Address.ToUtf8();
-                using var ipPortPtr = iceInfo[i].InternalIpPort.ToUtf8();
+                var ipPtr = iceInfo[i].Address.ToUtf8();
+                var ipPortPtr = iceInfo[i].InternalIpPort.ToUtf8();
                 cInfo[i] = new CIceAddressInfo
                 {
                     address = ipPtr.Pointer,

@@ -359,7 +359,6 @@ namespace BY
         public async Task DisconnectAsync(int ms = 3000)
         {
             isRender = false;
-            if (!client.Connected) { return; }
             if (client.Connected)
             {
                 await client.StopAsync();
